@@ -1,0 +1,199 @@
+using Autodesk.Revit.DB;
+using ELDALIA.MVVMToolkit.Dialogs;
+using ELDALIA.MVVMToolkit.Dialogs.Data;
+using ELDALIA.PBRevitUtils.BatchPageBase.Command;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
+using ELDALIA.PerformanceSeating.Seating;
+using ELDALIA.PerformanceSeating.Seating.Revit;
+using ELDALIA.PerformanceSeating.Revit.Ribbon;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace ELDALIA.PerformanceSeating.Revit.core
+{
+    public class OpenPlanAreaDialog
+    {
+        private ObservableCollection<PlanArea> _planAreaItems;
+
+        public void Execute()
+        {
+            try
+            {
+                Document doc = RevitDocument.CurrentDocument;
+
+                
+                PBLogger.LogCommands.LogSubCommandStart(typeof(OpenPlanAreaDialog).FullName + ".Execute");
+                // Kept in a field so the OK handler can compare the edited list against the
+                // sections as they were when the dialog opened.
+                _planAreaItems = RevitPlanArea.GetPlanAreasFromDocument(doc);
+
+                ObservableCollection<Venue> venueItems = SeatLocationPageViewModel.CurrentViewModel.VenueItems;
+                ObservableCollection<ListItem> listItems = new ObservableCollection<ListItem>();
+
+                string title = "Edit Seating Section";
+                string message = "Seat Section";
+
+                IList<SeatFamilyElement> seatFamilyElements = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
+                foreach (PlanArea planAreaItem in _planAreaItems)
+                {
+                    bool isUsed = false;
+                    // With no seat family elements in the document, every section counts as unused
+                    // and IsUsed is not called.
+                    if (seatFamilyElements != null && seatFamilyElements.Count != 0)
+                    {
+                        isUsed = RevitPlanArea.IsUsed(doc, planAreaItem, seatFamilyElements);
+                    }
+
+                    // Only valid plan areas are listed. Each row carries its venue as Parent so
+                    // the venue survives editing and can be read back on OK.
+                    if (planAreaItem.IsValidPlanArea())
+                    {
+                        ListItem tmpListItem = new ListItem(planAreaItem.Description, planAreaItem.Id, isUsed);
+                        ListItem tmpSectionItemValue = new ListItem(planAreaItem.Venue.Description, planAreaItem.Venue.Id, false);
+
+                        tmpListItem.Parent = tmpSectionItemValue;
+
+                        listItems.Add(tmpListItem);
+                    }
+                }
+
+                ListInputViewModel _listInput = new ListInputViewModel(listItems, title, message, 0);   //In R2024 specifying an initial selectedIndex would mean an item couldn't be selected
+                _listInput.OkClicked += PlanAreaDialogOptionOk;
+                _listInput.CancelClicked += PlanAreaDialogOptionCancel;
+                _listInput.ComboEnabled = true;
+                
+                _listInput.ComboMessage = "Venue";
+
+                ObservableCollection<ListItem> comboBoxitems = new ObservableCollection<ListItem>();
+                
+                foreach (Venue venueItem in venueItems)
+                {
+                    
+                    comboBoxitems.Add(new ListItem(venueItem.Description, venueItem.Id, false));
+                }
+
+                _listInput.ComboboxItems = comboBoxitems;
+                Venue selectedVenue = SeatLocationPageViewModel.CurrentViewModel.SelectedVenue;
+                // The default venue is matched by description. If no combo item has the selected
+                // venue's description, nothing is preselected.
+                _listInput.SelectedComboboxItem = comboBoxitems.FirstOrDefault(x => x.Description == selectedVenue.Description);
+
+                _listInput.HelpEnabled = true;
+                _listInput.HelpFilePath = global::PerformanceSeating.Seating.Revit.SupportFileSettings.GetHelpFilePath(RevitControlledApplication.GetCurrentApplication().ControlledApplication);
+                _listInput.HelpTopic = "Welcome.htm";
+
+                _listInput.Show();
+            }
+            catch (Exception e)
+            {
+                PBLogger.LogCommands.LogError(typeof(OpenPlanAreaDialog).FullName + ".Execute", e);
+                Console.WriteLine(e);
+                DialogOk.Show("Edit Seating Sections Error", "Performance Seating", DialogImage.warning);
+                // The error is logged and shown to the user, then rethrown so the caller still
+                // sees the failure.
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Applies the dialog result to the document. New sections are created and renamed ones
+        /// updated first, and only then are sections missing from the list deleted.
+        /// </summary>
+        private void PlanAreaDialogOptionOk(object sender, EventArgs e)
+        {
+            // Stops the seat location updater from reacting to each create, rename and delete in
+            // this batch. The finally block always turns it back on, even when a step throws.
+            SeatLocationUpdater.IsSuppressed = true;
+
+            try
+            {
+                Venue venue = SeatLocationPageViewModel.CurrentViewModel.SelectedVenue;
+                
+                
+                ObservableCollection<IListItem> listItems = (sender as ListInputViewModel).ListItems;
+
+
+
+                foreach (IListItem listItem in listItems)
+                {
+                    // Any list item whose Id is not among the sections read from the document when
+                    // the dialog opened counts as a new section.
+                    if (!_planAreaItems.Any(x => x.Id == listItem.Id))
+                    {
+                        // Parent holds the venue chosen for the item. Its Id picks the venue from
+                        // the current venue list. If no venue has that Id, LVenue is null.
+                        int listId = listItem.Parent.Id;
+                        Venue LVenue = SeatLocationPageViewModel.CurrentViewModel.VenueItems.FirstOrDefault(x => x.Id == listItem.Parent.Id);
+                        RevitPlanArea.CreateNewPlanArea(listItem.Description, listItem.Id,LVenue, RevitDocument.CurrentDocument);
+                        _planAreaItems.Add(new PlanArea(listItem.Id, listItem.Description, LVenue));
+                        PBLogger.LogCommands.LogSubCommand(typeof(OpenPlanAreaDialog).FullName + ".PlanAreaDialogOptionOk", "Plan Area " + listItem.Description + " Created");
+                    }
+                    else // modify the planArea
+                    {
+                        PlanArea modifyPlanArea = _planAreaItems.FirstOrDefault(p => p.Id == listItem.Id);
+
+                        if (modifyPlanArea.Description != listItem.Description)
+                        {
+                            // The description is set before the document calls because the row
+                            // reference and seat parameter updates take modifyPlanArea as input
+                            // and need the new name.
+                            modifyPlanArea.Description = listItem.Description;
+                            RevitPlanArea.ModifyPlanAreaInDocument(modifyPlanArea, listItem.Description, RevitDocument.CurrentDocument);
+                            RowReference.UpdateRowReferencesPlanArea(modifyPlanArea, RevitDocument.CurrentDocument);
+                            SeatFamilyElement.UpdateSeatFamilyPlanAreaParameters(modifyPlanArea, RevitDocument.CurrentDocument);
+
+                            modifyPlanArea.Description = listItem.Description;
+
+                            PBLogger.LogCommands.LogSubCommand(typeof(OpenPlanAreaDialog).FullName + ".PlanAreaDialogOptionOk", "Plan Area " + listItem.Description + " Changed");
+                        }
+                    }
+                }
+
+                // Deletions are collected first and applied after every section has been compared
+                // against the list.
+                ObservableCollection<PlanArea> removePlanAreas = new ObservableCollection<PlanArea>();
+                foreach (PlanArea planAreaItem in _planAreaItems)
+                {
+                    // Removal matches on Description, not Id. This is why renames (line 124) and
+                    // new areas (line 115) must already be in _planAreaItems: otherwise a renamed
+                    // or newly created section would find no matching entry and be deleted.
+                    if (listItems.Any(x => x.Description == planAreaItem.Description) == false)
+                    {
+                        removePlanAreas.Add(planAreaItem);
+                    }
+                    
+                }
+                foreach (PlanArea removePlanArea in removePlanAreas)
+                {
+                    RevitPlanArea.RemovePlanAreaFromDocument(removePlanArea, RevitDocument.CurrentDocument);
+
+                    PBLogger.LogCommands.LogSubCommand(typeof(OpenPlanAreaDialog).FullName + ".PlanAreaDialogOptionOk", "Plan Area " + removePlanArea.Description + " Deleted");
+                }
+
+                PBLogger.LogCommands.LogSubCommandComplete(typeof(OpenPlanAreaDialog).FullName + ".Execute");
+            }
+            catch (Exception ex)
+            {
+                PBLogger.LogCommands.LogError(ex);
+                Console.WriteLine(ex);
+                throw;
+            }
+            finally
+            {
+                SeatLocationUpdater.IsSuppressed = false;
+                
+                // The section combo is refreshed even after a failure, so it reflects whatever
+                // changes reached the document.
+                SeatLocationPageViewModel.CurrentViewModel.UpdatePlanAreaCombo();
+            }
+        }
+
+        private void PlanAreaDialogOptionCancel(object sender, EventArgs e)
+        {
+            PBLogger.LogCommands.LogSubCommandCancel(typeof(OpenPlanAreaDialog).FullName + ".Execute");
+        }
+    }
+}
