@@ -135,13 +135,18 @@ namespace ELDALIA.PBUtils.Strings
             {
                 fractionalInForInches++;
                 fractionAsString = "";
+                if (fractionalInForInches == 12)
+                {
+                    feet++;
+                    fractionalInForInches = 0;
+                }
             }
             else
             {
                 fractionAsString = " " + fractionAsString;
             }
 
-            // Inches can reach 12 after that carry, since it is not passed on to the feet.
+            // A carry that reaches 12 inches passes on to the feet.
             return feet.ToString() + @"' - " + fractionalInForInches.ToString() + fractionAsString + "\"";
         }
 

@@ -1,0 +1,8 @@
+namespace ELDALIA.PBUtils.Enumerators
+{
+    public enum UnitSystem
+    {
+        Metric,
+        Imperial
+    }
+}
