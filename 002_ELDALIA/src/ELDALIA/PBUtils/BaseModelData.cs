@@ -1,17 +1,11 @@
-using System.ComponentModel;
+using ELDALIA.MVVMToolkit.BaseClass;
 
 namespace ELDALIA.PBUtils
 {
     /// <summary>
     /// Base of bindable data models: raises PropertyChanged for the property named.
     /// </summary>
-    public abstract class BaseModelData : INotifyPropertyChanged
+    public abstract class BaseModelData : BaseViewModel
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

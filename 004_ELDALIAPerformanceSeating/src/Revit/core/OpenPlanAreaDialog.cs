@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.MVVMToolkit.Dialogs.Data;
-using ELDALIA.PBRevitUtils.BatchPageBase.Command;
 using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
@@ -91,7 +90,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             {
                 PBLogger.LogCommands.LogError(typeof(OpenPlanAreaDialog).FullName + ".Execute", e);
                 Console.WriteLine(e);
-                DialogOk.Show("Edit Seating Sections Error", "Performance Seating", DialogImage.warning);
+                DialogOk.Show("Edit Seating Sections Error", "Performance Seating", DialogImage.Warning);
                 // The error is logged and shown to the user, then rethrown so the caller still
                 // sees the failure.
                 throw;
