@@ -1,3 +1,4 @@
+using ELDALIA.PBUtils;
 using ELDALIA.PerformanceSeating;
 using System.Collections.ObjectModel;
 using System.Linq;

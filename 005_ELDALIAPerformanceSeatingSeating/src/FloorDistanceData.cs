@@ -98,14 +98,14 @@ namespace ELDALIA.PerformanceSeating.Seating
 
         private string DistanceDisplayImperial(string input)
         {
-            LengthString ls = new LengthString(input, LengthFormat.Imperial, 0);
+            LengthString ls = new LengthString(input, LengthFormat.FeetInches, 0);
             // On bad input the default display is used with its trailing inch mark removed, since
             // the getter adds it back.
             if (!ls.ConfirmFormat()) { DialogOk.Show("Value must be 0 or a positive value in #'-#\" format", "Error", DialogImage.Parallel); return GetDefault(DisplayUnits).DistanceDisplay.TrimEnd('"'); }
             // treat a value without unit identifiers as feet
 
             input = NumberToFeet(input);
-            ls = new LengthString(input, LengthFormat.Imperial, 0.0625);
+            ls = new LengthString(input, LengthFormat.FeetInches, 0.0625);
             string newVal = ls.Result();
             int endIndex = newVal.IndexOf("\"");
             // Removes a trailing inch mark, which the getter adds back.
@@ -115,7 +115,7 @@ namespace ELDALIA.PerformanceSeating.Seating
 
         private string DistanceDisplayMetric(string input)
         {
-            LengthString ls = new LengthString(input, LengthFormat.Metric, 0);
+            LengthString ls = new LengthString(input, LengthFormat.Millimeters, 0);
             // Snaps to the nearest 0.1 mm, e.g. 12.34 becomes 12.3 and 12.35 becomes 12.4; the
             // first rounding to 6 places clears tiny float noise before the midpoint check.
             if (!ls.ConfirmFormat()) { DialogOk.Show("Value must be 0 or a positive value in decimal millimeters", "Error", DialogImage.Parallel); return "0"; }
@@ -126,7 +126,7 @@ namespace ELDALIA.PerformanceSeating.Seating
                 result = Math.Round(result / 0.1, MidpointRounding.AwayFromZero) * 0.1;
                 input = result.ToString("0.#");
             }
-            ls = new LengthString(input, LengthFormat.Metric, 0);
+            ls = new LengthString(input, LengthFormat.Millimeters, 0);
             return ls.Result();
         }
 

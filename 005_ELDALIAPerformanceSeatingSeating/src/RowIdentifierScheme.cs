@@ -1,3 +1,4 @@
+using ELDALIA.PBUtils;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

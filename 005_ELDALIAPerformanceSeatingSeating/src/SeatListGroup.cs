@@ -1,3 +1,4 @@
+using ELDALIA.PBUtils.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,8 +10,8 @@ namespace ELDALIA.PerformanceSeating.Seating
 		protected SeatNumber(SeatNumberSequence sequence)
 		{
             Id = IncrementId;
-            // Any sequence other than All skips every other number, for example 1, 3, 5.
-            if (sequence == SeatNumberSequence.All) { IncrementId++; }
+            // Any sequence other than Sequential skips every other number, for example 1, 3, 5.
+            if (sequence == SeatNumberSequence.Sequential) { IncrementId++; }
 			else { IncrementId += 2; }
             Description = Id.ToString();
 		}

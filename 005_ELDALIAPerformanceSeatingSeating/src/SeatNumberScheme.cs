@@ -1,3 +1,4 @@
+using ELDALIA.PBUtils;
 using System.Collections.ObjectModel;
 using ELDALIA.PerformanceSeating;
 

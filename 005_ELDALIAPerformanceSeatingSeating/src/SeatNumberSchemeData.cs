@@ -1,3 +1,5 @@
+using ELDALIA.PBUtils;
+
 namespace ELDALIA.PerformanceSeating.Seating
 {
     public class SeatNumberSchemeData : BaseModelData
