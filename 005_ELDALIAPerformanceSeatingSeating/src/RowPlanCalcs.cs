@@ -134,7 +134,7 @@ namespace ELDALIA.PerformanceSeating.Seating
                 if (indexShift > 0)
                 {
                     slgt = new SeatList(SeatSizes[indexShift - 1], seatLists[indexShift].Count + 1);
-                    if (preferredLength - slgt.Length > 0)
+                    if (Utility.Round(preferredLength - slgt.Length) > 0)
                     {
                         indexShift--;
                         SeatList.Translate(seatLists[indexShift + 1], seatLists[indexShift], seatLists[indexShift + 1].Count);
