@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using ELDALIA.PBRevitUtils.Exceptions;
 using ApplicationException = Autodesk.Revit.Exceptions.ApplicationException;
+using ArgumentNullException = System.ArgumentNullException;
 
 namespace ELDALIA.PBRevitUtils.ExtensibleStorage
 {

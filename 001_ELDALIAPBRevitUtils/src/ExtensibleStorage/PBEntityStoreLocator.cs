@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELDALIA.PBRevitUtils.Exceptions;
 using ApplicationException = Autodesk.Revit.Exceptions.ApplicationException;
+using ArgumentNullException = System.ArgumentNullException;
 
 namespace ELDALIA.PBRevitUtils.ExtensibleStorage
 {

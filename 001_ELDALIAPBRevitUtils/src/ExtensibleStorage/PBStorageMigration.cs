@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ApplicationException = Autodesk.Revit.Exceptions.ApplicationException;
+using ArgumentNullException = System.ArgumentNullException;
 
 namespace ELDALIA.PBRevitUtils.ExtensibleStorage
 {

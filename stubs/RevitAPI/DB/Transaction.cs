@@ -1,0 +1,47 @@
+// Stand-in for the Revit API, written from this project's calls and not recalled from the maker's.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>
+    /// The one open change set of a document. Commit keeps the changes; RollBack, or disposing a
+    /// transaction still open, undoes them.
+    /// </summary>
+    public class Transaction : IDisposable
+    {
+        private readonly Document _document;
+        private bool _open;
+
+        public Transaction(Document document, string name)
+        {
+            _document = document;
+        }
+
+        public void Start()
+        {
+            _document.StartTransaction();
+            _open = true;
+        }
+
+        public void Commit() => End(true);
+
+        public void RollBack() => End(false);
+
+        public void Dispose()
+        {
+            if (_open)
+            {
+                RollBack();
+            }
+        }
+
+        private void End(bool commit)
+        {
+            if (!_open)
+            {
+                throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            }
+
+            _document.EndTransaction(commit);
+            _open = false;
+        }
+    }
+}
