@@ -13,7 +13,9 @@ namespace ELDALIA.PBRevitUtils.LineStyles
     /// </summary>
     public class LinePatternManager : ILinePatternManager
     {
-        public IList<ILinePatternData> Elements { get; private set; }
+        // The storage manager's list, read on each call, so patterns added through the manager
+        // and a reset show up here.
+        public IList<ILinePatternData> Elements => GetStoredElements();
 
 
         private readonly LinePatternStorageManager _storageManager;
@@ -22,9 +24,6 @@ namespace ELDALIA.PBRevitUtils.LineStyles
         {
             // Creates the JSON file with a default Solid entry when fileName does not exist yet.
             _storageManager = LinePatternStorageManager.Initialize(fileName);
-            // Elements is the same list the storage manager holds, so patterns added through the
-            // manager show up here.
-            Elements        = GetStoredElements();
         }
 
         public static LinePatternManager Initialize(string fileName) => new(fileName);

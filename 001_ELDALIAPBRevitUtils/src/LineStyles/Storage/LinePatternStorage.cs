@@ -31,7 +31,6 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         public LinePatternStorage()
         {
             _fileName        = string.Empty;
-            FileValidation = _validationText;
             Elements       = [];
         }
 
