@@ -1,11 +1,14 @@
 // Stand-in for the Revit API, written from this project's calls and not recalled from the maker's.
+using System.IO;
+
 namespace Autodesk.Revit.DB
 {
     /// <summary>
     /// A shared-parameter file read into its groups and definitions. The file is tab-separated
     /// text: a line "*KIND" followed by column names heads the records of that kind ("GROUP" with
-    /// ID and NAME, "PARAM" with GUID, NAME and GROUP, the id of its group, among others); lines
-    /// starting with "#" are comments.
+    /// ID and NAME, "PARAM" with GUID, NAME, DATATYPE and GROUP, the id of its group, among
+    /// others); lines starting with "#" are comments. TEXT values are strings, INTEGER and YESNO
+    /// integers, other data types (lengths, numbers, angles) doubles.
     /// </summary>
     public class DefinitionFile
     {
@@ -44,7 +47,13 @@ namespace Autodesk.Revit.DB
                 }
                 else if (cells[0] == "PARAM" && groups.TryGetValue(Cell("GROUP") ?? string.Empty, out DefinitionGroup group))
                 {
-                    group.Definitions.Add(new ExternalDefinition(Cell("NAME"), Guid.Parse(Cell("GUID"))));
+                    StorageType storageType = Cell("DATATYPE") switch
+                    {
+                        "TEXT" or null => StorageType.String,
+                        "INTEGER" or "YESNO" => StorageType.Integer,
+                        _ => StorageType.Double
+                    };
+                    group.Definitions.Add(new ExternalDefinition(Cell("NAME"), Guid.Parse(Cell("GUID")), storageType));
                 }
             }
 

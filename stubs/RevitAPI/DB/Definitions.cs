@@ -25,15 +25,18 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>A parameter as the shared-parameter file defines it, under its GUID.</summary>
+    /// <summary>A parameter as the shared-parameter file defines it, under its GUID, with the kind of value it holds.</summary>
     public class ExternalDefinition : Definition
     {
-        internal ExternalDefinition(string name, Guid guid) : base(name, null)
+        internal ExternalDefinition(string name, Guid guid, StorageType storageType) : base(name, null)
         {
             GUID = guid;
+            StorageType = storageType;
         }
 
         public Guid GUID { get; }
+
+        internal StorageType StorageType { get; }
     }
 
     /// <summary>A group of the shared-parameter file and the definitions in it.</summary>

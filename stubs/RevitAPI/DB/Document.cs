@@ -1,12 +1,15 @@
 // Stand-in for the Revit API, written from this project's calls and not recalled from the maker's.
+using System.IO;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
     /// <summary>
     /// A project or family document: its elements by id, and the transaction that is open on it.
     /// While a transaction is open every change records how to undo itself, so a roll back restores
-    /// the document as it was when the transaction started.
+    /// the document as it was when the transaction started; the changes also record which elements
+    /// were added, modified or deleted, for the updaters that run on commit.
     /// </summary>
     public class Document
     {
@@ -21,6 +24,8 @@ namespace Autodesk.Revit.DB
             Title = title;
             IsFamilyDocument = isFamilyDocument;
             FamilyManager = isFamilyDocument ? new FamilyManager(this) : null;
+            Settings = new Settings(this);
+            Create = new Creation.Document(this);
         }
 
         public Application Application { get; }
@@ -41,7 +46,27 @@ namespace Autodesk.Revit.DB
         /// <summary>The family's parameters; null in a project document.</summary>
         public FamilyManager FamilyManager { get; }
 
+        /// <summary>The document's categories.</summary>
+        public Settings Settings { get; }
+
+        /// <summary>Makes new elements such as family instances and model curves.</summary>
+        public Creation.Document Create { get; }
+
+        /// <summary>The units lengths are shown in; set by the host only.</summary>
+        public DisplayUnit DisplayUnitSystem { get; set; } = DisplayUnit.IMPERIAL;
+
+        /// <summary>The view shown to the user; set by the host only.</summary>
+        public View ActiveView { get; set; }
+
         internal IEnumerable<Element> Elements => _elements.Values;
+
+        /// <summary>Where the changes of the open transaction, or of the updater running in it, are recorded.</summary>
+        internal ElementChanges Changes { get; set; }
+
+        public Element GetElement(ElementId id) =>
+            id is not null && _elements.TryGetValue(id, out Element element) ? element : null;
+
+        public Element GetElement(Reference reference) => GetElement(reference?.ElementId);
 
         /// <summary>
         /// Loads the family of a file the host made available (Application.FamilyFiles); a family
@@ -57,10 +82,50 @@ namespace Autodesk.Revit.DB
 
             if (Elements.OfType<Family>().All(family => family.Name != familyDocument.Title))
             {
-                AddElement(new Family(this) { Name = familyDocument.Title });
+                Family.Load(this, familyDocument);
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Deletes the element and every element that depends on it (a family's types and their
+        /// instances, a subcategory's graphics styles); gives the ids of all deleted.
+        /// </summary>
+        public ICollection<ElementId> Delete(ElementId elementId)
+        {
+            Element element = GetElement(elementId) ?? throw new Exceptions.ArgumentException($"The document holds no element {elementId}.");
+            var deleted = new List<Element> { element };
+            for (int i = 0; i < deleted.Count; i++)
+            {
+                deleted.AddRange(Elements.Where(other => other.Owner == deleted[i] && !deleted.Contains(other)));
+            }
+
+            foreach (Element gone in deleted)
+            {
+                Change(() => _elements.Add(gone.Id, gone));
+                _elements.Remove(gone.Id);
+                Changes.Deleted(gone);
+            }
+
+            return deleted.Select(gone => gone.Id).ToList();
+        }
+
+        /// <summary>The stand-in keeps every element's geometry current as it changes, so there is nothing to regenerate.</summary>
+        public void Regenerate()
+        {
+        }
+
+        /// <summary>Removes every entity of the schema from the document's elements, and the schema from the session.</summary>
+        public void EraseSchemaAndAllEntities(Schema schema)
+        {
+            foreach (Element element in Elements.Where(element => element.HasEntity(schema.GUID)).ToList())
+            {
+                element.DeleteEntity(schema);
+            }
+
+            Change(() => Schema.Register(schema));
+            Schema.Unregister(schema);
         }
 
         internal void AddElement(Element element)
@@ -68,10 +133,11 @@ namespace Autodesk.Revit.DB
             Change(() => _elements.Remove(element.Id));
             element.Id = new ElementId(_nextId++);
             _elements.Add(element.Id, element);
+            Changes.Added(element);
         }
 
-        /// <summary>Every change to the document passes its undo here first.</summary>
-        internal void Change(Action undo)
+        /// <summary>Every change to the document passes its undo here first, with the element it modifies.</summary>
+        internal void Change(Action undo, Element modified = null, bool geometry = false)
         {
             if (!IsModifiable)
             {
@@ -80,6 +146,10 @@ namespace Autodesk.Revit.DB
             }
 
             _undo.Add(undo);
+            if (modified is not null)
+            {
+                Changes.Modified(modified, geometry);
+            }
         }
 
         internal void StartTransaction()
@@ -92,11 +162,16 @@ namespace Autodesk.Revit.DB
             }
 
             _undo = new List<Action>();
+            Changes = new ElementChanges();
         }
 
         internal void EndTransaction(bool commit)
         {
-            if (!commit)
+            if (commit)
+            {
+                UpdaterRegistry.Run(this, Changes);
+            }
+            else
             {
                 for (int i = _undo.Count - 1; i >= 0; i--)
                 {
@@ -105,6 +180,7 @@ namespace Autodesk.Revit.DB
             }
 
             _undo = null;
+            Changes = null;
         }
     }
 }

@@ -4,9 +4,9 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 namespace Autodesk.Revit.DB
 {
     /// <summary>
-    /// Something a document holds: its id, its name, the extensible-storage entities written to it
-    /// (one per schema) and its parameters. Every change goes through the document, so it needs an
-    /// open transaction and a roll back undoes it.
+    /// Something a document holds: its id, its name, its category, the extensible-storage entities
+    /// written to it (one per schema) and its parameters. Every change goes through the document,
+    /// so it needs an open transaction and a roll back undoes it.
     /// </summary>
     public abstract class Element
     {
@@ -23,25 +23,47 @@ namespace Autodesk.Revit.DB
         /// <summary>Given when the element is added to its document.</summary>
         public ElementId Id { get; internal set; }
 
-        /// <summary>Names are unique among the document's elements of the same kind.</summary>
+        /// <summary>Stays the same for the element's life, and is never given to another element.</summary>
+        public string UniqueId { get; } = Guid.NewGuid().ToString();
+
+        /// <summary>False once the element is deleted (or its addition undone).</summary>
+        public bool IsValidObject => Document.GetElement(Id) == this;
+
+        public Category Category { get; internal set; }
+
+        /// <summary>Where the element is placed; null for elements that are not placed.</summary>
+        public virtual Location Location => null;
+
+        /// <summary>Names are unique among the elements that share a kind (see SharesNamesWith).</summary>
         public string Name
         {
-            get => _name;
+            get => GetName();
             set
             {
-                if (Document.Elements.Any(other => other != this && other.GetType() == GetType() && other.Name == value))
+                if (Document.Elements.Any(other => other != this && SharesNamesWith(other) && other.Name == value))
                 {
                     throw new Exceptions.ArgumentException($"The name \"{value}\" is already in use.");
                 }
 
                 string old = _name;
-                Document.Change(() => _name = old);
+                Document.Change(() => _name = old, this);
                 _name = value;
             }
         }
 
         /// <summary>The parameters the element carries; filled by whatever creates the element.</summary>
         internal List<Parameter> Parameters { get; } = new List<Parameter>();
+
+        /// <summary>The element this one belongs to and is deleted with, if any.</summary>
+        internal virtual Element Owner => null;
+
+        public static ChangeType GetChangeTypeAny() => ChangeType.Any;
+
+        public static ChangeType GetChangeTypeElementAddition() => ChangeType.Addition;
+
+        public static ChangeType GetChangeTypeElementDeletion() => ChangeType.Deletion;
+
+        public static ChangeType GetChangeTypeGeometry() => ChangeType.Geometry;
 
         /// <summary>A copy of the element's entity of this schema; an invalid entity when it has none.</summary>
         public Entity GetEntity(Schema schema)
@@ -68,7 +90,7 @@ namespace Autodesk.Revit.DB
             {
                 if (had) _entities[guid] = old;
                 else _entities.Remove(guid);
-            });
+            }, this);
             _entities[guid] = entity.Copy();
         }
 
@@ -80,7 +102,7 @@ namespace Autodesk.Revit.DB
                 return false;
             }
 
-            Document.Change(() => _entities[schema.GUID] = old);
+            Document.Change(() => _entities[schema.GUID] = old, this);
             _entities.Remove(schema.GUID);
             return true;
         }
@@ -89,5 +111,31 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The element's parameter with this shared-parameter GUID, or null.</summary>
         public Parameter get_Parameter(Guid guid) => Parameters.FirstOrDefault(parameter => parameter.GUID == guid);
+
+        /// <summary>The element's built-in parameter of this id, or null.</summary>
+        public Parameter get_Parameter(BuiltInParameter parameterId) =>
+            Parameters.FirstOrDefault(parameter => parameter.BuiltInParameter == parameterId);
+
+        /// <summary>Host only: the element's parameters, for printing.</summary>
+        public IList<Parameter> GetOrderedParameters() => Parameters.ToList();
+
+        internal virtual string GetName() => _name;
+
+        /// <summary>A new element like this one, not yet in the document, for ElementTransformUtils.CopyElement.</summary>
+        internal virtual Element NewCopy() => throw new Exceptions.ArgumentException($"Elements of class {GetType().Name} can't be copied.");
+
+        /// <summary>Gives the copy this element's parameter values and entities.</summary>
+        internal void CopyDataTo(Element copy)
+        {
+            copy.Parameters.Clear();
+            copy.Parameters.AddRange(Parameters.Select(parameter => parameter.CopyFor(copy)));
+            foreach (var pair in _entities)
+            {
+                copy._entities.Add(pair.Key, pair.Value.Copy());
+            }
+        }
+
+        /// <summary>Whether the other element's name must differ from this one's: by default, elements of the same class.</summary>
+        internal virtual bool SharesNamesWith(Element other) => other.GetType() == GetType();
     }
 }

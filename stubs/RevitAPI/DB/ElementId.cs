@@ -14,7 +14,12 @@ namespace Autodesk.Revit.DB
             _value = value;
         }
 
+        /// <summary>The id no element has.</summary>
+        public static ElementId InvalidElementId { get; } = new ElementId(-1);
+
         public int IntegerValue => (int)_value;
+
+        public long Value => _value;
 
         public int CompareTo(ElementId other) => other is null ? 1 : _value.CompareTo(other._value);
 

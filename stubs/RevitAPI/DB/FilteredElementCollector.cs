@@ -20,9 +20,14 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements of this class or a class derived from it.</summary>
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
 
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
+
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesElement);
 
         public FilteredElementCollector WhereElementIsNotElementType() => Where(element => element is not ElementType);
+
+        /// <summary>The first element that passes, or null.</summary>
+        public Element FirstElement() => this.FirstOrDefault();
 
         public IEnumerator<Element> GetEnumerator()
         {

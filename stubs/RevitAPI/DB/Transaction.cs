@@ -3,16 +3,21 @@ namespace Autodesk.Revit.DB
 {
     /// <summary>
     /// The one open change set of a document. Commit keeps the changes; RollBack, or disposing a
-    /// transaction still open, undoes them.
+    /// transaction still open, undoes them. On commit the registered updaters run first, inside
+    /// the transaction.
     /// </summary>
     public class Transaction : IDisposable
     {
         private readonly Document _document;
         private bool _open;
 
-        public Transaction(Document document, string name)
+        public Transaction(Document document)
         {
             _document = document;
+        }
+
+        public Transaction(Document document, string name) : this(document)
+        {
         }
 
         public void Start()
@@ -20,6 +25,8 @@ namespace Autodesk.Revit.DB
             _document.StartTransaction();
             _open = true;
         }
+
+        public void Start(string name) => Start();
 
         public void Commit() => End(true);
 

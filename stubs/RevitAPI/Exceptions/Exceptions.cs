@@ -24,4 +24,10 @@ namespace Autodesk.Revit.Exceptions
     {
         public InvalidOperationException(string message) : base(message) { }
     }
+
+    /// <summary>The user cancelled a pick, or there was nothing left to pick.</summary>
+    public class OperationCanceledException : ApplicationException
+    {
+        public OperationCanceledException(string message) : base(message) { }
+    }
 }

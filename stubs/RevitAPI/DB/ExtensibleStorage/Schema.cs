@@ -3,9 +3,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     /// <summary>
     /// A registered layout of named, typed fields under a GUID. Schemas belong to the session, not
-    /// to a document: once registered, a GUID keeps its schema until the session ends.
+    /// to a document: once registered, a GUID keeps its schema until the session ends, or until
+    /// Document.EraseSchemaAndAllEntities erases it.
     /// </summary>
-    public class Schema
+    public class Schema : IDisposable
     {
         private static readonly List<Schema> Registered = new List<Schema>();
 
@@ -28,6 +29,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return _fields.TryGetValue(fieldName, out Field field) ? field : null;
         }
 
+        /// <summary>The schema's fields; read by the host as it prints what is stored.</summary>
+        public IList<Field> ListFields() => _fields.Values.ToList();
+
         /// <summary>The schema registered under this GUID, or null.</summary>
         public static Schema Lookup(Guid guid)
         {
@@ -43,6 +47,19 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             lock (Registered)
             {
                 return Registered.ToList();
+            }
+        }
+
+        /// <summary>A schema holds nothing to release; it stays registered.</summary>
+        public void Dispose()
+        {
+        }
+
+        internal static void Unregister(Schema schema)
+        {
+            lock (Registered)
+            {
+                Registered.Remove(schema);
             }
         }
 
