@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 
 namespace ELDALIA.PerformanceRigging.Core
 {

@@ -8,6 +8,7 @@ using ELDALIA.PerformanceRigging.Core;
 using ELDALIA.PerformanceRigging.Core.Commands.Helpers;
 using ELDALIA.PBRevitUtils.Parameters;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.MVVMToolkit.DialogServices;
 using System;

@@ -8,6 +8,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using ELDALIA.PBUtils.PBLogger;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating.Settings.Json;
 
 namespace ELDALIA.PerformanceSeating.Licensing

@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using ELDALIA.PerformanceSeating.Seating.Settings.Json;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating.Revit;
 
 namespace ELDALIA.PerformanceSeating.Licensing;

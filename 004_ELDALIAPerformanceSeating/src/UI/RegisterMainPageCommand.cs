@@ -1,6 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Revit.core;
 
 // ReSharper disable once CheckNamespace

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.PBRevitUtils.Families;
+using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;

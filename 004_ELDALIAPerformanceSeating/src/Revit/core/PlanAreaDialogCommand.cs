@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using System;
 
 

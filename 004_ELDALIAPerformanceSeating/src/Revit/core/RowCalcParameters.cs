@@ -1,11 +1,13 @@
 using System;
 using Autodesk.Revit.DB;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Revit;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
 using System.Collections.Generic;
 using RevitSeat = PerformanceSeating.Seating.Revit.RevitSeat;
+using ELDALIA.PBRevitUtils.Exceptions;
 
 namespace ELDALIA.PerformanceSeating.Revit.core
 {

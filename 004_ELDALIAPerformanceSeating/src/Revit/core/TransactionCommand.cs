@@ -2,6 +2,7 @@ using ELDALIA.MVVMToolkit.Dialogs;
 using System;
 using Autodesk.Revit.DB;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 
 namespace ELDALIA.PerformanceSeating.Revit.core
 {

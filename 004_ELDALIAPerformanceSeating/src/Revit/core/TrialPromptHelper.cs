@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ELDALIA.MVVMToolkit.DialogServices;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Licensing;
 using ELDALIA.PerformanceSeating.UI;
 

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using PerformanceSeating.Seating;
 using PerformanceSeating.Seating.Revit;
 

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using ELDALIA.PBRevitUtils;
+using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils;
 using ELDALIA.PBUtils.PBLogger;
 

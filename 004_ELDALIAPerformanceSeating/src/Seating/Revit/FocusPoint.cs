@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using ELDALIA.MVVMToolkit.Dialogs;
 using Autodesk.Revit.DB;
 using ELDALIA.PBRevitUtils.Families;
+using ELDALIA.PBRevitUtils.Exceptions;
 
 namespace ELDALIA.PerformanceSeating.Seating.Revit;
 

@@ -2,6 +2,7 @@ using System.Reflection;
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ELDALIA.PBRevitUtils.ExtensibleStorage;
+using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 using Autodesk.Revit.DB;
 

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using ELDALIA.PBRevitUtils.FilteredElements;
 
 namespace ELDALIA.PerformanceSeating.Seating.Revit;
 

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ELDALIA.PBRevitUtils.ExtensibleStorage;
+using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 using PerformanceSeating.Seating.Revit;
 using System;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using PerformanceSeating.BLL;
 using PerformanceSeating.Seating;
 using PerformanceSeating.Seating.Revit;
-using PerformanceSeating.Revit.UI;
 
 namespace ELDALIA.PerformanceSeating.Seating.Revit
 {

@@ -1,6 +1,3 @@
-using ELDALIA.PerformanceSeating.Seating.Application;
-using ELDALIA.PerformanceSeating.Seating.Enums;
-
 namespace ELDALIA.PerformanceSeating.Seating.Revit;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using System.Collections.ObjectModel;
-using ELDALIA.PerformanceSeating.Seating.Application;
-using ELDALIA.PerformanceSeating.Seating.Schema;
 using Document = Autodesk.Revit.DB.Document;
 
 namespace ELDALIA.PerformanceSeating.Seating.Revit;

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 
 using PerformanceSeating.Seating.Revit;
 
-using LineCommands = PerformanceSeating.Seating.Revit.LineCommands;
 using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
 /// <summary>
 /// Holds the model curve behind a row reference and exposes its category and sketch plane.

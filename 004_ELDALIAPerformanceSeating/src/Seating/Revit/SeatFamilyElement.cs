@@ -2,6 +2,7 @@ using ELDALIA.PBUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using ELDALIA.PBRevitUtils.Families;
+using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 
 #region SeatFamilyElement

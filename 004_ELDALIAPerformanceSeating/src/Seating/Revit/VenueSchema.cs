@@ -1,10 +1,12 @@
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ELDALIA.PBUtils;
+using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using ELDALIA.PBRevitUtils.Exceptions;
 
 namespace ELDALIA.PerformanceSeating.Seating.Revit
 {
