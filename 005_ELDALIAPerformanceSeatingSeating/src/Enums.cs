@@ -34,7 +34,11 @@ namespace ELDALIA.PerformanceSeating.Seating
         NumericalEvenOdd,
         NumericalSequential,
         NumericalSequentialGroups,
-        Manual
+        Manual,
+        /// <summary>
+        /// Continues the numbers of the seats already in the row.
+        /// </summary>
+        UseExisting
     }
     
     /// <summary>
@@ -76,7 +80,8 @@ namespace ELDALIA.PerformanceSeating.Seating
     {
         Workplane,
         Floor,
-        Calculated
+        Calculated,
+        None
     }
     
     /// <summary>
@@ -109,7 +114,17 @@ namespace ELDALIA.PerformanceSeating.Seating
         /// </summary>
         Center,
         HouseLeft,
-        HouseRight
+        HouseRight,
+        /// <summary>
+        /// The shape of a row reference line relative to its focus point, and the direction of
+        /// the line in plan.
+        /// </summary>
+        Straight,
+        Concave,
+        Convex,
+        Vertical,
+        Horizontal,
+        Oblique
     }
     
     /// <summary>

@@ -356,7 +356,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
     private void GetRowData()
     {
         if (RowNumberSubControlViewModel.Initialized && SeatNumberSubControlViewModel.Initialized) {
-            if (SeatNumberSubControlViewModel.Instance.SelectedSeatNumberScheme.SchemeType == SeatNumberSchemeType.Alternate) {
+            if (SeatNumberSubControlViewModel.Instance.SelectedSeatNumberScheme.SchemeType == SeatNumberSchemeType.Manual) {
                 GetRowAlternate();
             }
             else {
@@ -460,20 +460,20 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
     {
         if (SeatNumberSubControlViewModel.Initialized) {
             switch (SeatNumberSubControlViewModel.Instance.SelectedSeatNumberScheme.SchemeType) {
-                case SeatNumberSchemeType.Standard:
-                    PopulateSeatsGroups(SeatNumberSchemeType.Standard);
+                case SeatNumberSchemeType.NumericalEvenOdd:
+                    PopulateSeatsGroups(SeatNumberSchemeType.NumericalEvenOdd);
                     break;
 
-                case SeatNumberSchemeType.Sequential:
+                case SeatNumberSchemeType.NumericalSequential:
                     PopulateSeatsSequential();
                     break;
 
-                case SeatNumberSchemeType.OddEven:
-                    PopulateSeatsGroups(SeatNumberSchemeType.OddEven);
+                case SeatNumberSchemeType.NumericalSequentialGroups:
+                    PopulateSeatsGroups(SeatNumberSchemeType.NumericalSequentialGroups);
                     break;
 
-                case SeatNumberSchemeType.Alternate:
-                    PopulateSeatsGroups(SeatNumberSchemeType.Alternate);
+                case SeatNumberSchemeType.Manual:
+                    PopulateSeatsGroups(SeatNumberSchemeType.Manual);
                     break;
             }
         }
@@ -491,7 +491,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         int initialSeatNumber = current.SequentialScheme.StartNumber;
         RowOrientation direction = current.SequentialScheme.Orientation;
         int seatNumber = initialSeatNumber;
-        if (direction == RowOrientation.RaisingRight) {
+        if (direction == RowOrientation.HouseLeft) {
             for (int i = 0; i < HlSeatsRow1.Length; i++) {
                 HlSeatsRow1[i] = seatNumber.ToString();
                 HlSeatsRow2[i] = seatNumber.ToString();
@@ -543,7 +543,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
     private void PopulateSeatsGroups(SeatNumberSchemeType schemeType)
     {
         int increment = 1;
-        if (schemeType == SeatNumberSchemeType.Standard || schemeType == SeatNumberSchemeType.Alternate) {
+        if (schemeType == SeatNumberSchemeType.NumericalEvenOdd || schemeType == SeatNumberSchemeType.Manual) {
             increment = 2;
         }
         SeatNumberScheme current = SeatNumberSubControlViewModel.Instance.SelectedSeatNumberScheme;
@@ -556,7 +556,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         int initialHighRaise;
         // Alternate takes its centre, left and right numbering from the sequential, odd and even
         // scheme data, not from the centre, HL and HR data.
-        if (schemeType == SeatNumberSchemeType.Alternate) {
+        if (schemeType == SeatNumberSchemeType.Manual) {
             centerScheme = current.SequentialScheme;
             hlScheme = current.OddScheme;
             hrScheme = current.EvenScheme;
@@ -576,7 +576,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         // In both orientations, row 2 starts at the group's start number at the end where counting
         // begins.
         int seatNumber = initialHighlift;
-        if (hlScheme.Orientation == RowOrientation.RaisingRight) {
+        if (hlScheme.Orientation == RowOrientation.HouseLeft) {
             for (int i = 0; i < HlSeatsRow1.Length; i++) {
                 HlSeatsRow1[i] = seatNumber.ToString();
                 HlSeatsRow2[i] = seatNumber.ToString();
@@ -594,7 +594,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         }
 
         seatNumber = initialCenter;
-        if (centerScheme.Orientation == RowOrientation.RaisingRight) {
+        if (centerScheme.Orientation == RowOrientation.HouseLeft) {
             for (int i = 0; i < CenterSeatsRow1.Length; i++) {
                 CenterSeatsRow1[i] = seatNumber.ToString();
                 CenterSeatsRow2[i] = seatNumber.ToString();
@@ -612,7 +612,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         }
 
         seatNumber = initialHighRaise;
-        if (hrScheme.Orientation == RowOrientation.RaisingRight) {
+        if (hrScheme.Orientation == RowOrientation.HouseLeft) {
             for (int i = 0; i < HrSeatsRow1.Length; i++) {
                 HrSeatsRow1[i] = seatNumber.ToString();
                 HrSeatsRow2[i] = seatNumber.ToString();

@@ -317,10 +317,10 @@ public class RowNumberSubControlViewModel : BaseViewModel
         // leaves result false, so nothing is stored.
         switch (SelectedRowIdentifierScheme.SchemeType)
         {
-            case RowIdentifierSchemeType.Upper:
+            case RowIdentifierSchemeType.TraditionalLetters:
                 result = ValidateExcludedValueLetters(excludedValues);
                 break;
-            case RowIdentifierSchemeType.Lower:
+            case RowIdentifierSchemeType.SequentialLetters:
                 result = ValidateExcludedValueLetters(excludedValues);
                 break;
             case RowIdentifierSchemeType.Numbers:

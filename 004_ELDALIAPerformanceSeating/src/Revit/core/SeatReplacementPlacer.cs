@@ -135,7 +135,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
             switch (rowCalcParameters.RowElevation)
             {
-                case RowElevation.SectionBasedFloorElevation:
+                case RowElevation.Floor:
                     if (!row.SectionGeometry.SetToFloor(
                             rowCalcParameters.FloorDirection,
                             rowCalcParameters.ElevationCategories))
@@ -143,12 +143,12 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                         // A missing floor is recorded as a row error, not an exception, so
                         // placement still goes ahead.
                         row.RowErrors.Add(new RowError(
-                            RowErrorType.Error,
+                            RowErrorType.Elevation,
                             "No floor elevation found"));
                     }
                     break;
 
-                case RowElevation.ReferencePlane:
+                case RowElevation.Workplane:
                     row.SectionGeometry.SetToReferencePlane();
                     break;
 

@@ -40,7 +40,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 var isRegistered = LicenseManager.IsTrialRegistered();
                 var dialog = new TrialRegistrationDialog(isRegistered
                     ? TrialDialogMode.ExpiredRegistered
-                    : TrialDialogMode.ExpiredUnregistered);
+                    : TrialDialogMode.ExpiredLocal);
                 dialog.ShowDialog();
                 // Choosing to register or purchase opens the browser and returns Aborted, so the
                 // caller must not run the command afterwards.

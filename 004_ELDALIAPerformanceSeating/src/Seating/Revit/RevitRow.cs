@@ -206,7 +206,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         private double GetStartPointOffset()
         {
             double startPointOffsetLength = 0;
-            if (this.RowReference.Alignment == RowAlignment.Centered)
+            if (this.RowReference.Alignment == RowAlignment.Center)
                 startPointOffsetLength = this.RemRowLength / 2 + this.StandardAddLength / 2;
             else if (this.RowReference.ReferencePoint.IsAlmostEqualTo(this.RowReference.HLEndPoint))
                 startPointOffsetLength = this.StandardAddLength / 2;
@@ -308,7 +308,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             SeatNumber.ResetSeatNumbering(startNumber);
 
             XYZ start;
-            if (this.SeatNumberSchemeData.Orientation == RowOrientation.LeftToRight)
+            if (this.SeatNumberSchemeData.Orientation == RowOrientation.HouseLeft)
                 start = this.RowReference.HLEndPoint;
             else
                 start = this.RowReference.HREndPoint;

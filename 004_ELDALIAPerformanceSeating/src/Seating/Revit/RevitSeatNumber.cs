@@ -22,14 +22,14 @@ public class RevitSeatNumber : SeatNumber
         {
             case SeatNumberSchemeType.Manual:
                 return GetManualSchemeData(scheme, row);
-            // Wheelchair and Individual schemes both depend on the row orientation and share the
-            // same lookup.
-            case SeatNumberSchemeType.Wheelchair:
+            // Odd-Sequential-Even and Sequential Groups schemes both depend on the row orientation
+            // and share the same lookup.
+            case SeatNumberSchemeType.NumericalEvenOdd:
                 return GetOrientationSchemeData(scheme, row);
             // Row sequential numbering uses one scheme for every row, whatever its orientation.
-            case SeatNumberSchemeType.RowSequential:
+            case SeatNumberSchemeType.NumericalSequential:
                 return scheme.SequentialScheme;
-            case SeatNumberSchemeType.Individual:
+            case SeatNumberSchemeType.NumericalSequentialGroups:
                 return GetOrientationSchemeData(scheme, row);
             default:
                 return null;
@@ -47,8 +47,8 @@ public class RevitSeatNumber : SeatNumber
                 return scheme.OddScheme;
             case SeatNumberSequence.Even:
                 return scheme.EvenScheme;
-            // Setup reuses the sequential scheme rather than a separate one.
-            case SeatNumberSequence.Setup:
+            // The manual sequential sequence takes the sequential scheme.
+            case SeatNumberSequence.Sequential:
                 return scheme.SequentialScheme;
             default:
                 return null;
@@ -65,9 +65,9 @@ public class RevitSeatNumber : SeatNumber
         {
             case RowOrientation.Center:
                 return scheme.CenterScheme;
-            case RowOrientation.HL:
+            case RowOrientation.HouseLeft:
                 return scheme.HLScheme;
-            case RowOrientation.HR:
+            case RowOrientation.HouseRight:
                 return scheme.HRScheme;
             default:
                 // it is not a standard row

@@ -5,5 +5,9 @@ namespace PerformanceSeating.Seating.Revit;
 /// </summary>
 public enum FocusPointTypeColor
 {
-    Blue, Cyan, Green, Magenta, Orange, Red, Violet, Yellow
+    Blue, Cyan, Green, Magenta, Orange, Red, Violet, Yellow,
+    /// <summary>
+    /// A type name that is none of the colours.
+    /// </summary>
+    None
 }
