@@ -1,5 +1,6 @@
 #region Namespaces
 using ELDALIA.PBRevitUtils.ExtensibleStorage;
+using RevitDataStorage = ELDALIA.PBRevitUtils.ExtensibleStorage.PBEntityStore;
 using ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating;
 
@@ -82,7 +83,7 @@ public static class NewSettingsSchema
         var schema = GetSchema();
         // The third argument true asks Initialize to create the data storage if none exists; with
         // false the caller handles a null result.
-        var dataStorage = RevitDataStorage.Initialize(doc, schema, true);
+        var dataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, true);
 
         try
         {
@@ -202,7 +203,7 @@ public static class NewSettingsSchema
     {
         // Returns null without creating the new schema when the document has no storage for the
         // old one.
-        var oldDataStorage = RevitDataStorage.Initialize(doc, oldSchema, false);
+        var oldDataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, oldSchema, false);
         if (oldDataStorage == null)
         {
             return null;
@@ -218,7 +219,7 @@ public static class NewSettingsSchema
     }
     private static RevitDataStorage? ValidateDataStorage(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.ExtensibleStorage.Schema schema)
     {
-        var dataStorage = RevitDataStorage.Initialize(doc, schema, false);
+        var dataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
         if (dataStorage == null)
         {
             LogCommands.LogVerbose("RevitProjectSettingsSchema.GetProjectSettings: Datastorage does not exist");

@@ -2,6 +2,7 @@ using System.Reflection;
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ELDALIA.PBRevitUtils.ExtensibleStorage;
+using RevitDataStorage = ELDALIA.PBRevitUtils.ExtensibleStorage.PBEntityStore;
 using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 using Autodesk.Revit.DB;
@@ -123,7 +124,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 schema = CreateSchema(settings).Schema;
             }
             // Passing true lets this create the storage element when the document has none yet.
-            RevitDataStorage storage = RevitDataStorage.Initialize(doc, schema, true);
+            RevitDataStorage storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, true);
             try
             {
                 UpdateField(storage, "VenueName", settings.VenueName, oldStorage);
@@ -314,7 +315,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
 
             // Passing false means no new storage is created, so a missing old storage gives null
             // rather than an empty element to copy from.
-            RevitDataStorage oldStorage = RevitDataStorage.Initialize(doc, oldSchema, false);
+            RevitDataStorage oldStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, oldSchema, false);
             if(oldStorage == null)
             {
                 // Undoes nothing written yet but closes the transaction this method opened; a
@@ -352,7 +353,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         /// </summary>
         private static RevitDataStorage ValidateDataStorage(Document doc, Schema schema)
         {
-            RevitDataStorage storage = ELDALIA.PBRevitUtils.ExtensibleStorage.RevitDataStorage.Initialize(doc, schema, false);
+            RevitDataStorage storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
             if (storage == null)
             {
                 LogCommands.LogVerbose("ProjectSettingsSchema.GetProjectSettings: Datastorage does not exist");

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ELDALIA.PBRevitUtils.ExtensibleStorage;
+using RevitDataStorage = ELDALIA.PBRevitUtils.ExtensibleStorage.PBEntityStore;
 using ELDALIA.PBRevitUtils.Exceptions;
 using ELDALIA.PBUtils.PBLogger;
 using PerformanceSeating.Seating.Revit;
@@ -119,7 +120,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
 
             // The true argument lets the storage element be created if it is missing; the caller
             // must have a transaction open because this changes the document.
-            RevitDataStorage storage = RevitDataStorage.Initialize(doc, schema, true);
+            RevitDataStorage storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, true);
 
             try
             {
@@ -275,7 +276,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 transactionManaged = true;
             }
 
-            var oldStorage = RevitDataStorage.Initialize(doc, oldSchema, false);
+            var oldStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, oldSchema, false);
 
 
             // No old storage to copy, so the transaction this method opened is rolled back and
@@ -311,7 +312,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         {
             // The false argument only looks up the storage and does not create it, so null means
             // the document has no saved settings.
-            var storage = RevitDataStorage.Initialize(doc, schema, false);
+            var storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
 
             if (storage == null)
             {
