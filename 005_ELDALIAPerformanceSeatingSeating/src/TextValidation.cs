@@ -1,7 +1,7 @@
 namespace ELDALIA.PerformanceSeating.Seating
 {
     /// <summary>
-    /// Checks on numbers typed as text.
+    /// Checks on values typed as text.
     /// </summary>
     public static class TextValidation
     {
@@ -13,6 +13,26 @@ namespace ELDALIA.PerformanceSeating.Seating
         public static bool IsEven(int value)
         {
             return value % 2 == 0;
+        }
+
+        public static bool ValidatePositiveValue(int value)
+        {
+            return value > 0;
+        }
+
+        public static bool ValidateEvenValue(int value)
+        {
+            return IsEven(value);
+        }
+
+        public static bool ValidateOddValue(int value)
+        {
+            return !IsEven(value);
+        }
+
+        public static bool ValidateStartingCharIsLetter(string value)
+        {
+            return !string.IsNullOrEmpty(value) && char.IsLetter(value[0]);
         }
     }
 }
