@@ -116,12 +116,8 @@ namespace ELDALIA.PerformanceSeating.Seating
         HouseLeft,
         HouseRight,
         /// <summary>
-        /// The shape of a row reference line relative to its focus point, and the direction of
-        /// the line in plan.
+        /// The direction of a row reference line in plan.
         /// </summary>
-        Straight,
-        Concave,
-        Convex,
         Vertical,
         Horizontal,
         Oblique

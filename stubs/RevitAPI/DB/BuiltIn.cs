@@ -5,7 +5,9 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         OST_GenericModel = -1001,
-        OST_Lines = -1002
+        OST_Lines = -1002,
+        OST_Floors = -1003,
+        OST_SpecialityEquipment = -1004
     }
 
     /// <summary>The parameters Revit defines on its own elements.</summary>

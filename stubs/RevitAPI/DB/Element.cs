@@ -31,6 +31,11 @@ namespace Autodesk.Revit.DB
 
         public Category Category { get; internal set; }
 
+        /// <summary>The extent the host gave the element (host-only setter); null when it gave none.</summary>
+        public BoundingBoxXYZ BoundingBox { get; set; }
+
+        public BoundingBoxXYZ get_BoundingBox(View view) => BoundingBox;
+
         /// <summary>Where the element is placed; null for elements that are not placed.</summary>
         public virtual Location Location => null;
 

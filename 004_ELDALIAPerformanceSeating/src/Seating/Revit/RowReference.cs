@@ -369,15 +369,15 @@ public class RowReference
 
     RowOrientation GetRowOrientation()
     {
-        // Center-aligned rows never get Convex or Concave, so their HL and HR end points always
+        // Center-aligned rows are always Center rows, so their HL and HR end points always
         // come from the angle rule further down.
         if (Alignment == RowAlignment.Center)
         {
-            return RowOrientation.Straight;
+            return RowOrientation.Center;
         }
         else if (FocusPoint is null)
         {
-            return RowOrientation.Straight;
+            return RowOrientation.Center;
         }
 
         Curve curve = Curve.GeometryCurve;
@@ -390,13 +390,13 @@ public class RowReference
 
         // AngleOnPlaneTo measures counter-clockwise about Z in the range 0 to 2π. At π or more,
         // the far end lies clockwise of the direction to the focus point, and the row is treated
-        // as concave. For example, 3π/2 gives Concave and π/2 gives Convex.
+        // as a house-right row. For example, 3π/2 gives HouseRight and π/2 gives HouseLeft.
         if (vectorClosestPointToFP.AngleOnPlaneTo(vectorClosestPointToFurthestPoint, XYZ.BasisZ) >= Math.PI)
         {
-            return RowOrientation.Concave;
+            return RowOrientation.HouseRight;
         }
 
-        return RowOrientation.Convex;
+        return RowOrientation.HouseLeft;
     }
 
     XYZ GetHLEndPoint()
@@ -410,18 +410,18 @@ public class RowReference
         XYZ endPoint1 = curve.GetEndPoint(0);
         XYZ endPoint2 = curve.GetEndPoint(1);
 
-        // HL and HR are mirror images: Convex puts HL at the far end and HR at the near end, and
-        // Concave swaps them. For straight rows, an angle below π gives HL the first end point,
+        // HL and HR are mirror images: HouseLeft puts HL at the far end and HR at the near end, and
+        // HouseRight swaps them. For center rows, an angle below π gives HL the first end point,
         // and HR then takes the other one.
-        if (Orientation == RowOrientation.Convex)
+        if (Orientation == RowOrientation.HouseLeft)
         {
             return PlanCommands.GetFurthestPoint(FocusPoint.Location, endPoint1, endPoint2);
         }
-        else if (Orientation == RowOrientation.Concave)
+        else if (Orientation == RowOrientation.HouseRight)
         {
             return PlanCommands.GetClosestPoint(FocusPoint.Location, endPoint1, endPoint2);
         }
-        else if (Orientation == RowOrientation.Straight)
+        else if (Orientation == RowOrientation.Center)
         {
             var angle = PlanCommands.GetAngleFromReferenceVector(FocusPoint.Location, endPoint1, endPoint2);
             if (angle < Math.PI)
@@ -447,19 +447,19 @@ public class RowReference
         XYZ endPoint1 = curve.GetEndPoint(0);
         XYZ endPoint2 = curve.GetEndPoint(1);
 
-        // If row orientation is not determined (i.e., Straight row)
+        // If row orientation is not determined (i.e., Center row)
         // The rule is to set the HR End Point to
         // the Point that creats the smaller angle between the center point,
         // the focus point and the line end  point.
-        if (Orientation == RowOrientation.Convex)
+        if (Orientation == RowOrientation.HouseLeft)
         {
             return PlanCommands.GetClosestPoint(FocusPoint.Location, endPoint1, endPoint2);
         }
-        else if (Orientation == RowOrientation.Concave)
+        else if (Orientation == RowOrientation.HouseRight)
         {
             return PlanCommands.GetFurthestPoint(FocusPoint.Location, endPoint1, endPoint2);
         }
-        else if (Orientation == RowOrientation.Straight)
+        else if (Orientation == RowOrientation.Center)
         {
             var angle = PlanCommands.GetAngleFromReferenceVector(FocusPoint.Location, endPoint1, endPoint2);
             // The test is the exact complement of the HL test (angle < π), so HL and HR always
