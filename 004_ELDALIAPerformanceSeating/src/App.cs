@@ -37,6 +37,9 @@ namespace ELDALIA.PerformanceSeating
                 // log.
                 LogCommands.InitializeLogger(logFilePath, verboseLogging);
 
+                // The session the commands and the log lines below read.
+                RevitControlledApplication.SetCurrentApplication(uiApp);
+
                 // Set addon version number
                 var addinVersion = Assembly.GetExecutingAssembly();
                 // Must run before GetAddinVersion below, which reads the value set here.
@@ -112,6 +115,7 @@ namespace ELDALIA.PerformanceSeating
 
             // Unregisters the handlers added by EventFactory.Startup.
             EventFactory.ShutDown(a);
+            AssemblyResolver.Cleanup();
 
             return Result.Succeeded;
         } // OnShutdown

@@ -13,7 +13,7 @@ namespace ELDALIA.MVVMToolkit.DialogServices
         private BaseDialogViewModel _viewModel;
         private bool _answered;
 
-        internal void ShowDialog(BaseDialogViewModel viewModel)
+        public void ShowDialog(BaseDialogViewModel viewModel)
         {
             _viewModel = viewModel;
             DataContext = viewModel;

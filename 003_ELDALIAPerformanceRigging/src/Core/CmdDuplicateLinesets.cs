@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ELDALIA.PerformanceRigging.Core;
 using ELDALIA.PerformanceRigging.Core.Commands.Helpers;
+using ELDALIA.PerformanceSeating.Revit.core;
 using ELDALIA.PBRevitUtils.Parameters;
 using ELDALIA.PBUtils;
 using PBLogger = ELDALIA.PBUtils.PBLogger;
@@ -14,7 +15,6 @@ using ELDALIA.MVVMToolkit.DialogServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommunityToolkit.Mvvm.ComponentModel;
 using ELDALIA.PBRevitUtils.Families;
 
 
@@ -40,7 +40,7 @@ namespace ELDALIA.PerformanceRigging.Core
         {
             // This runs outside the try block, so an exception from it is not logged by the catch
             // below.
-            UpdatePromptHelper.ShowIfNeeded();
+            TrialPromptHelper.ShowIfNeeded();
             try
             {
                 PBLogger.LogCommands.LogCommandStart(GetPath());

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.MVVMToolkit.DialogServices;
 using ELDALIA.PerformanceRigging.Core.Commands.Helpers;
+using ELDALIA.PerformanceSeating.Revit.core;
 using ELDALIA.PBRevitUtils.Families;
 using ELDALIA.PBRevitUtils.Parameters;
 using LogCommands = ELDALIA.PBUtils.PBLogger.LogCommands;
@@ -25,7 +26,7 @@ namespace ELDALIA.PerformanceRigging.Core
 
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            UpdatePromptHelper.ShowIfNeeded();
+            TrialPromptHelper.ShowIfNeeded();
 
             try
             {

@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.PerformanceRigging.Core.Commands.Helpers;
+using ELDALIA.PerformanceSeating.Revit.core;
 using LogCommands = ELDALIA.PBUtils.PBLogger.LogCommands;
 
 namespace ELDALIA.PerformanceRigging.Core
@@ -21,7 +22,7 @@ namespace ELDALIA.PerformanceRigging.Core
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            UpdatePromptHelper.ShowIfNeeded();
+            TrialPromptHelper.ShowIfNeeded();
 
             try
             {

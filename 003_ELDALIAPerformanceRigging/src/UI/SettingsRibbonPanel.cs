@@ -1,6 +1,7 @@
 using Autodesk.Revit.UI;
 using ELDALIA.PerformanceRigging.Core;
 using ELDALIA.PerformanceRigging.Resources.Images;
+using ELDALIA.PerformanceSeating.Revit.core;
 
 namespace ELDALIA.PerformanceRigging.UI
 {

@@ -152,13 +152,13 @@ public static class UpdateChecker
 
     private static void FetchManifest()
     {
-        PBLogger.LogCommands.LogInfo($"UpdateChecker: fetching {ApplicationSettings.UpdateManifestUrl}");
+        PBLogger.LogCommands.LogInfo($"UpdateChecker: fetching {JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl}");
 
         // Blocks this background thread on the async request; the wait happens on the Task.Run
         // thread, not the host UI thread.
         var body = Task.Run(async () =>
         {
-            var response = await HttpClient.GetAsync(ApplicationSettings.UpdateManifestUrl);
+            var response = await HttpClient.GetAsync(JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl);
             if (!response.IsSuccessStatusCode)
             {
                 PBLogger.LogCommands.LogWarning($"UpdateChecker: manifest fetch returned {(int)response.StatusCode}");
@@ -184,6 +184,8 @@ public static class UpdateChecker
         LatestNotesUrl = root.TryGetProperty("notes_url", out var n) && n.ValueKind == JsonValueKind.String
             ? n.GetString() : null;
 
+        // The fetch is complete here; IsUpdateAvailable reads false until it is marked so.
+        CheckCompleted = true;
         PBLogger.LogCommands.LogInfo($"UpdateChecker: latest={LatestVersion}, current={CurrentVersion}, updateAvailable={IsUpdateAvailable}");
     }
 }

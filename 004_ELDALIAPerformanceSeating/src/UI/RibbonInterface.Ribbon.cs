@@ -1,4 +1,5 @@
 using Autodesk.Revit.UI;
+using ELDALIA.PerformanceRigging.UI;
 using ELDALIA.PerformanceSeating.Revit.core;
 using System.IO;
 

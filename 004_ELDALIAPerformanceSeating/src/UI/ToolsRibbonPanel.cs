@@ -1,6 +1,6 @@
 using Autodesk.Revit.UI;
-using ELDALIA.PerformanceSeating.Resources;
-using ELDALIA.PerformanceSeating.Resources.Images;
+using ELDALIA.PerformanceRigging.Resources;
+using ELDALIA.PerformanceRigging.Resources.Images;
 using ELDALIA.PerformanceSeating.Revit.core;
 
 namespace ELDALIA.PerformanceSeating.UI;
@@ -301,7 +301,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         });
         // Publishing the button for use in the ViewModel
         Revit.core.RevitRibbonViewModel.Instance.ShowPagePushButton = showPaneButton;
@@ -322,7 +322,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         });
 
         pushButtonDataList.Add(new RevitPushButtonData
@@ -335,7 +335,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         });
         pushButtonDataList.Add(new RevitPushButtonData
         {
@@ -347,7 +347,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         });
 
         // 2) Create the Split button with the list of buttons and parent panel
@@ -442,7 +442,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         }.Create();
 
         var stackData2 = new RevitPushButtonData
@@ -455,7 +455,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         }.Create();
 
         var stackData3 = new RevitPushButtonData
@@ -468,7 +468,7 @@ internal class ToolsRibbonPanel
             TooltipImageName = "blank_button.png",
             SmallIconImageName = "blank_button_16x16.png",
             LongDescription = "This is a long description for the ToolTip",
-            AvailabilityClassName = Revit.core.AvailabilityProj.GetPath()
+            AvailabilityClassName = PerformanceRigging.Core.AvailabilityProj.GetPath()
         }.Create();
 
         // Revit stacks either two or three items in one slot. A fourth button needs its own stack

@@ -1,6 +1,17 @@
 // Stand-in for the Revit API, written from this project's calls and not recalled from the maker's.
 namespace Autodesk.Revit.DB
 {
+    /// <summary>What a view shows: the model in plan, elevation, section or 3D, or a schedule.</summary>
+    public enum ViewType
+    {
+        FloorPlan,
+        CeilingPlan,
+        Elevation,
+        Section,
+        ThreeD,
+        Schedule
+    }
+
     /// <summary>A view of the model, with the categories it hides and the plane the user works on in it.</summary>
     public class View : Element
     {
@@ -10,6 +21,9 @@ namespace Autodesk.Revit.DB
         private View(Document document) : base(document)
         {
         }
+
+        /// <summary>What the view shows; set by the host only (a new view is a floor plan).</summary>
+        public ViewType ViewType { get; set; } = ViewType.FloorPlan;
 
         /// <summary>The work plane of the view; the plane picked points lie on.</summary>
         public SketchPlane SketchPlane

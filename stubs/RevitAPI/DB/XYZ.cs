@@ -51,7 +51,7 @@ namespace Autodesk.Revit.DB
             return angle < 0 ? angle + 2 * Math.PI : angle;
         }
 
-        internal double DotProduct(XYZ other) => X * other.X + Y * other.Y + Z * other.Z;
+        public double DotProduct(XYZ other) => X * other.X + Y * other.Y + Z * other.Z;
 
         internal XYZ CrossProduct(XYZ other) =>
             new XYZ(Y * other.Z - Z * other.Y, Z * other.X - X * other.Z, X * other.Y - Y * other.X);

@@ -182,5 +182,47 @@ namespace ELDALIA.PerformanceRigging.Resources.Images
             get { return "hash.png"; }
         }
 
+        // seating tools
+        public static string OffsetEdgeIcon
+        {
+            get { return "offset_edge.png"; }
+        }
+        public static string OffsetEdgeIconSmall
+        {
+            get { return "offset_edge_16x16.png"; }
+        }
+        public static string ShowSightlineIcon
+        {
+            get { return "show_sightline.png"; }
+        }
+        public static string ShowSightlineIconSmall
+        {
+            get { return "show_sightline_16x16.png"; }
+        }
+        public static string PlaceCameraIcon
+        {
+            get { return "place_camera.png"; }
+        }
+        public static string PlaceCameraIconSmall
+        {
+            get { return "place_camera_16x16.png"; }
+        }
+        public static string PlaceReferenceCenterIcon
+        {
+            get { return "place_reference_center.png"; }
+        }
+        public static string PlaceReferenceCenterIconSmall
+        {
+            get { return "place_reference_center_16x16.png"; }
+        }
+        public static string PlaceReferenceEndIcon
+        {
+            get { return "place_reference_end.png"; }
+        }
+        public static string PlaceReferenceEndIconSmall
+        {
+            get { return "place_reference_end_16x16.png"; }
+        }
+
     }
 }

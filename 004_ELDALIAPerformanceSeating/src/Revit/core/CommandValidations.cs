@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 using ELDALIA.PBRevitUtils.Helpers;
 using ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Licensing;
-using ELDALIA.PerformanceSeating.Revit.Events.Updaters;
-using ELDALIA.PerformanceSeating.Revit.Families;
 using System;
 
 namespace ELDALIA.PerformanceSeating.Revit.core

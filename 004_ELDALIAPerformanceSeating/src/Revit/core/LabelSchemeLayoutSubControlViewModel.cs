@@ -1,5 +1,6 @@
 #nullable disable
 using System.Collections.ObjectModel;
+using ELDALIA.MVVMToolkit.BaseClass;
 
 using ELDALIA.PerformanceSeating.Seating;
 

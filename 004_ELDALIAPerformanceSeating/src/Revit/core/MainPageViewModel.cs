@@ -1,6 +1,6 @@
 using System.Windows.Input;
-using ELDALIA.PerformanceSeating.Revit.core.configs;
-using ELDALIA.PerformanceSeating.Revit.CommandValidation;
+using ELDALIA.MVVMToolkit.BaseClass;
+using ELDALIA.MVVMToolkit.DialogServices;
 using ELDALIA.PerformanceSeating.Seating;
 
 namespace ELDALIA.PerformanceSeating.Revit.core

@@ -4,7 +4,6 @@ using ELDALIA.MVVMToolkit.Dialogs.Data;
 using PBLogger = ELDALIA.PBUtils.PBLogger;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
-using ELDALIA.PerformanceSeating.Revit.Ribbon;
 using System;
 using System.Collections;
 using System.Collections.Generic;

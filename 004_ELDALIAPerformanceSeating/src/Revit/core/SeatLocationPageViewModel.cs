@@ -1,10 +1,8 @@
 using ELDALIA.MVVMToolkit.Dialogs;
-using ELDALIA.PerformanceSeating.Revit.events;
+using ELDALIA.MVVMToolkit.BaseClass;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
-using ELDALIA.PerformanceSeating.Views;
-using ELDALIA.PerformanceSeating.Views.Revit;
-using ELDALIA.PerformanceSeating.Views.utils;
+using ELDALIA.MVVMToolkit.DialogServices;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using ELDALIA.MVVMToolkit.BaseClass;
+
+namespace ELDALIA.PerformanceSeating.Revit.core
+{
+    /// <summary>
+    /// The seat type page of the main pane: the types of the seat family selected on the seat
+    /// properties page, each with its check box.
+    /// </summary>
+    public class SeatTypePropertiesPageViewModel : BaseViewModel
+    {
+        private static SeatTypePropertiesPageViewModel _currentViewModel;
+
+        /// <summary>
+        /// The page created last; null until the pane creates one.
+        /// </summary>
+        public static SeatTypePropertiesPageViewModel CurrentViewModel => _currentViewModel;
+
+        public ObservableCollection<SeatFamilyTypeData> SeatTypeItems { get; }
+
+        /// <summary>
+        /// The checked types; null when none is checked.
+        /// </summary>
+        public IList<SeatFamilyTypeData> SelectedSeatTypes
+        {
+            get
+            {
+                var selected = SeatTypeItems?.Where(x => x.IsSelected).ToList();
+                return selected is { Count: > 0 } ? selected : null;
+            }
+        }
+
+        public SeatTypePropertiesPageViewModel()
+        {
+            _currentViewModel = this;
+            SeatTypeItems = SeatFamilyTypeData.GetSeatTypes(SeatPropertiesPageViewModel.CurrentViewModel?.SelectedSeatFamily);
+            SeatPropertiesPageViewModel.UpdateSeatTypeString();
+        }
+    }
+}

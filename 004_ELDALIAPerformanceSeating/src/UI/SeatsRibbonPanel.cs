@@ -1,0 +1,27 @@
+using Autodesk.Revit.UI;
+using ELDALIA.PerformanceSeating.Revit.core;
+
+namespace ELDALIA.PerformanceSeating.UI;
+
+/// <summary>
+/// Seats ribbon panel: the row update.
+/// </summary>
+internal class SeatsRibbonPanel
+{
+    internal SeatsRibbonPanel() { }
+
+    internal RibbonPanel Create(UIControlledApplication uiApp, string tabName, string helpFilePath)
+    {
+        var panel = uiApp.CreateRibbonPanel(tabName, "Seats");
+        RevitPushButton.Create(new RevitPushButtonData
+        {
+            Label = "Update\nRow",
+            Panel = panel,
+            Tooltip = "Update the selected row",
+            CommandNamespacePath = UpdateRowCommand.GetPath(),
+            LongDescription = "Updates the selected row within a single transaction.",
+            AvailabilityClassName = AvailabilitySeatCommand.GetPath()
+        });
+        return panel;
+    }
+}

@@ -1,0 +1,10 @@
+namespace ELDALIA.PerformanceSeating.UI
+{
+    public partial class UpdateRowView : DialogWindow
+    {
+        public UpdateRowView(UpdateRowViewModel viewModel) : base(viewModel)
+        {
+            InitializeComponent();
+        }
+    }
+}
