@@ -46,11 +46,12 @@ public class FocusPointFamilyType
         };
     }
     /// <summary>
-    /// Checks the instance through its type, so all instances of a type share one result.
+    /// Checks the instance through its type, and that it carries the instance parameter
+    /// FocusPointNameGuid, which only instances have.
     /// </summary>
     public static bool IsValidFocusPointFamily(FamilyInstance fi)
     {
-        return IsValidFocusPointFamily(fi.Symbol);
+        return IsValidFocusPointFamily(fi.Symbol) && fi.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid) is not null;
     }
     public static bool IsValidFocusPointFamily(Element ele)
     {
@@ -71,10 +72,6 @@ public class FocusPointFamilyType
         if (fs.FamilyName != RevitSystemSettings.DefaultFocusPointFamilyName)
             return false;
 
-        // Ensures the instance parameter FocusPointNameGuid exists
-        if (fs.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid) is null)
-            return false;
-        
         return true;
     }
 
