@@ -65,6 +65,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             SeatPropertiesPageCommand = new RelayCommand(SeatPropertiesPageCommandMethod);
             Page2Command = new RelayCommand(Page2CommandMethod);
             Page3Command = new RelayCommand(Page3CommandMethod);
+            Page4Command = new RelayCommand(Page4CommandMethod);
             MainPageRefresh = new RelayCommand(MainPageRefreshMethod);
 
             // Controls stay disabled until ProjectReadyChanged reports that the project is ready.
@@ -105,6 +106,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private void Page3CommandMethod(object parameter)
         {
             CurrentPage = PageType.Page3;
+        }
+
+        private void Page4CommandMethod(object parameter)
+        {
+            CurrentPage = PageType.Page4;
         }
 
         private void SetControlsEnabled(object sender, bool controlsEnabled)

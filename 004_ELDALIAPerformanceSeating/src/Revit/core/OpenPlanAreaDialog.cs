@@ -155,10 +155,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 ObservableCollection<PlanArea> removePlanAreas = new ObservableCollection<PlanArea>();
                 foreach (PlanArea planAreaItem in _planAreaItems)
                 {
-                    // Removal matches on Description, not Id. This is why renames (line 124) and
-                    // new areas (line 115) must already be in _planAreaItems: otherwise a renamed
-                    // or newly created section would find no matching entry and be deleted.
-                    if (listItems.Any(x => x.Description == planAreaItem.Description) == false)
+                    // New areas were added to _planAreaItems above, so they find their entry and stay.
+                    if (listItems.Any(x => x.Id == planAreaItem.Id) == false)
                     {
                         removePlanAreas.Add(planAreaItem);
                     }

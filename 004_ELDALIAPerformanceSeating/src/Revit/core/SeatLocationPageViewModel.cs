@@ -388,8 +388,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private RowIdentifier? ReturnNextRowIdentifierInPlanArea()
         {
             // With no earlier rows in a valid plan area, the next row is item Id 1; otherwise it
-            // is one past the highest used Id. It wraps back to 1 once that reaches the item
-            // count, e.g. 10 items with max used Id 9 gives 10, which wraps to 1.
+            // is one past the highest used Id. It wraps back to 1 once that passes the item
+            // count, e.g. 10 items with max used Id 9 gives 10, and max used Id 10 wraps to 1.
             if (RowIdentifierItems == null)
                 return null;
             // ID of the first selectable Row - setting to 1, then check if model is not empty
@@ -400,12 +400,12 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 if (rowsInPlanArea != null && rowsInPlanArea.Count != 0)
                 {
                     newRowIdentifierId = rowsInPlanArea.Max(x => x.Id) + 1;
-                    if (newRowIdentifierId >= RowIdentifierItems.Count)
+                    if (newRowIdentifierId > RowIdentifierItems.Count)
                         newRowIdentifierId = 1;
                 }
             }
             // First throws if no item has the computed Id, so RowIdentifier.PopulateRowIdentifiers
-            // must always contain Id 1 and every Id below the item count.
+            // must always contain Id 1 and every Id up to the item count.
             return RowIdentifierItems.First(x => x.Id == newRowIdentifierId);
         }
         #endregion Row Identifier

@@ -1,0 +1,220 @@
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using ELDALIA.MVVMToolkit.Dialogs;
+using ELDALIA.MVVMToolkit.Dialogs.Data;
+using ELDALIA.PerformanceSeating.Revit.core;
+using ELDALIA.PerformanceSeating.Seating;
+using ELDALIA.PerformanceSeating.Seating.Revit;
+using ELDALIA.PerformanceSeating.UI;
+using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
+using Xunit;
+
+namespace ELDALIA.Tests.Pane
+{
+    public class PaneTests
+    {
+        [Theory]
+        [InlineData(nameof(MainPageViewModel.SeatPropertiesPageCommand), PageType.SeatProperties)]
+        [InlineData(nameof(MainPageViewModel.Page2Command), PageType.Page2)]
+        [InlineData(nameof(MainPageViewModel.Page3Command), PageType.Page3)]
+        [InlineData(nameof(MainPageViewModel.Page4Command), PageType.Page4)]
+        public void PageButtonsSwitchThePageAndRefreshKeepsIt(string button, PageType page)
+        {
+            AddInSession.Open();
+            MainPageViewModel pane = MainPageViewModel.CurrentViewModel;
+
+            ((System.Windows.Input.ICommand)typeof(MainPageViewModel).GetProperty(button).GetValue(pane)).Execute(null);
+            pane.MainPageRefresh.Execute(null);
+
+            Assert.Equal(page, pane.CurrentPage);
+        }
+
+        [Fact]
+        public void ControlsFollowTheActiveProjectsReadinessAndEachDocumentKeepsItsSeatLocation()
+        {
+            Document ready = AddInSession.Open();
+            SeatLocationPageViewModel readyLocation = SeatLocationPageViewModel.CurrentViewModel;
+            Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
+            RevitDocuments.Change(ready, () => RevitProjectSettings.Instance.SaveSettingsToDocument(ready));
+
+            AddInSession.Open();
+            Assert.False(MainPageViewModel.CurrentViewModel.ControlEnabled);
+            Assert.NotSame(readyLocation, SeatLocationPageViewModel.CurrentViewModel);
+
+            AddInSession.UiApp.OpenDocument(ready);
+            Assert.True(MainPageViewModel.CurrentViewModel.ControlEnabled);
+            Assert.Same(readyLocation, SeatLocationPageViewModel.CurrentViewModel);
+            ProjectSettings.Instance.Initialize(false);
+        }
+
+        /// <summary>
+        /// The next row is one past the highest row seated in the section, back to the first once
+        /// the last of the 72 rows is used.
+        /// </summary>
+        [Theory]
+        [InlineData(2, 3)]
+        [InlineData(71, 72)]
+        [InlineData(72, 1)]
+        public void SeatLocationListsTheVenuesAndSectionsInStorageAndSuggestsTheNextRow(int usedRow, int suggested)
+        {
+            Document doc = AddInSession.Open();
+            PlanArea stalls = AddVenue(doc, "Main", "Stalls", "Circle")[0];
+            SeatRow(doc, stalls, usedRow);
+
+            MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
+            SeatLocationPageViewModel location = SeatLocationPageViewModel.CurrentViewModel;
+            location.SelectedPlanArea = location.PlanAreaItems.First(p => p.Description == "Stalls");
+
+            Assert.Equal("Main", Assert.Single(location.VenueItems).Description);
+            Assert.Equal(new[] { "Circle", "Stalls", "[Create New Section]" }, location.PlanAreaItems.Select(p => p.Description));
+            Assert.Equal(suggested, location.SelectedRowIdentifier.Id);
+        }
+
+        [Theory]
+        [InlineData("8", "8")]
+        [InlineData("7", "2")]
+        [InlineData("-2", "2")]
+        public void ManualSeatNumbersTakeAStartNumberThatFitsTheSequence(string typed, string kept)
+        {
+            AddInSession.Open();
+            SeatLocationPageViewModel location = SeatLocationPageViewModel.CurrentViewModel;
+            Assert.Equal(new[] { "Odd-Sequential-Even", "Manual" }, location.SeatNumberSchemeItems.Select(s => s.Description));
+            Assert.False(location.ManualPropertiesVisible);
+
+            location.SelectedSeatNumberScheme = location.SeatNumberSchemeItems.Last();
+            Assert.True(location.ManualPropertiesVisible);
+            Assert.Equal("101", location.SeatNumberStart);
+            location.SelectedSeatNumberSequence = location.SeatNumberSequenceItems.First(s => s.Sequence == SeatNumberSequence.Even);
+            Assert.Equal("2", location.SeatNumberStart);
+
+            location.SeatNumberStart = typed;
+
+            Assert.Equal(kept, location.SeatNumberStart);
+            Assert.Equal(int.Parse(kept), location.SelectedSeatNumberScheme.EvenScheme.StartNumber);
+        }
+
+        /// <summary>
+        /// The pane's edit buttons reach Revit through the handler that the pane's registration
+        /// joins (RegisterMainPageCommand, whose WPF page Mono can't make); the wrapped command's
+        /// transaction is rolled back when its list dialog (WPF) can't open.
+        /// </summary>
+        [Theory]
+        [InlineData(nameof(SeatLocationPageViewModel.OpenVenueDialogCommand))]
+        [InlineData(nameof(SeatLocationPageViewModel.OpenPlanAreaDialogCommand))]
+        public void EditButtonsRunTheirDialogInATransactionThroughTheExternalEvent(string button)
+        {
+            Document doc = AddInSession.Open();
+            typeof(RegisterMainPageCommand).GetMethod("RegisterWrappedCommands", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new RegisterMainPageCommand(), null);
+            var command = (System.Windows.Input.ICommand)typeof(SeatLocationPageViewModel).GetProperty(button).GetValue(SeatLocationPageViewModel.CurrentViewModel);
+
+            var e = Assert.Throws<TargetInvocationException>(() => command.Execute(null));
+
+            Assert.IsType<TypeLoadException>(e.InnerException);
+            Assert.False(doc.IsModifiable);
+        }
+
+        /// <summary>
+        /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes.
+        /// </summary>
+        [Fact]
+        public void SectionDialogOkCreatesRenamesAndDeletesSections()
+        {
+            Document doc = AddInSession.Open();
+            IList<PlanArea> areas = AddVenue(doc, "Main", "Stalls", "Circle");
+            MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
+            var items = areas.Select(a => new ListItem(a.Description, a.Id, false) { Parent = new ListItem("Main", a.Venue.Id, false) });
+
+            EditAndOk(doc, new OpenPlanAreaDialog(), "PlanAreaDialogOptionOk", items, list =>
+            {
+                Edit(list, 1, list.DeleteCommand);
+                Edit(list, 0, list.EditCommand, "Circle");
+                list.SelectedComboboxItem = new ListItem("Main", areas[0].Venue.Id, false);
+                Edit(list, -1, list.AddCommand, "Balcony");
+            });
+
+            Assert.Equal(new[] { "Circle", "Balcony" }, RevitPlanArea.GetPlanAreasFromDocument(doc).OrderBy(a => a.Id).Select(a => a.Description));
+            Assert.Contains(SeatLocationPageViewModel.CurrentViewModel.PlanAreaItems, a => a.Description == "Balcony");
+        }
+
+        [Fact]
+        public void VenueDialogOkCreatesRenamesAndDeletesVenues()
+        {
+            Document doc = AddInSession.Open();
+            AddVenue(doc, "Main");
+            AddVenue(doc, "Annex");
+            MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
+            var items = RevitVenue.GetVenuesFromDocument(doc).OrderBy(v => v.Id).Select(v => new ListItem(v.Description, v.Id, false));
+
+            EditAndOk(doc, new OpenVenueDialog(), "VenueDialogOptionOk", items, list =>
+            {
+                Edit(list, 1, list.DeleteCommand);
+                Edit(list, 0, list.EditCommand, "Hall");
+                Edit(list, -1, list.AddCommand, "Studio");
+            });
+
+            Assert.Equal(new[] { "Hall", "Studio" }, RevitVenue.GetVenuesFromDocument(doc).OrderBy(v => v.Id).Select(v => v.Description));
+            Assert.Equal("Studio", SeatLocationPageViewModel.CurrentViewModel.SelectedVenue.Description);
+        }
+
+        /// <summary>
+        /// Opens the dialog in its command's transaction (the list itself is WPF), then answers
+        /// it as its OK handler is joined, on the same items the dialog lists.
+        /// </summary>
+        private static void EditAndOk(Document doc, object dialog, string okHandler, IEnumerable<ListItem> items, Action<ListInputViewModel> edit)
+        {
+            RevitDocuments.Change(doc, () =>
+            {
+                var e = Assert.Throws<TargetInvocationException>(() => dialog.GetType().GetMethod("Execute").Invoke(dialog, null));
+                Assert.IsType<TypeLoadException>(e.InnerException);
+                var list = new ListInputViewModel(new System.Collections.ObjectModel.ObservableCollection<ListItem>(items), "", "", 0);
+                list.OkClicked += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), dialog,
+                    dialog.GetType().GetMethod(okHandler, BindingFlags.NonPublic | BindingFlags.Instance));
+                edit(list);
+                list.OkCommand.Execute(null);
+            });
+        }
+
+        private static void Edit(ListInputViewModel list, int index, System.Windows.Input.ICommand command, string text = null)
+        {
+            list.SelectedIndex = index;
+            if (text != null) list.ItemText = text;
+            command.Execute(null);
+        }
+
+        internal static void Click(IExternalCommand command, params XYZ[] picks)
+        {
+            var ui = new UIApplication(AddInSession.Session);
+            foreach (XYZ pick in picks) ui.ActiveUIDocument.Selection.QueuePoint(pick);
+            string message = string.Empty;
+            Assert.Equal(Result.Succeeded, command.Execute(new ExternalCommandData(ui), ref message, new ElementSet()));
+        }
+
+        private static IList<PlanArea> AddVenue(Document doc, string venue, params string[] sections) => RevitDocuments.Change(doc, () =>
+        {
+            int id = RevitVenue.GetVenuesFromDocument(doc).Count + 1;
+            Venue added = RevitVenue.CreateNewVenue(venue, id, doc);
+            return (IList<PlanArea>)sections.Select((s, i) => RevitPlanArea.CreateNewPlanArea(s, 10 * id + i, added, doc)).ToList();
+        });
+
+        /// <summary>
+        /// A row reference in the section, carrying the row, with the sample's seats on it.
+        /// </summary>
+        private static void SeatRow(Document doc, PlanArea section, int row)
+        {
+            Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
+            Click(new PlaceReferenceCenterCommand(), new XYZ(-4, 20, 0), new XYZ(5, 20, 0));
+            var instances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+            RevitDocuments.Change(doc, () =>
+            {
+                var reference = new RowReference(new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Cast<ModelCurve>().Single(),
+                    new FocusPoint(instances.Single(i => i.Symbol.FamilyName == "Focus Point")));
+                reference.AddPlanArea(section);
+                reference.AddRowIdentifier(new RowIdentifier(row, row.ToString()));
+                foreach (FamilyInstance seat in instances.Where(i => i.Symbol.FamilyName != "Focus Point"))
+                    SeatSchema.AddDataToSeatElement(new SeatFamilyElement(seat, reference) { SeatNumber = new SeatNumber(1, "1") });
+            });
+        }
+    }
+}
