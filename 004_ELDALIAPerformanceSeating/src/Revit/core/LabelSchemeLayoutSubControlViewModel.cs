@@ -442,9 +442,9 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
             }
         }
 
-        // When fewer than 16 labels were produced, every slot from the first unfilled one onward
+        // When fewer than 18 labels were produced, every slot from the first unfilled one onward
         // reads "ERR".
-        if (labelCounter < 16) {
+        if (labelCounter < 18) {
             for (int i = labelCounter; i < 18; i++) {
                 AltRows[i] = "ERR";
             }

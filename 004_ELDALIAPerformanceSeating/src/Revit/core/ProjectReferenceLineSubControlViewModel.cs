@@ -363,9 +363,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // Subscribers are notified before the styles are recreated.
             ResetLinestyleClicked(this, EventArgs.Empty);
 
-            ResetLineStyles();
-
-            DialogOk.Show("Line Styles Created.\n\nNote that all existing reference line subcategories should be manually changed to the new styles to ensure they work with the seating routine.  See help documentation for more information.", "Reset", DialogImage.Information);
+            if (ResetLineStyles())
+                DialogOk.Show("Line Styles Created.\n\nNote that all existing reference line subcategories should be manually changed to the new styles to ensure they work with the seating routine.  See help documentation for more information.", "Reset", DialogImage.Information);
         }
 
 
@@ -712,23 +711,24 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// values being edited on the panel. Repopulating afterwards re-enables the settings and
         /// re-reads colours and weights from the document.
         /// </summary>
-        private void ResetLineStyles()
+        private bool ResetLineStyles()
         {
             Document doc = RevitDocument.CurrentDocument;
 
-            LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleCenterName,
+            bool created = LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleCenterName,
                 RevitProjectSettings.Instance.LineStyleCenterColor,
                 RevitProjectSettings.Instance.CenterLineStyleWeight,
                 RevitProjectSettings.Instance.LineStyleType,
                 doc);
 
-            LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleEndName,
+            created |= LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleEndName,
                 RevitProjectSettings.Instance.LineStyleEndColor,
                 RevitProjectSettings.Instance.EndLineStyleWeight,
                 RevitProjectSettings.Instance.LineStyleType,
                 doc);
 
             PopulateProperties();
+            return created;
         }
 
         /// <summary>
