@@ -313,10 +313,10 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             }
 
 
-            // Passing false means no new storage is created, so a missing old storage gives null
-            // rather than an empty element to copy from.
+            // Passing false means no new storage is created, so a missing old storage (or the
+            // add-in's element without the old schema) ends here rather than copying from nothing.
             RevitDataStorage oldStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, oldSchema, false);
-            if(oldStorage == null)
+            if(oldStorage == null || !oldStorage.HasEntity)
             {
                 // Undoes nothing written yet but closes the transaction this method opened; a
                 // caller's own transaction is left open.
@@ -349,15 +349,16 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         
 
         /// <summary>
-        /// Returns null when no storage element exists, which callers treat as no saved settings.
+        /// Returns null when no storage element holds the schema (the add-in's own element may hold
+        /// only the other settings schema), which callers treat as no saved settings.
         /// </summary>
         private static RevitDataStorage ValidateDataStorage(Document doc, Schema schema)
         {
             RevitDataStorage storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
-            if (storage == null)
+            if (storage == null || !storage.HasEntity)
             {
                 LogCommands.LogVerbose("ProjectSettingsSchema.GetProjectSettings: Datastorage does not exist");
-                return storage;
+                return null;
             }
             return storage;
         }

@@ -281,7 +281,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
 
             // No old storage to copy, so the transaction this method opened is rolled back and
             // nothing is changed.
-            if (oldStorage == null)
+            if (oldStorage == null || !oldStorage.HasEntity)
             {
                 if (transactionManaged)
                 {
@@ -310,15 +310,15 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         }
         private static RevitDataStorage ValidateDataStorage(Document doc, Schema schema)
         {
-            // The false argument only looks up the storage and does not create it, so null means
-            // the document has no saved settings.
+            // The false argument only looks up the storage and does not create it, so null, or the
+            // add-in's element without this schema, means the document has no saved settings.
             var storage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
 
-            if (storage == null)
+            if (storage == null || !storage.HasEntity)
             {
 
                 LogCommands.LogVerbose("RevitProjectSettingsSchema.GetProjectSettings: Datastorage does not exist");
-                return storage;
+                return null;
             }
 
             return storage;

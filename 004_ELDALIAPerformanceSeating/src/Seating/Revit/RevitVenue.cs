@@ -195,13 +195,13 @@ public class RevitVenue : Venue
             }
 
             var seatFamilyTypes = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
-            if (seatFamilyTypes.Count > 0 && seatFamilyTypes.Any(x => x.Venue.Id == venue.Id))
+            if (seatFamilyTypes?.Count > 0 && seatFamilyTypes.Any(x => x.Venue.Id == venue.Id))
             {
                 return true;
             }
 
             var focusPoints = FocusPoint.GetFocusPointsFromDocument(doc);
-            if (focusPoints.Any(x => x.Venue.Id == venue.Id))
+            if (focusPoints.Any(x => x.Venue?.Id == venue.Id))
             {
                 return true;
             }

@@ -150,7 +150,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         #region ModelCurve Extension Methods
 
         /// <summary>
-        /// Unlike the other add methods, this one registers the schema if needed. It reuses any
+        /// Like the focus point add, this one registers the schema if needed. It reuses any
         /// existing entity so the focus point and row number already set on the curve are kept, and
         /// it needs an open transaction.
         /// </summary>
@@ -190,9 +190,9 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             }
         }
         /// <summary>
-        /// Returns false without writing when the schema is not registered. Stores the focus
-        /// point's UniqueId as a string, so the link holds across sessions and is resolved again on
-        /// read.
+        /// Registers the schema if needed, as the first write to a new row comes here. Stores the
+        /// focus point's UniqueId as a string, so the link holds across sessions and is resolved
+        /// again on read.
         /// </summary>
         public static bool AddFocusPointToRowReference(RowReference rowReference)
         {
@@ -200,7 +200,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             {
                 if (!IsRegistered())
                 {
-                    return false;
+                    CreateSchema();
                 }
                 Schema schema = GetSchema();
 
