@@ -22,8 +22,13 @@ namespace ELDALIA.Tests.Seating
 
         public void Dispose()
         {
-            // The settings singletons are shared by the run: back to the settings.json defaults,
-            // as a new document without settings brings them.
+            // The settings singletons are shared by the run: their values go back to the
+            // settings.json defaults, by way of a document saved with them, and a new document
+            // leaves them unused.
+            ProjectSettings.Instance.Initialize(false);
+            Document defaults = AddInSession.Open();
+            RevitDocuments.Change(defaults, () => RevitProjectSettings.Instance.SaveSettingsToDocument(defaults));
+            RevitProjectSettings.Instance.GetSettingsFromDocument(defaults);
             ProjectSettings.Instance.Initialize(false);
             AddInSession.Open();
         }
