@@ -160,15 +160,20 @@ namespace ELDALIA.Tests.Seating
             Assert.Equal("-Row-Center", RevitProjectSettings.Instance.LineStyleCenterName);
         }
 
-        // A document that has never been set up reads as such, and the settings stay the defaults.
+        // A document that has never been set up reads as such as it opens, and the settings go
+        // back to the defaults from those of the document before.
         [Fact]
         public void ADocumentWithoutStorageHasNoVenuesSectionsRowsOrSettings()
         {
-            Assert.Equal((0, "[Project Not Initialized]"), Assert.Single(RevitVenue.Populate(_doc).Select(v => (v.Id, v.Description))));
-            Assert.Empty(RevitPlanArea.GetPlanAreasFromDocument(_doc));
-            Assert.Empty(RowReference.GetRowReferences(_doc));
-            Assert.False(RevitProjectSettings.Instance.GetSettingsFromDocument(_doc));
-            Assert.Equal("-SeatRef-Center", RevitProjectSettings.Instance.LineStyleCenterName);
+            SaveSettings(_doc, "Hall", '_', "IOQ", SeatNumberSchemeType.NumericalSequentialGroups, 501, "-Row-");
+
+            Document fresh = AddInSession.Open();
+
+            Assert.Equal((0, "[Project Not Initialized]"), Assert.Single(RevitVenue.Populate(fresh).Select(v => (v.Id, v.Description))));
+            Assert.Empty(RevitPlanArea.GetPlanAreasFromDocument(fresh));
+            Assert.Empty(RowReference.GetRowReferences(fresh));
+            Assert.Equal(("-SeatRef-Center", SeatNumberSchemeType.NumericalEvenOdd),
+                (RevitProjectSettings.Instance.LineStyleCenterName, ProjectSettings.Instance.SeatNumberSchemeType));
         }
 
         // The updater switches save the Revit project settings alone; a document holding one of the

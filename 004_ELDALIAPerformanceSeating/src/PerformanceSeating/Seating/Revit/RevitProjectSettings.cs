@@ -336,6 +336,7 @@ public class RevitProjectSettings
             if (!GetRevitProjectSettingsFromDocument(doc))
             {
                 _initialized = false;
+                ELDALIA.PerformanceSeating.Seating.ProjectSettings.Instance.Initialize(false);
                 return false;
             }
 
