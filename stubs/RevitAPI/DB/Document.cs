@@ -152,6 +152,29 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Where a sub-transaction starts: the undo steps so far and a copy of the changes.</summary>
+        internal (int Undo, ElementChanges Changes) Mark()
+        {
+            if (!IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException($"Document \"{Title}\" has no open transaction.");
+            }
+
+            return (_undo.Count, Changes.Copy());
+        }
+
+        /// <summary>Undoes the changes made since the mark.</summary>
+        internal void UndoTo((int Undo, ElementChanges Changes) mark)
+        {
+            for (int i = _undo.Count - 1; i >= mark.Undo; i--)
+            {
+                _undo[i]();
+            }
+
+            _undo.RemoveRange(mark.Undo, _undo.Count - mark.Undo);
+            Changes = mark.Changes;
+        }
+
         internal void StartTransaction()
         {
             if (IsModifiable || IsReadOnly || IsLinked)

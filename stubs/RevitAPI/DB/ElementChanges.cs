@@ -32,6 +32,18 @@ namespace Autodesk.Revit.DB
 
         public void Added(Element element) => _added.Add(element);
 
+        public ElementChanges Copy()
+        {
+            var copy = new ElementChanges();
+            copy._added.AddRange(_added);
+            copy._deleted.AddRange(_deleted);
+            foreach (KeyValuePair<Element, bool> pair in _modified)
+            {
+                copy._modified.Add(pair.Key, pair.Value);
+            }
+            return copy;
+        }
+
         /// <summary>Records a modification; geometry tells whether the element moved or changed shape.</summary>
         public void Modified(Element element, bool geometry)
         {

@@ -51,12 +51,15 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             IList<ExistingSeatData> existingSeats,
             RowCalcParameters rowCalcParameters)
         {
-            // Any exception after this point returns false without undoing work already done, so a
-            // failure after the delete step leaves the row with its seats deleted.
+            // Any failure after this point returns false, and the sub-transaction undoes what was done,
+            // so a failure after the delete step leaves the row with its seats.
             RowReference rowRef = result.RowReference;
 
             try
             {
+                using SubTransaction placement = new SubTransaction(_doc);
+                placement.Start();
+
                 // Step 1: Clear the orientation cache
                 SeatFamilyElement.ClearPlacementOrientationCache();
 
@@ -107,6 +110,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 // Filler seats are always locked by AddSeats; we restore only those
                 // where IsUserLocked == true from the pre-deletion capture.
                 RestoreUserLocks(revitRow.Seats, result.FinalSeatList);
+                placement.Commit();
 
                 LogCommands.LogVerbose(LogPath,
                     $"PlaceReplacementRow: Placement complete");

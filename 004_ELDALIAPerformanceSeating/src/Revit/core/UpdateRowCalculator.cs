@@ -265,12 +265,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// <summary>
         /// Removes seats from the end of the row (last index first) until the
         /// excess is covered. Skips user-locked and consumed seats.
-        /// When parity preservation is on and an odd number of seats was
+        /// When parity preservation is on and an odd number of seats (SeatGroupCount-aware) was
         /// removed, one more seat is removed from that same end.
         /// </summary>
         private int RemoveSeats(IList<ExistingSeatData> seats, ref double excess, string rowDesc)
         {
             int seatsRemoved = 0;
+            int logicalRemoved = 0;
 
             LogCommands.LogVerbose(LogPath,
                 $"RemoveSeats: Row '{rowDesc}' - excess={excess * 12:F2}\", " +
@@ -289,15 +290,16 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 seats[idx].IsConsumed = true;
                 excess -= seatWidth;
                 seatsRemoved++;
+                logicalRemoved += EffectiveSeatCount(seats[idx].SeatGroupCount);
 
                 LogCommands.LogVerbose(LogPath,
                     $"  Removed Seat[{idx}]: {seats[idx].FamilyName} : {seats[idx].TypeName}, " +
                     $"freed {seatWidth * 12:F2}\", remaining excess={excess * 12:F2}\"");
             }
 
-            // Handle parity: if seatsRemoved count is odd and parity preservation is on,
+            // Handle parity: if the logical count removed is odd and parity preservation is on,
             // remove one more seat from that same end
-            if (_preserveRowParity && seatsRemoved > 0 && seatsRemoved % 2 != 0)
+            if (_preserveRowParity && logicalRemoved % 2 != 0)
             {
                 for (int idx = seats.Count - 1; idx >= 0; idx--)
                 {
@@ -550,7 +552,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     AddedWidth = seat.AddedWidth,
                     Width = seat.Width,
                     IsReplacement = false,
-                    SeatGroupCount = seat.SeatGroupCount
+                    SeatGroupCount = seat.SeatGroupCount,
+                    IsUserLocked = seat.IsUserLocked
                 };
                 totalWidth += newSeat.TotalWidth;
                 result.Add(newSeat);

@@ -291,7 +291,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 					AddedWidth = seat.AddedWidth,
 					Width = seat.Width,
 					IsReplacement = false,
-					SeatGroupCount = seat.SeatGroupCount
+					SeatGroupCount = seat.SeatGroupCount,
+					IsUserLocked = seat.IsUserLocked
 				});
 			}
 

@@ -1,0 +1,90 @@
+using System.Reflection;
+using Autodesk.Revit.DB;
+using ELDALIA.PerformanceSeating.Revit.core;
+using ELDALIA.PerformanceSeating.Seating.Revit;
+using Xunit;
+
+namespace ELDALIA.Tests.Engine
+{
+    /// <summary>
+    /// Update Row below its dialog (a WPF window): the row read by the validator, recomputed by
+    /// UpdateRowCalculator with the dialog's choices, or kept as it is (the manager's respace
+    /// list), and placed again by SeatReplacementPlacer. Rows have 2 in of standard.
+    /// </summary>
+    public class UpdateRowTests
+    {
+        [Fact]
+        public void AnOverfullRowIsNarrowedFromItsEndsAndPlacedAgain()
+        {
+            Document doc = EngineRows.Open();
+            // Four 22 in seats are 90 in on a 85 in row.
+            RowReference row = EngineRows.PlaceRow(doc, 20, 85, "22,22,22,22");
+            IList<FamilyInstance> before = EngineRows.Seats(doc, row);
+            ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
+
+            SeatReplacementResult result = new UpdateRowCalculator(doc, adjustWidths: true, allowSeatCountChange: false, preserveRowParity: true).Calculate(rowData);
+
+            Assert.True(EngineRows.Place(doc, result, rowData));
+            Assert.Equal("20,20,22,20", EngineRows.Types(doc, row));
+            Assert.All(before, seat => Assert.Null(doc.GetElement(seat.Id)));
+        }
+
+        [Theory]
+        [InlineData(false, false, false, 85, "22,22,22,22", null)] // a row that cannot fit
+        [InlineData(false, true, false, 85, "22,22,22,22", "22,22,22")] // seats go from the HR end
+        [InlineData(false, true, true, 85, "22,22,22,22", "22,22")] // and one more to keep the parity
+        [InlineData(false, true, true, 121, "P,20,20,P", "P,20,20")] // a pair is two seats: the parity holds
+        [InlineData(true, true, false, 96, "20,20,20", "22,20,22,22")] // widened from the middle, then filled
+        [InlineData(true, false, false, 85, "22,18,22,22", "20,18,22,22")] // narrowed from the ends
+        public void TheRowIsFittedByTheDialogsChoicesAroundItsUserLockedSeat(bool adjustWidths, bool allowSeatCountChange, bool preserveRowParity, double inches, string seats, string expected)
+        {
+            Document doc = EngineRows.Open();
+            RowReference row = EngineRows.PlaceRow(doc, 20, inches, seats);
+            EngineRows.Lock(doc, EngineRows.Seats(doc, row)[1]);
+            ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
+
+            SeatReplacementResult result = new UpdateRowCalculator(doc, adjustWidths, allowSeatCountChange, preserveRowParity).Calculate(rowData);
+
+            Assert.Equal(expected != null, result.Success);
+            Assert.Equal(expected ?? seats, result.Success && EngineRows.Place(doc, result, rowData) ? EngineRows.Types(doc, row) : seats);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UserLockedSeatsAreLockedAgainWhenTheRowIsPlaced(bool respace)
+        {
+            Document doc = EngineRows.Open();
+            // 84 in of seats on a 90 in row only respace; on 85 in they are narrowed.
+            RowReference row = EngineRows.PlaceRow(doc, 20, respace ? 90 : 85, "20,22,20,20");
+            EngineRows.Lock(doc, EngineRows.Seats(doc, row)[1]);
+            ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
+
+            SeatReplacementResult result = respace ? Respace(rowData) : new UpdateRowCalculator(doc, true, true, true).Calculate(rowData);
+
+            Assert.True(EngineRows.Place(doc, result, rowData));
+            Assert.Equal([false, true, false, false], EngineRows.Seats(doc, row).Select(EngineRows.IsLocked));
+        }
+
+        [Fact]
+        public void ARowWhosePlacementFailsKeepsItsSeats()
+        {
+            Document doc = EngineRows.Open();
+            RowReference row = EngineRows.PlaceRow(doc, 20, 85, "20,20,20,20");
+            ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
+            var unknown = new ReplacementSeatInfo { FamilyName = "PB_Fixed_Seat", TypeName = "Seat 30in", Width = 2.5, SeatGroupCount = 1 };
+
+            Assert.False(EngineRows.Place(doc, SeatReplacementResult.Succeeded(row, "A", 1, 0, 1, [unknown]), rowData));
+
+            Assert.Equal(rowData.Seats.Select(seat => seat.FamilyInstance.Id), EngineRows.Seats(doc, row).Select(seat => seat.Id));
+        }
+
+        /// <summary>The manager's result for a row that fits: its own seats, placed again.</summary>
+        private static SeatReplacementResult Respace(ReplacementRowData rowData)
+        {
+            MethodInfo existing = typeof(UpdateRowManager).GetMethod("BuildSeatListFromExisting", BindingFlags.NonPublic | BindingFlags.Instance);
+            var seats = (IList<ReplacementSeatInfo>)existing.Invoke(new UpdateRowManager(EngineRows.UiDoc), [rowData.Seats]);
+            return SeatReplacementResult.Succeeded(rowData.RowReference, "A", 0, 0, seats.Count, seats);
+        }
+    }
+}
