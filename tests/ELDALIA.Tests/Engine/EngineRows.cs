@@ -97,5 +97,9 @@ namespace ELDALIA.Tests.Engine
         /// <summary>Deletes the row's seats and places the result's seats in one transaction, as the managers do.</summary>
         internal static bool Place(Document doc, SeatReplacementResult result, ReplacementRowData rowData) =>
             RevitDocuments.Change(doc, () => new SeatReplacementPlacer(doc).PlaceReplacementRow(result, rowData.Seats, RowCalcParameters.FromUserDefaultsForElevation()));
+
+        /// <summary>The row's types once a successful result is placed; null for a failed one.</summary>
+        internal static string Fit(Document doc, ReplacementRowData rowData, SeatReplacementResult result) =>
+            result.Success && Place(doc, result, rowData) ? Types(doc, rowData.RowReference) : null;
     }
 }

@@ -22,10 +22,9 @@ namespace ELDALIA.Tests.Engine
             IList<FamilyInstance> before = EngineRows.Seats(doc, row);
             ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
 
-            SeatReplacementResult result = new UpdateRowCalculator(doc, adjustWidths: true, allowSeatCountChange: false, preserveRowParity: true).Calculate(rowData);
+            var calculator = new UpdateRowCalculator(doc, adjustWidths: true, allowSeatCountChange: false, preserveRowParity: true);
 
-            Assert.True(EngineRows.Place(doc, result, rowData));
-            Assert.Equal("20,20,22,20", EngineRows.Types(doc, row));
+            Assert.Equal("20,20,22,20", EngineRows.Fit(doc, rowData, calculator.Calculate(rowData)));
             Assert.All(before, seat => Assert.Null(doc.GetElement(seat.Id)));
         }
 
@@ -43,10 +42,9 @@ namespace ELDALIA.Tests.Engine
             EngineRows.Lock(doc, EngineRows.Seats(doc, row)[1]);
             ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
 
-            SeatReplacementResult result = new UpdateRowCalculator(doc, adjustWidths, allowSeatCountChange, preserveRowParity).Calculate(rowData);
+            var calculator = new UpdateRowCalculator(doc, adjustWidths, allowSeatCountChange, preserveRowParity);
 
-            Assert.Equal(expected != null, result.Success);
-            Assert.Equal(expected ?? seats, result.Success && EngineRows.Place(doc, result, rowData) ? EngineRows.Types(doc, row) : seats);
+            Assert.Equal(expected, EngineRows.Fit(doc, rowData, calculator.Calculate(rowData)));
         }
 
         [Theory]

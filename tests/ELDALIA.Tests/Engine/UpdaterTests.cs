@@ -1,0 +1,147 @@
+using Autodesk.Revit.DB;
+using ELDALIA.PBRevitUtils.Families;
+using ELDALIA.PBRevitUtils.Helpers;
+using ELDALIA.PerformanceSeating.Revit.core;
+using ELDALIA.PerformanceSeating.Seating;
+using ELDALIA.PerformanceSeating.Seating.Revit;
+using Xunit;
+using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
+
+namespace ELDALIA.Tests.Engine
+{
+    /// <summary>
+    /// The updaters the add-in's start registers, run by the stand-in's updater registry as
+    /// transactions commit, and the project checks that count them.
+    /// </summary>
+    public class UpdaterTests
+    {
+        [Fact]
+        public void ANewFocusPointIsNamedByTheNamingSettingsAndStoresTheSelectedVenue()
+        {
+            Document doc = EngineRows.Open();
+            Venue venue = RevitDocuments.Change(doc, () => RevitVenue.CreateNewVenue("Main Hall", 7, doc));
+            SeatLocationPageViewModel.CurrentViewModel.SelectedVenue = venue;
+
+            FamilyInstance second = PlaceFocusPoint(doc, 10);
+            ProjectSettings.SetDefaultFocusPointName("Stage");
+            ProjectSettings.SetDefaultFocusPointNameSeparator('_');
+            try
+            {
+                FamilyInstance stage = PlaceFocusPoint(doc, 20);
+
+                Assert.Equal(["Focus Point-2", "Stage_1"], new[] { second, stage }.Select(Name));
+                Assert.Equal([7, 7], new[] { second, stage }.Select(point => new FocusPoint(point).Venue.Id));
+            }
+            finally
+            {
+                ProjectSettings.SetDefaultFocusPointName("Focus Point");
+                ProjectSettings.SetDefaultFocusPointNameSeparator('-');
+            }
+        }
+
+        [Fact]
+        public void AFocusPointGivenAnotherOnesNameTakesTheNextNumberBeforeTheUserIsTold()
+        {
+            Document doc = EngineRows.Open();
+            FamilyInstance second = PlaceFocusPoint(doc, 10);
+            PlaceFocusPoint(doc, 20);
+
+            using (var transaction = new Transaction(doc, "Rename"))
+            {
+                transaction.Start();
+                second.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).Set("Focus Point-1");
+
+                // The error dialog is a WPF window.
+                Assert.IsType<TypeLoadException>(Record.Exception(transaction.Commit));
+                Assert.Equal("Focus Point-4", Name(second));
+            }
+        }
+
+        [Fact]
+        public void AMovedFocusPointKeepsItsNameWhileTwoOthersShareOne()
+        {
+            Document doc = EngineRows.Open();
+            FamilyInstance second = PlaceFocusPoint(doc, 10);
+            FamilyInstance third = PlaceFocusPoint(doc, 20);
+            UpdaterRegistry.DisableUpdater(FocusPointUpdater.Instance.GetUpdaterId());
+            try
+            {
+                RevitDocuments.Change(doc, () => third.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).Set("Focus Point-1"));
+            }
+            finally
+            {
+                UpdaterRegistry.EnableUpdater(FocusPointUpdater.Instance.GetUpdaterId());
+            }
+
+            RevitDocuments.Change(doc, () => second.Location.Move(new XYZ(0, 5, 0)));
+
+            Assert.Equal("Focus Point-2", Name(second));
+        }
+
+        [Fact]
+        public void ASeatsNewLocationGoesToItsRowAndTheOtherSeatsOfTheRow()
+        {
+            Document doc = EngineRows.Open();
+            RowReference row = EngineRows.PlaceRow(doc, 20, 85, "20,20,20,20");
+            IList<FamilyInstance> seats = EngineRows.Seats(doc, row);
+            Guid[] location = [RevitSystemSettings.VenueGuid, RevitSystemSettings.AreaNameGuid, RevitSystemSettings.RowIdentifierGuid];
+            string[] values = ["Grand Hall", "Balcony", "BB"];
+
+            RevitDocuments.Change(doc, () =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    seats[2].GetInstanceParameter(location[i]).Set(values[i]);
+                }
+            });
+
+            // The row stores its plan area and row identifier; its venue only by id.
+            RowReference stored = RowReference.GetRowReference(doc, row.UniqueId);
+            Assert.Equal(values.Skip(1), [stored.PlanArea.Description, stored.RowIdentifier.Description]);
+            Assert.All(seats, seat => Assert.Equal(values, location.Select(guid => seat.GetInstanceParameter(guid).AsString())));
+        }
+
+        [Fact]
+        public void AProjectIsReadyWhenItHoldsTheFocusPointFamilyAndItsSettingsAndTheUpdatersAreOn()
+        {
+            Document doc = AddInSession.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Engine", "engine-model.json"));
+            var seatFamilyUpdater = new UpdaterId(AddInSession.UiApp.ActiveAddInId, new Guid("30A01893-CF4D-48D3-B039-4C38A12C6822"));
+            var changes = new List<bool>();
+            EventHandler<bool> changed = (sender, ready) => changes.Add(ready);
+            CommandValidations.Instance.ProjectReadyChanged += changed;
+            try
+            {
+                // Opening the model tested it.
+                Assert.False(CommandValidations.Instance.ProjectReady);
+                RevitDocuments.Change(doc, () => RevitProjectSettings.Instance.SaveSettingsToDocument(doc));
+                Assert.False(CommandValidations.TestProjectReady(doc));
+
+                EngineRows.UiDoc.Selection.QueuePoint(new XYZ(0, 30, 0));
+                EngineRows.Run(new CreateBlueFocusPointCommand());
+                Assert.True(CommandValidations.TestProjectReady(doc));
+
+                UpdaterRegistry.DisableUpdater(seatFamilyUpdater);
+                Assert.False(CommandValidations.TestProjectReady(doc));
+            }
+            finally
+            {
+                CommandValidations.Instance.ProjectReadyChanged -= changed;
+                UpdaterRegistry.EnableUpdater(seatFamilyUpdater);
+                // Saving the settings initialised the project settings the session shares.
+                ProjectSettings.Instance.Initialize(false);
+            }
+
+            Assert.Equal([true, false], changes);
+            Assert.Contains(seatFamilyUpdater, ProjectValidation.UpdaterIds);
+        }
+
+        private static FamilyInstance PlaceFocusPoint(Document doc, double x)
+        {
+            EngineRows.UiDoc.Selection.QueuePoint(new XYZ(x, 30, 0));
+            EngineRows.Run(new CreateBlueFocusPointCommand());
+            return (FamilyInstance)new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Last();
+        }
+
+        private static string Name(FamilyInstance point) => point.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).AsString();
+    }
+}
