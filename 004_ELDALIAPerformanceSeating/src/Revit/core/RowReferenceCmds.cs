@@ -17,11 +17,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             switch (orientation)
             {
                 case RowOrientation.Vertical:
-                    return rowReferences.Where(x => x.Orientation == RowOrientation.Vertical).ToList();
+                    return rowReferences.Where(x => GetLineDirection(x) == RowOrientation.Vertical).ToList();
                 case RowOrientation.Horizontal:
-                    return rowReferences.Where(x => x.Orientation == RowOrientation.Horizontal).ToList();
+                    return rowReferences.Where(x => GetLineDirection(x) == RowOrientation.Horizontal).ToList();
                 case RowOrientation.Oblique:
-                    return rowReferences.Where(x => x.Orientation == RowOrientation.Oblique).ToList();
+                    return rowReferences.Where(x => GetLineDirection(x) == RowOrientation.Oblique).ToList();
                 default:
                     // Any orientation other than the three named returns the input list itself,
                     // not a filtered copy.
@@ -64,8 +64,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 {
                     // Existing seats are matched by row identifier Id, so seats already placed in
                     // this row continue its numbering.
-                    var seatFamilies = SeatFamilyElement
-                        .GetSeatFamilyElementsFromDocument(doc)
+                    var seatFamilies = (SeatFamilyElement
+                        .GetSeatFamilyElementsFromDocument(doc) ?? [])
                         .Where(x => x.RowReference.RowIdentifier.Id == row.RowReference.RowIdentifier.Id)
                         .ToList();
 
@@ -89,6 +89,21 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             }
 
             return rows;
+        }
+
+        /// <summary>
+        /// The direction of the row's reference line in plan, from one end to the other.
+        /// </summary>
+        private static RowOrientation GetLineDirection(RowReference rowReference)
+        {
+            var curve = rowReference.Curve.GeometryCurve;
+            var line = curve.GetEndPoint(1) - curve.GetEndPoint(0);
+            var tolerance = Math.Pow(10, -SystemSettings.PlanRound);
+            if (Math.Abs(line.X) < tolerance)
+                return RowOrientation.Vertical;
+            if (Math.Abs(line.Y) < tolerance)
+                return RowOrientation.Horizontal;
+            return RowOrientation.Oblique;
         }
 
         private static int GetMaximumSeatNumber(IList<SeatFamilyElement> seats)
