@@ -28,6 +28,20 @@ namespace ELDALIA.Tests.Engine
             Assert.All(before, seat => Assert.Null(doc.GetElement(seat.Id)));
         }
 
+        [Fact]
+        public void WithoutAPreselectionTheSeatsArePickedAndNoPickCancels()
+        {
+            Document doc = EngineRows.Open();
+            IList<FamilyInstance> seats = EngineRows.Seats(doc, EngineRows.PlaceRow(doc, 20, 85, "20,20,20,20"));
+            var validator = new SeatReplacementValidator(EngineRows.UiDoc);
+            // The pick filter leaves out what is not a seat, here the focus point.
+            ElementId focusPoint = FocusPoint.GetFocusPointsFromDocument(doc).Single().Family.Id;
+            EngineRows.UiDoc.Selection.QueueElements(seats[3].Id, focusPoint, seats[1].Id);
+
+            Assert.Equal([seats[3], seats[1]], validator.GetSelectedSeats());
+            Assert.Null(validator.GetSelectedSeats());
+        }
+
         [Theory]
         [InlineData(false, false, false, 85, "22,22,22,22", null)] // a row that cannot fit
         [InlineData(false, true, false, 85, "22,22,22,22", "22,22,22")] // seats go from the HR end

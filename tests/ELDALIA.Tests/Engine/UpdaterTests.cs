@@ -84,6 +84,8 @@ namespace ELDALIA.Tests.Engine
             Document doc = EngineRows.Open();
             RowReference row = EngineRows.PlaceRow(doc, 20, 85, "20,20,20,20");
             IList<FamilyInstance> seats = EngineRows.Seats(doc, row);
+            // An earlier change to a seat of the row that leaves its location as it is.
+            EngineRows.Lock(doc, seats[0]);
             Guid[] location = [RevitSystemSettings.VenueGuid, RevitSystemSettings.AreaNameGuid, RevitSystemSettings.RowIdentifierGuid];
             string[] values = ["Grand Hall", "Balcony", "BB"];
 
@@ -107,8 +109,11 @@ namespace ELDALIA.Tests.Engine
             Document doc = AddInSession.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Engine", "engine-model.json"));
             var seatFamilyUpdater = new UpdaterId(AddInSession.UiApp.ActiveAddInId, new Guid("30A01893-CF4D-48D3-B039-4C38A12C6822"));
             var changes = new List<bool>();
+            var uiChanges = new List<bool>();
             EventHandler<bool> changed = (sender, ready) => changes.Add(ready);
+            EventHandler<bool> uiChanged = (sender, ready) => uiChanges.Add(ready);
             CommandValidations.Instance.ProjectReadyChanged += changed;
+            CommandValidations.Instance.UiReadyChanged += uiChanged;
             try
             {
                 // Opening the model tested it.
@@ -122,16 +127,23 @@ namespace ELDALIA.Tests.Engine
 
                 UpdaterRegistry.DisableUpdater(seatFamilyUpdater);
                 Assert.False(CommandValidations.TestProjectReady(doc));
+                UpdaterRegistry.EnableUpdater(seatFamilyUpdater);
+
+                // A family being edited is not a project the tools work on.
+                Assert.False(CommandValidations.TestProjectReady(AddInSession.Session.FamilyFiles["Focus Point.rfa"]));
+                Assert.True(CommandValidations.TestProjectReady(doc));
             }
             finally
             {
                 CommandValidations.Instance.ProjectReadyChanged -= changed;
+                CommandValidations.Instance.UiReadyChanged -= uiChanged;
                 UpdaterRegistry.EnableUpdater(seatFamilyUpdater);
                 // Saving the settings initialised the project settings the session shares.
                 ProjectSettings.Instance.Initialize(false);
             }
 
-            Assert.Equal([true, false], changes);
+            Assert.Equal([true, false, true], changes);
+            Assert.Equal([false, true], uiChanges);
             Assert.Contains(seatFamilyUpdater, ProjectValidation.UpdaterIds);
         }
 

@@ -18,8 +18,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private static AddInId _addinId;
         private static UpdaterId _updaterId;
         /// <summary>
-        /// Static state is shared across all Execute calls, so the tracking sets persist between
-        /// transactions.
+        /// Static state is shared across all Execute calls, so the sibling set persists between
+        /// transactions; the processed rows start over with each pass.
         /// </summary>
         private static readonly string LogPath = typeof(SeatLocationUpdater).FullName;
 
@@ -79,6 +79,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 _processedSiblingIds.Clear();
             }
 
+            _processedRowReferences.Clear();
             try
             {
                 IList<SeatFamilyElement> seatsByRow = null;
