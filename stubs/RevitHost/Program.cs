@@ -93,7 +93,7 @@ namespace RevitHost
             catch (Exception e)
             {
                 Exception thrown = e is TargetInvocationException ? e.InnerException : e;
-                Console.WriteLine($"  exception: {(IsWpf(thrown.Message) ? thrown.GetType().Name + ": " + thrown.Message : thrown.ToString())}");
+                Console.WriteLine($"  exception: {(IsWpf(thrown.Message) ? thrown.GetType().Name + ": " + thrown.Message + "\n   " + thrown.StackTrace?.Split('\n')[0] : thrown.ToString())}");
                 if (IsWpf(thrown.Message))
                 {
                     Console.WriteLine(WpfReached);
@@ -122,12 +122,38 @@ namespace RevitHost
 
             var command = (IExternalCommand)Activator.CreateInstance(Assembly.LoadFrom(button.AssemblyName).GetType(button.ClassName, true));
             string message = string.Empty;
-            Result result = command.Execute(new ExternalCommandData(new UIApplication(session)), ref message, new ElementSet());
+            Result result = Result.Failed;
+            string console = AddInConsole(() => result = command.Execute(new ExternalCommandData(new UIApplication(session)), ref message, new ElementSet()));
             Console.WriteLine($"  result: {result}{(message == string.Empty ? string.Empty : ", message: " + message)}");
-            if (IsWpf(message))
+            if (IsWpf(message) || IsWpf(console))
             {
                 Console.WriteLine(WpfReached);
             }
+        }
+
+        /// <summary>
+        /// Runs the add-in's code and prints, under the step, what it wrote on the console (which
+        /// Revit shows nowhere); returns that text.
+        /// </summary>
+        private static string AddInConsole(Action run)
+        {
+            TextWriter host = Console.Out;
+            var written = new StringWriter();
+            Console.SetOut(written);
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Console.SetOut(host);
+                if (written.ToString().Trim() != string.Empty)
+                {
+                    Console.WriteLine("  the add-in wrote on the console:");
+                    written.ToString().TrimEnd().Split('\n').ToList().ForEach(line => Console.WriteLine($"    {line.TrimEnd()}"));
+                }
+            }
+            return written.ToString();
         }
 
         private static void PrintRibbon(UIControlledApplication uiApp, Application session)

@@ -40,6 +40,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         public string Name => _name ?? Label.Replace("\n", " ");
 
         /// <summary>
+        /// Whether WPF's images are there to load the icons into. Under Mono they are not: asking
+        /// for an icon could only fail (and the runtime warns of it on the console each time).
+        /// </summary>
+        private static readonly bool IconsLoad = Type.GetType(
+            "System.Windows.Media.Imaging.BitmapImage, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null;
+
+        /// <summary>
         /// The Revit button data. Without WPF (under Mono) the icons can't load, and the button is
         /// made without them.
         /// </summary>
@@ -56,12 +63,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 data.SetContextualHelp(ContextualHelpData.Create());
             }
 
-            try
+            if (IconsLoad)
             {
                 SetImages(data);
-            }
-            catch (TypeLoadException)
-            {
             }
 
             return data;
