@@ -112,6 +112,13 @@ namespace Autodesk.Revit.UI
         {
             ControlledApplication.Application.ActiveDocument = document;
             ControlledApplication.RaiseDocumentOpened(document);
+            ActivateDocument(document);
+        }
+
+        /// <summary>Host only: makes an open document the user's active document, and activates its active view.</summary>
+        public void ActivateDocument(Document document)
+        {
+            ControlledApplication.Application.ActiveDocument = document;
             ViewActivated?.Invoke(new UIApplication(ControlledApplication.Application), new ViewActivatedEventArgs(document, document.ActiveView));
         }
 

@@ -24,5 +24,17 @@ namespace ELDALIA.Tests.Start
             Assert.True(new XYZ(0, 30, 0).IsAlmostEqualTo(((LocationPoint)point.Location).Point));
             Assert.Equal("Focus Point-1", point.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).AsString());
         }
+
+        [Fact]
+        public void WithoutTheFamilyFileInTheAddInFolderNoPointIsPlacedAndTheErrorDialogIsReached()
+        {
+            Document doc = AddInSession.Open();
+            File.Delete(Path.Combine(AddInSession.UiApp.ControlledApplication.CurrentUserAddinsLocation, "Focus Point.rfa"));
+            ToolCommandTests.Pick(new XYZ(0, 30, 0));
+
+            Assert.Equal(Result.Failed, ToolCommandTests.Run(typeof(CreateBlueFocusPointCommand), out string message));
+            Assert.Matches("PresentationFramework|^Failure has occurred while loading a type", message); // DialogOk's WPF window
+            Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(Family)), family => family.Name == "Focus Point");
+        }
     }
 }
