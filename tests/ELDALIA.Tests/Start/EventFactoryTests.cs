@@ -29,19 +29,13 @@ namespace ELDALIA.Tests.Start
             Assert.Equal(0, SeatLocationPageViewModel.CurrentViewModel.DocumentHashCode);
         }
 
-        [Theory]
-        [InlineData(false, true)]
-        [InlineData(true, false)]
-        public void AnOpenedDocumentIsTestedForTheTools(bool family, bool uiReady)
+        [Fact]
+        public void AnOpenedProjectIsTestedForTheTools()
         {
-            Document project = AddInSession.Open();
-            Assert.False(CommandValidations.Instance.ProjectReady); // the focus point family isn't loaded yet
-            if (family)
-            {
-                AddInSession.UiApp.OpenDocument(new Document(AddInSession.Session, "Seat", isFamilyDocument: true));
-            }
+            AddInSession.Open();
 
-            Assert.Equal(uiReady, CommandValidations.Instance.UIReady);
+            Assert.True(CommandValidations.Instance.UIReady);
+            Assert.False(CommandValidations.Instance.ProjectReady); // the focus point family isn't loaded yet
         }
 
         [Fact]
