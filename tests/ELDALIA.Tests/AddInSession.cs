@@ -1,9 +1,7 @@
-using System.Runtime.CompilerServices;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ELDALIA.PerformanceSeating.Seating.Revit;
-using ELDALIA.PerformanceSeating.Seating.Settings.Json;
 using ELDALIA.Tests.Seating;
 using RevitHost;
 
@@ -28,7 +26,7 @@ namespace ELDALIA.Tests
             UiApp.ControlledApplication.CurrentUserAddinsLocation = AddInFolder;
             UiApp.ControlledApplication.AllUsersAddinsLocation = AddInFolder;
             UiApp.ControlledApplication.CurrentUsersAddinsDataFolderPath = AddInFolder;
-            WriteLocalSettings();
+            TempSettings.Reset();
             // Revit makes the add-in's application from the class its manifest names.
             var app = (IExternalApplication)Activator.CreateInstance(typeof(RevitSystemSettings).Assembly.GetType("ELDALIA.PerformanceSeating.App", true));
             app.OnStartup(UiApp);
@@ -56,15 +54,6 @@ namespace ELDALIA.Tests
             Document doc = model.Build(Session);
             UiApp.OpenDocument(doc);
             return doc;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void WriteLocalSettings()
-        {
-            TempSettings.Reset();
-            JsonSettingsManager.Settings.RevitSystem.LicenseApiBase = "http://127.0.0.1:9/v1";
-            JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl = "http://127.0.0.1:9/latest.json";
-            JsonSettingsManager.Save();
         }
     }
 }

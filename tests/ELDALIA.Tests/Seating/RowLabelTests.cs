@@ -3,9 +3,11 @@ using Xunit;
 
 namespace ELDALIA.Tests.Seating
 {
-    public class RowLabelTests
+    public class RowLabelTests : IDisposable
     {
         public RowLabelTests() { TempSettings.Reset(); }
+
+        public void Dispose() { TempSettings.Reset(); }
 
         // The job: the row list offered for a project, from its default scheme (traditional letters
         // without I and O, 72 rows).

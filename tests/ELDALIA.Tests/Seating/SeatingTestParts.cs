@@ -25,7 +25,8 @@ namespace ELDALIA.Tests.Seating
         }
 
         /// <summary>
-        /// Starts from a missing settings file (so factory defaults) and an uninitialised project.
+        /// Starts from factory defaults, with the licence and update addresses on this machine, and
+        /// an uninitialised project.
         /// </summary>
         internal static void Reset()
         {
@@ -40,6 +41,9 @@ namespace ELDALIA.Tests.Seating
             if (!JsonSettingsManager.SettingsFilePath.StartsWith(Folder)) { throw new InvalidOperationException("settings.json is outside the test folder"); }
             File.Delete(JsonSettingsManager.SettingsFilePath);
             JsonSettingsManager.Load();
+            JsonSettingsManager.Settings.RevitSystem.LicenseApiBase = "http://127.0.0.1:9/v1";
+            JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl = "http://127.0.0.1:9/latest.json";
+            JsonSettingsManager.Save();
             ProjectSettings.Instance.Initialize(false);
         }
     }

@@ -4,9 +4,12 @@ using Xunit;
 
 namespace ELDALIA.Tests.Seating
 {
-    public class SettingsTests
+    public class SettingsTests : IDisposable
     {
         public SettingsTests() { TempSettings.Reset(); }
+
+        // The file and defaults these tests change are shared by the run: put them back.
+        public void Dispose() { TempSettings.Reset(); }
 
         // The job: settings.json is made with the defaults when missing, and a change made
         // through the settings classes is read back from the file.
