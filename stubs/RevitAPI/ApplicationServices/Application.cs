@@ -29,8 +29,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The ribbon: each tab's panels, in the order they were made.</summary>
         internal Dictionary<string, List<UI.RibbonPanel>> Ribbon { get; } = new Dictionary<string, List<UI.RibbonPanel>>();
 
-        /// <summary>The dockable panes add-ins registered, with their titles.</summary>
-        internal Dictionary<Guid, string> DockablePanes { get; } = new Dictionary<Guid, string>();
+        /// <summary>The ids of the dockable panes add-ins registered.</summary>
+        internal HashSet<Guid> DockablePanes { get; } = new HashSet<Guid>();
 
         /// <summary>The chosen shared-parameter file, read; null when none is chosen or it does not exist.</summary>
         public DefinitionFile OpenSharedParameterFile()

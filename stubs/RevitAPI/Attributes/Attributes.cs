@@ -13,27 +13,21 @@ namespace Autodesk.Revit.Attributes
         Manual
     }
 
-    /// <summary>Marks a command with its transaction mode; the stand-in's commands all open their own.</summary>
+    /// <summary>Marks a command with its transaction mode; the stand-in keeps none, as the commands all open their own.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; }
     }
 
-    /// <summary>Marks a command with its regeneration option.</summary>
+    /// <summary>Marks a command with its regeneration option; the stand-in, with nothing to regenerate, keeps none.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class RegenerationAttribute : Attribute
     {
         public RegenerationAttribute(RegenerationOption option)
         {
-            Option = option;
         }
-
-        public RegenerationOption Option { get; }
     }
 }

@@ -137,7 +137,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Every change to the document passes its undo here first, with the element it modifies.</summary>
-        internal void Change(Action undo, Element modified = null, bool geometry = false)
+        internal void Change(Action undo, Element modified = null)
         {
             if (!IsModifiable)
             {
@@ -148,7 +148,7 @@ namespace Autodesk.Revit.DB
             _undo.Add(undo);
             if (modified is not null)
             {
-                Changes.Modified(modified, geometry);
+                Changes.Modified(modified);
             }
         }
 
@@ -196,10 +196,7 @@ namespace Autodesk.Revit.DB
             }
             else
             {
-                for (int i = _undo.Count - 1; i >= 0; i--)
-                {
-                    _undo[i]();
-                }
+                UndoTo((0, null));
             }
 
             _undo = null;

@@ -68,8 +68,6 @@ namespace Autodesk.Revit.DB
 
         public static ChangeType GetChangeTypeElementDeletion() => ChangeType.Deletion;
 
-        public static ChangeType GetChangeTypeGeometry() => ChangeType.Geometry;
-
         /// <summary>A copy of the element's entity of this schema; an invalid entity when it has none.</summary>
         public Entity GetEntity(Schema schema)
         {

@@ -10,9 +10,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Any modification of an element that stays in the document.</summary>
         internal static readonly ChangeType Any = new ChangeType();
 
-        /// <summary>A modification that moves or reshapes an element.</summary>
-        internal static readonly ChangeType Geometry = new ChangeType();
-
         private ChangeType()
         {
         }
@@ -25,7 +22,7 @@ namespace Autodesk.Revit.DB
     internal class ElementChanges
     {
         private readonly List<Element> _added = new List<Element>();
-        private readonly Dictionary<Element, bool> _modified = new Dictionary<Element, bool>();
+        private readonly HashSet<Element> _modified = new HashSet<Element>();
         private readonly List<Element> _deleted = new List<Element>();
 
         public bool IsEmpty => _added.Count == 0 && _modified.Count == 0 && _deleted.Count == 0;
@@ -37,22 +34,16 @@ namespace Autodesk.Revit.DB
             var copy = new ElementChanges();
             copy._added.AddRange(_added);
             copy._deleted.AddRange(_deleted);
-            foreach (KeyValuePair<Element, bool> pair in _modified)
-            {
-                copy._modified.Add(pair.Key, pair.Value);
-            }
+            copy._modified.UnionWith(_modified);
             return copy;
         }
 
-        /// <summary>Records a modification; geometry tells whether the element moved or changed shape.</summary>
-        public void Modified(Element element, bool geometry)
+        public void Modified(Element element)
         {
-            if (element.Id is null || _added.Contains(element))
+            if (element.Id is not null && !_added.Contains(element))
             {
-                return;
+                _modified.Add(element);
             }
-
-            _modified[element] = geometry || _modified.TryGetValue(element, out bool moved) && moved;
         }
 
         public void Deleted(Element element)
@@ -68,14 +59,11 @@ namespace Autodesk.Revit.DB
         public (ICollection<ElementId> Added, ICollection<ElementId> Modified, ICollection<ElementId> Deleted) Matching(
             IList<(ElementFilter Filter, ChangeType Change)> triggers)
         {
-            bool Triggered(Element element, Func<ChangeType, bool> change) =>
-                triggers.Any(trigger => change(trigger.Change) && trigger.Filter.PassesElement(element));
+            ICollection<ElementId> Triggered(IEnumerable<Element> elements, ChangeType change) => elements
+                .Where(element => triggers.Any(trigger => trigger.Change == change && trigger.Filter.PassesElement(element)))
+                .Select(element => element.Id).ToList();
 
-            return (
-                _added.Where(element => Triggered(element, change => change == ChangeType.Addition)).Select(element => element.Id).ToList(),
-                _modified.Where(pair => Triggered(pair.Key, change => change == ChangeType.Any || change == ChangeType.Geometry && pair.Value))
-                    .Select(pair => pair.Key.Id).ToList(),
-                _deleted.Where(element => Triggered(element, change => change == ChangeType.Deletion)).Select(element => element.Id).ToList());
+            return (Triggered(_added, ChangeType.Addition), Triggered(_modified, ChangeType.Any), Triggered(_deleted, ChangeType.Deletion));
         }
     }
 }

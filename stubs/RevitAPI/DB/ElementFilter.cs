@@ -19,17 +19,4 @@ namespace Autodesk.Revit.DB
 
         internal override bool PassesElement(Element element) => _type.IsInstanceOfType(element);
     }
-
-    /// <summary>Passes elements of the category.</summary>
-    public class ElementCategoryFilter : ElementFilter
-    {
-        private readonly ElementId _categoryId;
-
-        public ElementCategoryFilter(BuiltInCategory category)
-        {
-            _categoryId = new ElementId((long)category);
-        }
-
-        internal override bool PassesElement(Element element) => element.Category?.Id == _categoryId;
-    }
 }

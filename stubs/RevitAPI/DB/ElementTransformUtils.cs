@@ -1,7 +1,7 @@
 // Stand-in for the Revit API, written from this project's calls and not recalled from the maker's.
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Copies and moves placed elements.</summary>
+    /// <summary>Copies placed elements.</summary>
     public static class ElementTransformUtils
     {
         /// <summary>
@@ -16,12 +16,6 @@ namespace Autodesk.Revit.DB
             document.AddElement(copy);
             copy.Location.Move(translation);
             return new List<ElementId> { copy.Id };
-        }
-
-        public static void MoveElement(Document document, ElementId elementId, XYZ translation)
-        {
-            Location location = document.GetElement(elementId)?.Location ?? throw new Exceptions.ArgumentException($"Element {elementId} can't be moved.");
-            location.Move(translation);
         }
     }
 }

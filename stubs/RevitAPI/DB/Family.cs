@@ -103,7 +103,7 @@ namespace Autodesk.Revit.DB
             set
             {
                 bool old = _isWorkPlaneFlipped;
-                Document.Change(() => _isWorkPlaneFlipped = old, this, geometry: true);
+                Document.Change(() => _isWorkPlaneFlipped = old, this);
                 _isWorkPlaneFlipped = value;
             }
         }

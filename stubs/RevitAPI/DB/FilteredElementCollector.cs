@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements of this class or a class derived from it.</summary>
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
 
-        public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => Where(element => element.Category?.Id.Value == (long)category);
 
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesElement);
 

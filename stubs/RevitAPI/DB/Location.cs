@@ -32,7 +32,7 @@ namespace Autodesk.Revit.DB
         internal override bool Apply(Transform transform)
         {
             (XYZ point, XYZ hand) = (Point, Hand);
-            Element.Document.Change(() => (Point, Hand) = (point, hand), Element, geometry: true);
+            Element.Document.Change(() => (Point, Hand) = (point, hand), Element);
             Point = transform.OfPoint(point);
             Hand = transform.OfVector(hand);
             return true;
@@ -52,7 +52,7 @@ namespace Autodesk.Revit.DB
         internal override bool Apply(Transform transform)
         {
             Curve curve = Curve;
-            Element.Document.Change(() => Curve = curve, Element, geometry: true);
+            Element.Document.Change(() => Curve = curve, Element);
             Curve = curve.Transformed(transform);
             return true;
         }

@@ -119,7 +119,7 @@ namespace Autodesk.Revit.UI
         public void ActivateDocument(Document document)
         {
             ControlledApplication.Application.ActiveDocument = document;
-            ViewActivated?.Invoke(new UIApplication(ControlledApplication.Application), new ViewActivatedEventArgs(document, document.ActiveView));
+            ViewActivated?.Invoke(new UIApplication(ControlledApplication.Application), new ViewActivatedEventArgs(document));
         }
 
         /// <summary>Host only: closes the document.</summary>
@@ -149,13 +149,13 @@ namespace Autodesk.Revit.UI
         /// <summary>Registers a pane under its id; the provider sets the pane up at once.</summary>
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
         {
-            if (Application.DockablePanes.ContainsKey(id.Guid))
+            if (Application.DockablePanes.Contains(id.Guid))
             {
                 throw new Exceptions.InvalidOperationException($"A dockable pane is already registered under {id.Guid}.");
             }
 
             provider.SetupDockablePane(new DockablePaneProviderData());
-            Application.DockablePanes.Add(id.Guid, title);
+            Application.DockablePanes.Add(id.Guid);
         }
     }
 

@@ -43,12 +43,9 @@ namespace Autodesk.Revit.UI
     /// <summary>An item on a ribbon panel, made from its data, which holds its texts and images.</summary>
     public abstract class RibbonItem
     {
-        private ContextualHelp _contextualHelp;
-
         protected RibbonItem(RibbonItemData data)
         {
             Data = data;
-            _contextualHelp = data.ContextualHelp;
         }
 
         public string Name => Data.Name;
@@ -63,10 +60,6 @@ namespace Autodesk.Revit.UI
 
         internal RibbonItemData Data { get; }
 
-        public ContextualHelp GetContextualHelp() => _contextualHelp;
-
-        public void SetContextualHelp(ContextualHelp contextualHelp) => _contextualHelp = contextualHelp;
-
         internal static RibbonItem From(RibbonItemData data) => data switch
         {
             PushButtonData pushButton => new PushButton(pushButton),
@@ -77,17 +70,13 @@ namespace Autodesk.Revit.UI
         };
     }
 
-    /// <summary>A button with its small and large images.</summary>
+    /// <summary>A button, showing its data's text.</summary>
     public abstract class RibbonButton : RibbonItem
     {
         protected RibbonButton(ButtonData data) : base(data)
         {
             ItemText = data.Text;
         }
-
-        public ImageSource Image { get => ((ButtonData)Data).Image; set => ((ButtonData)Data).Image = value; }
-
-        public ImageSource LargeImage { get => ((ButtonData)Data).LargeImage; set => ((ButtonData)Data).LargeImage = value; }
     }
 
     /// <summary>A button that runs a command: a class of an assembly file, enabled as its availability class says.</summary>
@@ -188,14 +177,11 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    /// <summary>A member of a combo box, listed under its group.</summary>
+    /// <summary>A member of a combo box.</summary>
     public class ComboBoxMember : RibbonButton
     {
         internal ComboBoxMember(ComboBoxMemberData data) : base(data)
         {
-            GroupName = data.GroupName;
         }
-
-        public string GroupName { get; }
     }
 }

@@ -10,18 +10,12 @@ namespace Autodesk.Revit.UI
         ChmFile
     }
 
-    /// <summary>The help a ribbon item opens on F1.</summary>
+    /// <summary>The help a ribbon item opens on F1; the stand-in has no F1, so it keeps none of it.</summary>
     public class ContextualHelp
     {
         public ContextualHelp(ContextualHelpType helpType, string helpPath)
         {
-            HelpType = helpType;
-            HelpPath = helpPath;
         }
-
-        public ContextualHelpType HelpType { get; }
-
-        public string HelpPath { get; }
     }
 
     /// <summary>
@@ -45,9 +39,10 @@ namespace Autodesk.Revit.UI
 
         public ImageSource ToolTipImage { get => (ImageSource)_toolTipImage; set => _toolTipImage = value; }
 
-        internal ContextualHelp ContextualHelp { get; private set; }
-
-        public void SetContextualHelp(ContextualHelp contextualHelp) => ContextualHelp = contextualHelp;
+        /// <summary>The stand-in has no F1: the item keeps no help.</summary>
+        public void SetContextualHelp(ContextualHelp contextualHelp)
+        {
+        }
     }
 
     /// <summary>What a button is made from: its text and its small and large images.</summary>

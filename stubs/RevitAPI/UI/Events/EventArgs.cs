@@ -25,11 +25,8 @@ namespace Autodesk.Revit.UI.Events
     /// <summary>A view became the active view of its document.</summary>
     public class ViewActivatedEventArgs : DB.Events.RevitAPIEventArgs
     {
-        internal ViewActivatedEventArgs(Document document, View currentActiveView) : base(document)
+        internal ViewActivatedEventArgs(Document document) : base(document)
         {
-            CurrentActiveView = currentActiveView;
         }
-
-        public View CurrentActiveView { get; }
     }
 }

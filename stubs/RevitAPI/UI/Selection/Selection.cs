@@ -50,9 +50,6 @@ namespace Autodesk.Revit.UI.Selection
         public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter) =>
             PickObjects(objectType, selectionFilter).FirstOrDefault() ?? throw Cancelled();
 
-        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
-            PickObject(objectType, selectionFilter);
-
         /// <summary>The elements of the next answer that the filter allows; the user can't pick the others.</summary>
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) =>
             Next<ElementId[]>()
@@ -63,9 +60,7 @@ namespace Autodesk.Revit.UI.Selection
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
             PickObjects(objectType, selectionFilter);
 
-        public XYZ PickPoint() => Next<XYZ>();
-
-        public XYZ PickPoint(string statusPrompt) => PickPoint();
+        public XYZ PickPoint(string statusPrompt) => Next<XYZ>();
 
         internal static Selection Of(Document document) => Selections.GetValue(document, key => new Selection(key));
 
