@@ -1,33 +1,13 @@
-using System;
-using System.Collections.ObjectModel;
-using System.Linq;
-using ELDALIA.MVVMToolkit.BaseClass;
-
 namespace ELDALIA.PerformanceSeating.Revit.core
 {
     /// <summary>
-    /// A sample page: one check box per CheckBoxEnum value and a text of the checked ones.
+    /// The sample page whose text lists the checked CheckBoxData items. No pane shows it, so no
+    /// page text is there to change.
     /// </summary>
-    public class Page1BViewModel : BaseViewModel
+    public static class Page1BViewModel
     {
-        private static Page1BViewModel _currentViewModel;
-
-        public ObservableCollection<CheckBoxData> CheckBoxItems { get; } = new ObservableCollection<CheckBoxData>(
-            Enum.GetValues(typeof(CheckBoxEnum)).Cast<CheckBoxEnum>().Select(x => new CheckBoxData { CheckEnum = x, Value = x.ToString() }));
-
-        public string TextBoxString => string.Join(", ", CheckBoxItems.Where(x => x.IsSelected).Select(x => x.Value));
-
-        public Page1BViewModel()
-        {
-            _currentViewModel = this;
-        }
-
-        /// <summary>
-        /// Tells the page created last that its text changed.
-        /// </summary>
         public static void UpdateTextBoxString()
         {
-            _currentViewModel?.OnPropertyChanged("TextBoxString");
         }
     }
 }
