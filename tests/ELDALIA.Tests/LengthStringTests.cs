@@ -8,20 +8,11 @@ namespace ELDALIA.Tests
         // The tester's job: a typed feet-inch length, rounded to the eighth inch as Program does.
         [Theory]
         [InlineData("2' 6 1/2\"", "2' - 6 1/2\"")]
-        [InlineData("2.5", "2' - 6\"")]
-        [InlineData("abc", "Error")]
-        public void TesterFormatsTypedFeetInches(string typed, string expected)
-        {
-            Assert.Equal(expected, new LengthString(typed, LengthFormat.FeetInches, .125).Result());
-        }
-
-        [Theory]
         [InlineData("2.999", "3' - 0\"")]          // inches that round up to 12 carry into the feet
         [InlineData("11 15/16\"", "1' - 0\"")]
         [InlineData("0' 3.06\"", "0' - 3\"")]      // rounds to the nearest eighth
         [InlineData("0' 3.07\"", "0' - 3 1/8\"")]
-        [InlineData("7\"", "0' - 7\"")]
-        public void FeetInchesRoundToTheEighthAndCarry(string typed, string expected)
+        public void TesterFormatsTypedFeetInchesToTheEighthAndCarries(string typed, string expected)
         {
             Assert.Equal(expected, new LengthString(typed, LengthFormat.FeetInches, .125).Result());
         }

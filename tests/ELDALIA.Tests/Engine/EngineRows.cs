@@ -19,21 +19,19 @@ namespace ELDALIA.Tests.Engine
     {
         private static readonly string ModelFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Engine", "engine-model.json");
 
-        internal static UIDocument UiDoc => new UIApplication(AddInSession.Session).ActiveUIDocument;
-
-        internal static Result Run(IExternalCommand command)
-        {
-            string message = string.Empty;
-            return command.Execute(new ExternalCommandData(new UIApplication(AddInSession.Session)), ref message, new ElementSet());
-        }
-
         /// <summary>The model with a focus point; no seats yet.</summary>
         internal static Document Open()
         {
             Document doc = AddInSession.Open(ModelFile);
-            UiDoc.Selection.QueuePoint(new XYZ(0, 30, 0));
-            Assert.Equal(Result.Succeeded, Run(new CreateBlueFocusPointCommand()));
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0)));
             return doc;
+        }
+
+        /// <summary>A row reference line drawn by the Tools panel's command between the two points.</summary>
+        internal static ModelCurve PlaceReference(Document doc, XYZ start, XYZ end, bool center = true)
+        {
+            Assert.Equal(Result.Succeeded, AddInSession.Click(center ? new PlaceReferenceCenterCommand() : new PlaceReferenceEndCommand(), start, end));
+            return new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Cast<ModelCurve>().Last();
         }
 
         /// <summary>
@@ -42,15 +40,9 @@ namespace ELDALIA.Tests.Engine
         /// </summary>
         internal static RowReference PlaceRow(Document doc, double y, double inches, string seats)
         {
-            UiDoc.Selection.QueuePoint(new XYZ(-inches / 24, y, 0));
-            UiDoc.Selection.QueuePoint(new XYZ(inches / 24, y, 0));
-            Assert.Equal(Result.Succeeded, Run(new PlaceReferenceCenterCommand()));
-            var curve = (ModelCurve)new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Last();
+            ModelCurve curve = PlaceReference(doc, new XYZ(-inches / 24, y, 0), new XYZ(inches / 24, y, 0));
             return RevitDocuments.Change(doc, () =>
             {
-                // A project with rows carries the row schema; the first row of a session would
-                // otherwise find it unregistered and not store its focus point.
-                RowReferenceSchema.CreateSchema();
                 Venue venue = RevitVenue.GetVenuesFromDocument(doc).FirstOrDefault() ?? RevitVenue.CreateNewVenue("Main Hall", 1, doc);
                 var row = new RowReference(curve, FocusPoint.GetFocusPointsFromDocument(doc).First());
                 row.AddPlanArea(RevitPlanArea.CreateNewPlanArea(venue, doc));
@@ -69,7 +61,7 @@ namespace ELDALIA.Tests.Engine
 
         /// <summary>The seats of the row in the document, from its HL end.</summary>
         internal static IList<FamilyInstance> Seats(Document doc, RowReference row) =>
-            (SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc) ?? [])
+            SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc)
                 .Where(seat => seat.RowReference.UniqueId == row.UniqueId)
                 .Select(seat => seat.FamilyInstance)
                 .OrderBy(seat => row.HLEndPoint.DistanceTo(((LocationPoint)seat.Location).Point))
@@ -89,8 +81,8 @@ namespace ELDALIA.Tests.Engine
         internal static ReplacementRowData Select(Document doc, RowReference row, params int[] places)
         {
             IList<FamilyInstance> seats = Seats(doc, row);
-            UiDoc.Selection.SetElementIds(places.Select(place => seats[place].Id).ToList());
-            var validator = new SeatReplacementValidator(UiDoc);
+            AddInSession.UiDoc.Selection.SetElementIds(places.Select(place => seats[place].Id).ToList());
+            var validator = new SeatReplacementValidator(AddInSession.UiDoc);
             return Assert.Single(validator.BuildRowData(validator.GetSelectedSeats()));
         }
 

@@ -49,10 +49,7 @@ namespace ELDALIA.Tests.Engine
 
         private static RowReference Line(Document doc, double x0, double y0, double x1, double y1)
         {
-            EngineRows.UiDoc.Selection.QueuePoint(new XYZ(x0, y0, 0));
-            EngineRows.UiDoc.Selection.QueuePoint(new XYZ(x1, y1, 0));
-            EngineRows.Run(new PlaceReferenceCenterCommand());
-            var curve = (ModelCurve)new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Last();
+            ModelCurve curve = EngineRows.PlaceReference(doc, new XYZ(x0, y0, 0), new XYZ(x1, y1, 0));
             return RevitDocuments.Change(doc, () => new RowReference(curve, FocusPoint.GetFocusPointsFromDocument(doc).First()));
         }
     }

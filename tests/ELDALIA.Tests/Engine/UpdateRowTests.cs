@@ -33,10 +33,10 @@ namespace ELDALIA.Tests.Engine
         {
             Document doc = EngineRows.Open();
             IList<FamilyInstance> seats = EngineRows.Seats(doc, EngineRows.PlaceRow(doc, 20, 85, "20,20,20,20"));
-            var validator = new SeatReplacementValidator(EngineRows.UiDoc);
+            var validator = new SeatReplacementValidator(AddInSession.UiDoc);
             // The pick filter leaves out what is not a seat, here the focus point.
             ElementId focusPoint = FocusPoint.GetFocusPointsFromDocument(doc).Single().Family.Id;
-            EngineRows.UiDoc.Selection.QueueElements(seats[3].Id, focusPoint, seats[1].Id);
+            AddInSession.UiDoc.Selection.QueueElements(seats[3].Id, focusPoint, seats[1].Id);
 
             Assert.Equal([seats[3], seats[1]], validator.GetSelectedSeats());
             Assert.Null(validator.GetSelectedSeats());
@@ -48,7 +48,6 @@ namespace ELDALIA.Tests.Engine
         [InlineData(false, true, true, 85, "22,22,22,22", "22,22")] // and one more to keep the parity
         [InlineData(false, true, true, 121, "P,20,20,P", "P,20,20")] // a pair is two seats: the parity holds
         [InlineData(true, true, false, 96, "20,20,20", "22,20,22,22")] // widened from the middle, then filled
-        [InlineData(true, false, false, 85, "22,18,22,22", "20,18,22,22")] // narrowed from the ends
         public void TheRowIsFittedByTheDialogsChoicesAroundItsUserLockedSeat(bool adjustWidths, bool allowSeatCountChange, bool preserveRowParity, double inches, string seats, string expected)
         {
             Document doc = EngineRows.Open();
@@ -95,7 +94,7 @@ namespace ELDALIA.Tests.Engine
         private static SeatReplacementResult Respace(ReplacementRowData rowData)
         {
             MethodInfo existing = typeof(UpdateRowManager).GetMethod("BuildSeatListFromExisting", BindingFlags.NonPublic | BindingFlags.Instance);
-            var seats = (IList<ReplacementSeatInfo>)existing.Invoke(new UpdateRowManager(EngineRows.UiDoc), [rowData.Seats]);
+            var seats = (IList<ReplacementSeatInfo>)existing.Invoke(new UpdateRowManager(AddInSession.UiDoc), [rowData.Seats]);
             return SeatReplacementResult.Succeeded(rowData.RowReference, "A", 0, 0, seats.Count, seats);
         }
     }

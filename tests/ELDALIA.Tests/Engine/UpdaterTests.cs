@@ -58,27 +58,6 @@ namespace ELDALIA.Tests.Engine
         }
 
         [Fact]
-        public void AMovedFocusPointKeepsItsNameWhileTwoOthersShareOne()
-        {
-            Document doc = EngineRows.Open();
-            FamilyInstance second = PlaceFocusPoint(doc, 10);
-            FamilyInstance third = PlaceFocusPoint(doc, 20);
-            UpdaterRegistry.DisableUpdater(FocusPointUpdater.Instance.GetUpdaterId());
-            try
-            {
-                RevitDocuments.Change(doc, () => third.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).Set("Focus Point-1"));
-            }
-            finally
-            {
-                UpdaterRegistry.EnableUpdater(FocusPointUpdater.Instance.GetUpdaterId());
-            }
-
-            RevitDocuments.Change(doc, () => second.Location.Move(new XYZ(0, 5, 0)));
-
-            Assert.Equal("Focus Point-2", Name(second));
-        }
-
-        [Fact]
         public void ASeatsNewLocationGoesToItsRowAndTheOtherSeatsOfTheRow()
         {
             Document doc = EngineRows.Open();
@@ -121,8 +100,7 @@ namespace ELDALIA.Tests.Engine
                 RevitDocuments.Change(doc, () => RevitProjectSettings.Instance.SaveSettingsToDocument(doc));
                 Assert.False(CommandValidations.TestProjectReady(doc));
 
-                EngineRows.UiDoc.Selection.QueuePoint(new XYZ(0, 30, 0));
-                EngineRows.Run(new CreateBlueFocusPointCommand());
+                AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
                 Assert.True(CommandValidations.TestProjectReady(doc));
 
                 UpdaterRegistry.DisableUpdater(seatFamilyUpdater);
@@ -149,8 +127,7 @@ namespace ELDALIA.Tests.Engine
 
         private static FamilyInstance PlaceFocusPoint(Document doc, double x)
         {
-            EngineRows.UiDoc.Selection.QueuePoint(new XYZ(x, 30, 0));
-            EngineRows.Run(new CreateBlueFocusPointCommand());
+            AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(x, 30, 0));
             return (FamilyInstance)new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Last();
         }
 

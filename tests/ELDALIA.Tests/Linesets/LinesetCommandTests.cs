@@ -209,19 +209,11 @@ namespace ELDALIA.Tests.Linesets
                 .Invoke(command, new object[] { new Lineset(_doc, lineset), spacing, quantity });
         }
 
-        private void Change(Action change, Document doc = null)
-        {
-            using (var t = new Transaction(doc ?? _doc, "Test"))
-            {
-                t.Start();
-                change();
-                t.Commit();
-            }
-        }
+        private void Change(Action change, Document doc = null) => RevitDocuments.Change(doc ?? _doc, change);
 
         private int Instances() => new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).Count();
 
-        private static Selection Selection() => new UIApplication(AddInSession.Session).ActiveUIDocument.Selection;
+        private static Selection Selection() => AddInSession.UiDoc.Selection;
 
         private Element Lineset(string designation) =>
             new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).First(e =>
@@ -233,8 +225,7 @@ namespace ELDALIA.Tests.Linesets
         {
             string logFile = SupportFileSettings.GetLogFilePath();
             string before = File.Exists(logFile) ? File.ReadAllText(logFile) : string.Empty;
-            string message = string.Empty;
-            result = ((IExternalCommand)Activator.CreateInstance(command)).Execute(new ExternalCommandData(new UIApplication(AddInSession.Session)), ref message, new ElementSet());
+            result = Start.ToolCommandTests.Run(command);
             return File.ReadAllText(logFile).Substring(before.Length);
         }
     }

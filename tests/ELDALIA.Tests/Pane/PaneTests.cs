@@ -183,13 +183,7 @@ namespace ELDALIA.Tests.Pane
             command.Execute(null);
         }
 
-        internal static void Click(IExternalCommand command, params XYZ[] picks)
-        {
-            var ui = new UIApplication(AddInSession.Session);
-            foreach (XYZ pick in picks) ui.ActiveUIDocument.Selection.QueuePoint(pick);
-            string message = string.Empty;
-            Assert.Equal(Result.Succeeded, command.Execute(new ExternalCommandData(ui), ref message, new ElementSet()));
-        }
+        private static void Click(IExternalCommand command, params XYZ[] picks) => Assert.Equal(Result.Succeeded, AddInSession.Click(command, picks));
 
         private static IList<PlanArea> AddVenue(Document doc, string venue, params string[] sections) => RevitDocuments.Change(doc, () =>
         {

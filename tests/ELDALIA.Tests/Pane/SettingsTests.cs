@@ -89,8 +89,8 @@ namespace ELDALIA.Tests.Pane
         }
 
         /// <summary>
-        /// Styles of those names without a line weight keep the tab off; Reset leaves them and
-        /// says nothing was created.
+        /// Styles of those names without a line weight keep the tab off; Reset leaves them as they
+        /// are.
         /// </summary>
         [Fact]
         public void ResetLeavesStylesThatExist()
@@ -106,7 +106,7 @@ namespace ELDALIA.Tests.Pane
             {
                 Assert.True(window.ReferenceLines.ResetVisible);
 
-                window.ReferenceLines.ResetLinestyleCommand.Execute(null);
+                Assert.ThrowsAny<TypeLoadException>(() => window.ReferenceLines.ResetLinestyleCommand.Execute(null));  // its dialog
 
                 Assert.Null(LineCommands.GetLineStyleSubCategory("-SeatRef-Center", doc).GetLineWeight(GraphicsStyleType.Projection));
                 Assert.False(window.ReferenceLines.SettingsEnabled);

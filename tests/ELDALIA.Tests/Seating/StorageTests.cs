@@ -83,8 +83,8 @@ namespace ELDALIA.Tests.Seating
             RevitDocuments.Change(_doc, () =>
             {
                 area = RevitPlanArea.CreateNewPlanArea(venue, _doc);
-                UiDoc.Selection.SetElementIds(new List<ElementId> { line.Id });
-                RowReference row = Assert.Single(RowReference.UserSelectRowReferences(UiDoc, focusPoint));
+                AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { line.Id });
+                RowReference row = Assert.Single(RowReference.UserSelectRowReferences(AddInSession.UiDoc, focusPoint));
                 row.AddPlanArea(area);
                 rowId = RevitRowIdentifier.CreateNewRowIdentifier(_doc);
                 row.AddRowIdentifier(rowId);
@@ -298,8 +298,8 @@ namespace ELDALIA.Tests.Seating
 
             Assert.Equal(valid, RowReference.ValidateRowReference(element));
             Assert.Equal(valid, new RowReferenceSelectionFilter().AllowElement(element));
-            UiDoc.Selection.SetElementIds(new List<ElementId> { element.Id, center.Id });
-            IList<RowReference> selected = RevitDocuments.Change(_doc, () => RowReference.UserSelectRowReferences(UiDoc, focusPoint));
+            AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { element.Id, center.Id });
+            IList<RowReference> selected = RevitDocuments.Change(_doc, () => RowReference.UserSelectRowReferences(AddInSession.UiDoc, focusPoint));
             Assert.Equal(valid ? 2 : 1, selected.Count);
         }
 
@@ -321,8 +321,6 @@ namespace ELDALIA.Tests.Seating
             Assert.Equal(seats, string.Join(" ", revitRow.Seats.OrderBy(s => s.SeatGeometry.InsertionPoint.X)
                 .Select(s => $"{s.SeatNumber.Description}@{Math.Round(s.SeatGeometry.InsertionPoint.X, 2)}")));
         }
-
-        private UIDocument UiDoc => new UIApplication(AddInSession.Session).ActiveUIDocument;
 
         private Venue InitializeVenue()
         {
@@ -365,23 +363,10 @@ namespace ELDALIA.Tests.Seating
 
         private FocusPoint PlaceFocusPoint(XYZ at)
         {
-            UiDoc.Selection.QueuePoint(at);
-            Click(new CreateBlueFocusPointCommand());
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new CreateBlueFocusPointCommand(), at));
             return FocusPoint.GetFocusPointsFromDocument(_doc).Single(fp => fp.Location.IsAlmostEqualTo(at));
         }
 
-        private ModelCurve PlaceReference(bool center, XYZ start, XYZ end)
-        {
-            UiDoc.Selection.QueuePoint(start);
-            UiDoc.Selection.QueuePoint(end);
-            Click(center ? new PlaceReferenceCenterCommand() : new PlaceReferenceEndCommand());
-            return new FilteredElementCollector(_doc).OfClass(typeof(CurveElement)).Cast<ModelCurve>().Last();
-        }
-
-        private static void Click(IExternalCommand command)
-        {
-            string message = string.Empty;
-            Assert.Equal(Result.Succeeded, command.Execute(new ExternalCommandData(new UIApplication(AddInSession.Session)), ref message, new ElementSet()));
-        }
+        private ModelCurve PlaceReference(bool center, XYZ start, XYZ end) => Engine.EngineRows.PlaceReference(_doc, start, end, center);
     }
 }

@@ -66,8 +66,7 @@ namespace ELDALIA.Tests.Start
         /// <summary>Places a focus point; the name the focus point updater gave it.</summary>
         private static string PlaceFocusPoint(Document doc)
         {
-            ToolCommandTests.Pick(new XYZ(0, 30, 0));
-            ToolCommandTests.Run(typeof(CreateBlueFocusPointCommand), out _);
+            AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
             return new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Single(fi => fi.Symbol.FamilyName == "Focus Point").GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).AsString();
         }

@@ -13,12 +13,8 @@ namespace ELDALIA.Tests.Start
         public void BlueFocusPointLoadsTheFamilyAndPlacesANamedPointWherePicked()
         {
             Document doc = AddInSession.Open();
-            new UIApplication(AddInSession.Session).ActiveUIDocument.Selection.QueuePoint(new XYZ(0, 30, 0));
 
-            string message = string.Empty;
-            Result result = new CreateBlueFocusPointCommand().Execute(new ExternalCommandData(new UIApplication(AddInSession.Session)), ref message, new ElementSet());
-
-            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0)));
             FamilyInstance point = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>(), fi => fi.Symbol.FamilyName == "Focus Point");
             Assert.Equal("Blue", point.Symbol.Name);
             Assert.True(new XYZ(0, 30, 0).IsAlmostEqualTo(((LocationPoint)point.Location).Point));
@@ -30,9 +26,8 @@ namespace ELDALIA.Tests.Start
         {
             Document doc = AddInSession.Open();
             File.Delete(Path.Combine(AddInSession.UiApp.ControlledApplication.CurrentUserAddinsLocation, "Focus Point.rfa"));
-            ToolCommandTests.Pick(new XYZ(0, 30, 0));
 
-            Assert.Equal(Result.Failed, ToolCommandTests.Run(typeof(CreateBlueFocusPointCommand), out string message));
+            Assert.Equal(Result.Failed, AddInSession.Click(new CreateBlueFocusPointCommand(), out string message, new XYZ(0, 30, 0)));
             Assert.Matches("PresentationFramework|^Failure has occurred while loading a type", message); // DialogOk's WPF window
             Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(Family)), family => family.Name == "Focus Point");
         }

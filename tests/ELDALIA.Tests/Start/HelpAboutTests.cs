@@ -29,7 +29,7 @@ namespace ELDALIA.Tests.Start
             try
             {
                 Assert.Equal(!dismissed, LicenseManager.ShouldShowRegistration);
-                Assert.Equal(Result.Failed, ToolCommandTests.Run(command, out _));
+                Assert.Equal(Result.Failed, ToolCommandTests.Run(command));
             }
             finally
             {

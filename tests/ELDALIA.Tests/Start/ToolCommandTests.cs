@@ -15,9 +15,7 @@ namespace ELDALIA.Tests.Start
         public void PlaceReferenceDrawsALevelLineBetweenThePickedPointsInTheProjectsLineStyle(Type command, bool center)
         {
             Document doc = AddInSession.Open();
-            Pick(new XYZ(-4, 20, 1), new XYZ(5, 22, 3));
-
-            Assert.Equal(Result.Succeeded, Run(command, out _));
+            Assert.Equal(Result.Succeeded, Run(command, new XYZ(-4, 20, 1), new XYZ(5, 22, 3)));
 
             ModelCurve line = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Cast<ModelCurve>());
             Assert.Equal(center ? RevitProjectSettings.Instance.LineStyleCenterName : RevitProjectSettings.Instance.LineStyleEndName, line.LineStyle.Name);
@@ -32,24 +30,11 @@ namespace ELDALIA.Tests.Start
         {
             Document doc = AddInSession.Open();
             int elements = new FilteredElementCollector(doc).OfClass(typeof(Element)).Count();
-            Pick(Enumerable.Repeat(new XYZ(0, 30, 0), pointsGiven).ToArray());
-
-            Assert.Equal(Result.Cancelled, Run(command, out _));
+            Assert.Equal(Result.Cancelled, Run(command, Enumerable.Repeat(new XYZ(0, 30, 0), pointsGiven).ToArray()));
             Assert.Equal(elements, new FilteredElementCollector(doc).OfClass(typeof(Element)).Count());
         }
 
-        internal static void Pick(params XYZ[] points)
-        {
-            foreach (XYZ point in points)
-            {
-                new UIApplication(AddInSession.Session).ActiveUIDocument.Selection.QueuePoint(point);
-            }
-        }
-
-        internal static Result Run(Type command, out string message)
-        {
-            message = string.Empty;
-            return ((IExternalCommand)Activator.CreateInstance(command)).Execute(new ExternalCommandData(new UIApplication(AddInSession.Session)), ref message, new ElementSet());
-        }
+        /// <summary>Clicks the command of that type, which may be internal, as Revit makes it.</summary>
+        internal static Result Run(Type command, params XYZ[] picks) => AddInSession.Click((IExternalCommand)Activator.CreateInstance(command), picks);
     }
 }

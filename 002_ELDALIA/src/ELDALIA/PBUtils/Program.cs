@@ -150,7 +150,7 @@ namespace ELDALIA.PBUtils
                 LengthString lengthString = new LengthString(s, LengthFormat.FeetInches, .125);
                 decimalStr = lengthString.Result();
                 Console.WriteLine("Result: {0}", decimalStr);
-                Console.Write("Enter string to test a fraction ([exit] to exit): ");
+                Console.Write("Enter value in inches to convert ([exit] to exit): ");
                 s = Console.ReadLine();
             }
         }

@@ -79,7 +79,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     {
                         var fp = new FocusPoint(el as FamilyInstance);
 
-                        if (FocusPoint.GetFocusPointsFromDocument(doc).Count(x => x.Name == fp.Name) > 1)
+                        if (!FocusPoint.NameInDocumentIsDistinct(fp))
                         {
                             // A duplicate is renamed to the next free number rather than rejected,
                             // and the user is then told.

@@ -363,8 +363,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // Subscribers are notified before the styles are recreated.
             ResetLinestyleClicked(this, EventArgs.Empty);
 
-            if (ResetLineStyles())
-                DialogOk.Show("Line Styles Created.\n\nNote that all existing reference line subcategories should be manually changed to the new styles to ensure they work with the seating routine.  See help documentation for more information.", "Reset", DialogImage.Information);
+            ResetLineStyles();
+
+            DialogOk.Show("Line Styles Created.\n\nNote that all existing reference line subcategories should be manually changed to the new styles to ensure they work with the seating routine.  See help documentation for more information.", "Reset", DialogImage.Information);
         }
 
 
@@ -711,24 +712,23 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// values being edited on the panel. Repopulating afterwards re-enables the settings and
         /// re-reads colours and weights from the document.
         /// </summary>
-        private bool ResetLineStyles()
+        private void ResetLineStyles()
         {
             Document doc = RevitDocument.CurrentDocument;
 
-            bool created = LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleCenterName,
+            LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleCenterName,
                 RevitProjectSettings.Instance.LineStyleCenterColor,
                 RevitProjectSettings.Instance.CenterLineStyleWeight,
                 RevitProjectSettings.Instance.LineStyleType,
                 doc);
 
-            created |= LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleEndName,
+            LineCommands.CreateLineCategory(RevitProjectSettings.Instance.LineStyleEndName,
                 RevitProjectSettings.Instance.LineStyleEndColor,
                 RevitProjectSettings.Instance.EndLineStyleWeight,
                 RevitProjectSettings.Instance.LineStyleType,
                 doc);
 
             PopulateProperties();
-            return created;
         }
 
         /// <summary>

@@ -64,8 +64,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 {
                     // Existing seats are matched by row identifier Id, so seats already placed in
                     // this row continue its numbering.
-                    var seatFamilies = (SeatFamilyElement
-                        .GetSeatFamilyElementsFromDocument(doc) ?? [])
+                    var seatFamilies = SeatFamilyElement
+                        .GetSeatFamilyElementsFromDocument(doc)
                         .Where(x => x.RowReference.RowIdentifier.Id == row.RowReference.RowIdentifier.Id)
                         .ToList();
 

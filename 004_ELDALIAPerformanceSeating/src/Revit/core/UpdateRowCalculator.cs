@@ -265,7 +265,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// <summary>
         /// Removes seats from the end of the row (last index first) until the
         /// excess is covered. Skips user-locked and consumed seats.
-        /// When parity preservation is on and an odd number of seats (SeatGroupCount-aware) was
+        /// When parity preservation is on and an odd number of seats was
         /// removed, one more seat is removed from that same end.
         /// </summary>
         private int RemoveSeats(IList<ExistingSeatData> seats, ref double excess, string rowDesc)

@@ -14,6 +14,7 @@ using System.Linq;
 using global::PerformanceSeating.Seating.Revit;
 
 using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
+using LineCommands = PerformanceSeating.Seating.Revit.LineCommands;
 
 /// <summary>
 /// Wraps one seating-row reference line together with its focus point, plan area and row
@@ -369,7 +370,7 @@ public class RowReference
 
     RowOrientation GetRowOrientation()
     {
-        // Center-aligned rows are always Center rows, so their HL and HR end points always
+        // Center-aligned rows never get HouseLeft or HouseRight, so their HL and HR end points always
         // come from the angle rule further down.
         if (Alignment == RowAlignment.Center)
         {

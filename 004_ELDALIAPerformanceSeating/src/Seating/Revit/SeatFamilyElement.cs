@@ -223,7 +223,7 @@ public class SeatFamilyElement
         IList<FamilyInstance> t = SeatFamilyElementDocumentFilter(doc);
         if (t == null) return null;
         
-        return SeatSchema.GetSeatElementData(t);
+        return t.Count == 0 ? [] : SeatSchema.GetSeatElementData(t);
     }
 
     public static IList<SeatFamilyElement>? GetSeatFamilyElementsFromDocument(Document doc, PlanArea planArea)
