@@ -5,8 +5,9 @@ using ELDALIA.PerformanceSeating.Revit.core;
 namespace ELDALIA.PerformanceSeating.UI;
 
 /// <summary>
-/// The main pane: the page buttons of MainPageViewModel, and the seat location of the current
-/// document, which is bound afresh whenever the page is set (Refresh always sets it).
+/// The main pane: the page buttons of MainPageViewModel, the seat location of the current
+/// document, which is bound afresh whenever the page is set (Refresh always sets it), and the
+/// seat properties and seat types pages.
 /// </summary>
 public partial class MainPage : Page, IDockablePaneProvider
 {
@@ -15,6 +16,8 @@ public partial class MainPage : Page, IDockablePaneProvider
         InitializeComponent();
         DataContext = MainPageViewModel.CurrentViewModel;
         SeatLocationPage.DataContext = SeatLocationPageViewModel.CurrentViewModel;
+        SeatPropertiesPage.DataContext = new SeatPropertiesPageViewModel();
+        SeatTypesList.DataContext = new SeatTypePropertiesPageViewModel();
         MainPageViewModel.CurrentViewModel.PropertyChanged += (sender, e) =>
             SeatLocationPage.DataContext = SeatLocationPageViewModel.CurrentViewModel;
     }

@@ -18,6 +18,11 @@ namespace ELDALIA.Tests.Seating
 
         static TempSettings()
         {
+            // Mono keeps the registry (the trial's dates) under the HOME it started with, which
+            // tests.runsettings points at a test folder; each run starts with an empty one.
+            string registry = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "registry");
+            if (!registry.StartsWith("/tmp/eldalia-tests-home/")) { throw new InvalidOperationException("the registry is outside the test folder: run the tests with tests.runsettings"); }
+            if (Directory.Exists(registry)) Directory.Delete(registry, true);
             Directory.CreateDirectory(Folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
             Environment.SetEnvironmentVariable("HOME", Folder);
