@@ -9,7 +9,7 @@ namespace ELDALIA.Tests
 {
     /// <summary>
     /// The add-in started once for the test run, the way Revit (the host stand-in) starts it:
-    /// settings.json in the test folder with the licence and update addresses on this machine,
+    /// settings.json in the test folder with the update address on this machine,
     /// App.OnStartup, then the session's initialised event (whose pane registration stops at
     /// WPF under Mono). Each test opens its own copy of the host's sample model.
     /// </summary>

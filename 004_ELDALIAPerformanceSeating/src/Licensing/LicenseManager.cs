@@ -19,7 +19,7 @@ namespace ELDALIA.PerformanceSeating.Licensing
 
         private const int ProductId = 27558;
         private const int TrialPlanId = 45583;
-        private static string FreemiusApiBase => S.LicenseApiBase;
+        private const string FreemiusApiBase = "https://api.freemius.com/v1";
         private const string FreemiusCheckoutBase = "https://checkout.freemius.com/mode/dialog";
 
         private const int TrialDays = 7;

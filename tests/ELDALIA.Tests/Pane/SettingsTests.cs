@@ -156,12 +156,11 @@ namespace ELDALIA.Tests.Pane
         }
 
         /// <summary>
-        /// The licence prompt opens the window at this tab. Under Mono each button's last step is
-        /// a WPF dialog: activation's answer, deactivation's question, or the error of opening an
-        /// address, which Mono's shell-execute can't open.
+        /// The licence prompt opens the window at this tab, showing the local trial. No button is
+        /// clicked: activation would reach the licence server.
         /// </summary>
         [Fact]
-        public void LicenceTabShowsTheLocalTrialAndTheLocalServerRefusesAKey()
+        public void LicenceTabShowsTheLocalTrial()
         {
             Document doc = AddInSession.Open();
             PromptHelper.GetMethod("OpenSettingsToLicenseTab").Invoke(null, new object[] { new ExternalCommandData(new UIApplication(AddInSession.Session)), "test" });
@@ -172,15 +171,6 @@ namespace ELDALIA.Tests.Pane
                 LicenseSubControlViewModel licence = window.License;
                 Assert.StartsWith("Trial: ", licence.LicenseStatusMessage);
                 Assert.Equal(new[] { true, true, false, false, false }, new[] { licence.ActivateVisible, licence.ExtendTrialVisible, licence.PurchaseVisible, licence.DeactivateVisible, licence.ManageLicenseVisible });
-
-                licence.LicenseKeyText = "TEST-KEY";
-                foreach (var button in new[] { licence.ActivateCommand, licence.DeactivateCommand, licence.ExtendTrialCommand, licence.PurchaseCommand, licence.ManageLicenseCommand })
-                {
-                    Assert.ThrowsAny<TypeLoadException>(() => button.Execute(null));
-                }
-
-                Assert.Equal(LicenseStatus.Trial, LicenseManager.Status);
-                Assert.True(string.IsNullOrEmpty(RevitSystemSettings.LicenseKey) && string.IsNullOrEmpty(RevitSystemSettings.InstanceId));
             });
         }
 

@@ -30,7 +30,7 @@ namespace ELDALIA.Tests.Seating
         }
 
         /// <summary>
-        /// Starts from factory defaults, with the licence and update addresses on this machine, and
+        /// Starts from factory defaults, with the update address on this machine, and
         /// an uninitialised project.
         /// </summary>
         internal static void Reset()
@@ -46,7 +46,6 @@ namespace ELDALIA.Tests.Seating
             if (!JsonSettingsManager.SettingsFilePath.StartsWith(Folder)) { throw new InvalidOperationException("settings.json is outside the test folder"); }
             File.Delete(JsonSettingsManager.SettingsFilePath);
             JsonSettingsManager.Load();
-            JsonSettingsManager.Settings.RevitSystem.LicenseApiBase = "http://127.0.0.1:9/v1";
             JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl = "http://127.0.0.1:9/latest.json";
             JsonSettingsManager.Save();
             ProjectSettings.Instance.Initialize(false);

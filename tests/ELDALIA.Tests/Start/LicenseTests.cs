@@ -10,22 +10,18 @@ using Xunit;
 namespace ELDALIA.Tests.Start
 {
     /// <summary>
-    /// The licence and the update check as the add-in starts them, with their addresses on this
-    /// machine (AddInSession): nothing there answers "licensed", so runs are in the local trial.
+    /// The licence and the update check as the add-in starts them: runs are in the local trial and
+    /// never reach the licence server; the update address is on this machine (AddInSession).
     /// </summary>
     public class LicenseTests
     {
         [Fact]
-        public void TheAddInStartsInTheLocalTrialAndAnActivationAgainstTheLocalAddressIsRefused()
+        public void TheAddInStartsInTheLocalTrial()
         {
             AddInSession.Start();
             Assert.Equal(LicenseStatus.Trial, LicenseManager.Status);
             Assert.Equal("Trial: 7 days remaining", LicenseManager.StatusMessage);
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), TrialKey().GetValue("TrialStart"));
-
-            Assert.StartsWith("Could not connect to the license server", LicenseManager.ActivateLicense("ANY-KEY"));
-
-            Assert.Equal(LicenseStatus.Trial, LicenseManager.Status);
             Assert.True(string.IsNullOrEmpty(JsonSettingsManager.Settings.RevitSystem.LicenseKey));
         }
 
@@ -64,6 +60,7 @@ namespace ELDALIA.Tests.Start
         public void ANewerVersionInTheManifestIsOfferedUntilTheUserSkipsIt()
         {
             AddInSession.Start();
+            Assert.Equal("0.3.6.0", UpdateChecker.CurrentVersion);
             string address = JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl;
             try
             {
@@ -76,7 +73,7 @@ namespace ELDALIA.Tests.Start
             }
             finally
             {
-                Check(UpdateChecker.CurrentVersion);
+                Check("0.3.6.0");
                 JsonSettingsManager.Settings.RevitSystem.UpdateManifestUrl = address;
                 JsonSettingsManager.Settings.RevitSystem.DismissedUpdateVersion = string.Empty;
                 JsonSettingsManager.Save();

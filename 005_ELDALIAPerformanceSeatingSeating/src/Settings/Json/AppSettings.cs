@@ -28,7 +28,6 @@ namespace ELDALIA.PerformanceSeating.Seating.Settings.Json
         public string InstallSecretKey { get; set; } = string.Empty;
         public string InstallUid { get; set; } = string.Empty;
         public string InstallApiToken { get; set; } = string.Empty;
-        public string LicenseApiBase { get; set; } = "https://api.freemius.com/v1";
 
         // Update checker
         public string LastReportedVersion { get; set; } = string.Empty;
