@@ -4,7 +4,7 @@ using ELDALIA.PerformanceSeating.Revit.core;
 namespace ELDALIA.PerformanceSeating.UI;
 
 /// <summary>
-/// Seats ribbon panel: the row update.
+/// Seats ribbon panel: the row update and the seat replacement.
 /// </summary>
 internal class SeatsRibbonPanel
 {
@@ -20,6 +20,15 @@ internal class SeatsRibbonPanel
             Tooltip = "Update the selected row",
             CommandNamespacePath = UpdateRowCommand.GetPath(),
             LongDescription = "Updates the selected row within a single transaction.",
+            AvailabilityClassName = AvailabilitySeatCommand.GetPath()
+        });
+        RevitPushButton.Create(new RevitPushButtonData
+        {
+            Label = "Replace\nSeats",
+            Panel = panel,
+            Tooltip = "Replace the selected seats with another seat type",
+            CommandNamespacePath = ReplaceSeatsCommand.GetPath(),
+            LongDescription = "Replaces the selected seats, and refits their rows, within a single transaction.",
             AvailabilityClassName = AvailabilitySeatCommand.GetPath()
         });
         return panel;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using ELDALIA.PerformanceSeating.Revit.core;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
@@ -13,6 +14,18 @@ namespace ELDALIA.Tests.Engine
     /// </summary>
     public class SeatReplacementTests
     {
+        [Fact]
+        public void ReplaceSeatsWithNothingSelectedAndThePickCancelledChangesNothing()
+        {
+            Document doc = EngineRows.Open();
+            EngineRows.PlaceRow(doc, 20, 84, "20,20,20,20");
+            int elements = new FilteredElementCollector(doc).OfClass(typeof(Element)).Count();
+
+            Assert.Equal(Result.Cancelled, AddInSession.Click(new ReplaceSeatsCommand()));
+
+            Assert.Equal(elements, new FilteredElementCollector(doc).OfClass(typeof(Element)).Count());
+        }
+
         [Fact]
         public void TheSelectedSeatIsReplacedAndItsNeighboursNarrowedToFitTheRow()
         {

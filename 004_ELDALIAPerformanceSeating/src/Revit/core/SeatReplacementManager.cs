@@ -69,9 +69,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
             // Phase 2: Parameter Panel
             var viewModel = new ReplaceSeatViewModel(_doc, selectedSeats.Count, rowData.Count);
-            var view = new ReplaceSeatView(viewModel);
-
-            var dialogResult = view.ShowDialog();
+            var dialogResult = ShowDialog(viewModel);
             // ShowDialog returns a nullable bool; closing the window gives null, which is treated
             // the same as Cancel.
             if (dialogResult != true)
@@ -210,6 +208,16 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
             // Returns true whenever any row succeeded, even if other rows failed.
             return finalResults.Any(r => r.Success);
+        }
+
+        /// <summary>
+        /// Shows the replacement dialog; a method of its own, so the workflow above runs up to it
+        /// where the dialog's window type can't be loaded.
+        /// </summary>
+        private static bool? ShowDialog(ReplaceSeatViewModel viewModel)
+        {
+            var view = new ReplaceSeatView(viewModel);
+            return view.ShowDialog();
         }
 
         /// <summary>

@@ -21,13 +21,26 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         {
             return typeof(UpdateRowCommand).Namespace + "." + nameof(UpdateRowCommand);
         }
+
+        /// <summary>The transaction's and the error dialog's name; commands made this way override it.</summary>
+        protected virtual string Name => "Update Row";
+
+        /// <summary>The command's work inside the transaction: true commits, false fails, null cancels.</summary>
+        protected virtual bool? Run(UIDocument uiDoc)
+        {
+            var updateRowManager = new UpdateRowManager(uiDoc);
+
+            // Call the Execute method that can handle transactions
+            return updateRowManager.Execute();
+        }
+
         /// <summary>
         /// A null result from the manager means the user cancelled and a false result means
         /// failure; both roll the transaction back so no partial row change stays in the document.
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            PBLogger.LogCommands.LogCommandStart(GetPath());
+            PBLogger.LogCommands.LogCommandStart(GetType().FullName);
 
             try
             {
@@ -35,7 +48,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
     
                 // Start transaction
-                using (Transaction trans = new Transaction(uiDoc.Document, "Update Row"))
+                using (Transaction trans = new Transaction(uiDoc.Document, Name))
                 {
                     try
                     {
@@ -47,10 +60,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                         // Suppress seat location tracking for this component-only modification
                         SeatLocationUpdater.IsSuppressed = true;
 
-                        var updateRowManager = new UpdateRowManager(uiDoc);
-
-                        // Call the Execute method that can handle transactions
-                        var success = updateRowManager.Execute();
+                        var success = Run(uiDoc);
 
                         // Handle nullable bool comparison explicitly
                         if (success == null)
@@ -58,13 +68,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                             // Cancelled and failed results are both logged as a cancel but
                             // reported to Revit with different results.
                             trans.RollBack();
-                            PBLogger.LogCommands.LogCommandCancel(GetPath());
+                            PBLogger.LogCommands.LogCommandCancel(GetType().FullName);
                             return Result.Cancelled;
                         }
                         else if (success == false)
                         {
                             trans.RollBack();
-                            PBLogger.LogCommands.LogCommandCancel(GetPath());
+                            PBLogger.LogCommands.LogCommandCancel(GetType().FullName);
                             return Result.Failed;
                         }
 
@@ -75,17 +85,17 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                         // A Revit cancel exception is treated the same as a null result from the
                         // manager.
                         trans.RollBack();
-                        PBLogger.LogCommands.LogCommandCancel(GetPath());
+                        PBLogger.LogCommands.LogCommandCancel(GetType().FullName);
                         return Result.Cancelled;
                     }
                     catch (Exception ex)
                     {
                         // The error is logged before rollback so it is recorded even if RollBack
                         // throws.
-                        PBLogger.LogCommands.LogError(GetPath(), ex);
+                        PBLogger.LogCommands.LogError(GetType().FullName, ex);
                         trans.RollBack();
                         Console.WriteLine(ex);
-                        DialogOk.Show("An error occurred during row update: " + ex.Message, "Update Row Error",
+                        DialogOk.Show("An error occurred during " + Name + ": " + ex.Message, Name + " Error",
                             DialogImage.Error);
                         return Result.Failed;
                     }
@@ -95,14 +105,14 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     }
                 }
 
-                PBLogger.LogCommands.LogCommandComplete(GetPath());
+                PBLogger.LogCommands.LogCommandComplete(GetType().FullName);
 
             }
             catch (Exception exception)
             {
                 // The outer catch covers failures outside the transaction, such as a missing
                 // active document, and passes the text to Revit through message.
-                PBLogger.LogCommands.LogError(GetPath(), exception);
+                PBLogger.LogCommands.LogError(GetType().FullName, exception);
                 message = exception.Message;
                 return Result.Failed;
             }
