@@ -59,6 +59,19 @@ namespace ELDALIA.PerformanceRigging.UI
         private void AddControls(RibbonPanel panel, RevitContextualHelpData contextualHelp)
         {
 
+            // settings button: the window saves the project's settings, so it opens in a project
+            RevitPushButton.Create(new RevitPushButtonData()
+            {
+                Label = "Settings",
+                Panel = panel,
+                Tooltip = "Open The Settings Window",
+                CommandNamespacePath = ShowSettingsCommand.GetPath(),
+                IconImageName = ImageNames.BlankButton,
+                SmallIconImageName = ImageNames.BlankButtonSmall,
+                LongDescription = "Set the project's names, reference lines and row numbering, the user defaults and the licence.",
+                AvailabilityClassName = AvailabilityProj.GetPath()
+            });
+
             // help button
             string helpIcon = ImageNames.HelpIcon;
             string helpSmallIcon = ImageNames.HelpIconSmall;

@@ -8,26 +8,27 @@ using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
 using ELDALIA.PerformanceSeating.Seating.Settings.Json;
 using Microsoft.Win32;
-using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
 using Xunit;
 
 namespace ELDALIA.Tests.Pane
 {
     /// <summary>
-    /// The settings window's view model, opened in a transaction as the licence prompt opens it;
-    /// its tabs are WPF, their view models are not.
+    /// The settings window's view model, opened in a transaction as its Settings button and the
+    /// licence prompt open it; its tabs are WPF, their view models are not.
     /// </summary>
     public class SettingsTests
     {
         private static readonly Type PromptHelper = typeof(MainPageViewModel).Assembly.GetType("ELDALIA.PerformanceSeating.Revit.core.TrialPromptHelper", true);
 
+        /// <summary>
+        /// The edits are kept in a project that has never saved its settings.
+        /// </summary>
         [Theory]
         [InlineData(false, "-")]
         [InlineData(true, "_")]
-        public void NamingConventionsShowTheNamesToComeAndOkKeepsAChangedSeparatorInTheProject(bool saveAsDefaults, string defaultSeparator)
+        public void NamingConventionsShowTheNamesToComeAndOkKeepsTheEditsInTheProject(bool saveAsDefaults, string defaultSeparator)
         {
             Document doc = AddInSession.Open();
-            RevitDocuments.Change(doc, () => RevitProjectSettings.Instance.SaveSettingsToDocument(doc));
             try
             {
                 InSettings(doc, true, window =>
@@ -35,6 +36,7 @@ namespace ELDALIA.Tests.Pane
                     NamingConventionSettingsSubControlViewModel naming = window.NamingConventions;
                     Assert.Equal(new[] { "Venue-1", "Section-1", "Focus Point-1" }, new[] { naming.VenueNameExample, naming.PlanAreaNameExample, naming.FocusPointNameExample });
                     naming.SelectedPlanAreaSeparator = naming.Separators.First(s => s.Character == '_');
+                    naming.VenueDefaultName = "Hall";
                     Assert.Equal("Section_1", naming.PlanAreaNameExample);
                     window.SaveAsDefaults = saveAsDefaults;
                 });
@@ -44,11 +46,13 @@ namespace ELDALIA.Tests.Pane
                 ProjectSettings.Instance.Initialize(false);
                 AddInSession.UiApp.OpenDocument(doc);
                 Assert.Equal('_', ProjectSettings.Instance.PlanAreaNameSeparator);
+                Assert.Equal("Hall", ProjectSettings.Instance.VenueName);
                 Assert.Equal(defaultSeparator, JsonSettingsManager.Settings.ProjectDefaults.PlanAreaNameSeparator);
             }
             finally
             {
                 ProjectSettings.SetDefaultPlanAreaNameSeparator('-');
+                ProjectSettings.SetDefaultVenueName("Venue");
                 ProjectSettings.Instance.Initialize(false);
             }
         }

@@ -23,7 +23,8 @@ namespace ELDALIA.Tests.Start
                     .Concat(new[] { $"Place Center Reference:{PlaceReferenceCenterCommand.GetPath()}:{seat}", $"Place End Reference:{PlaceReferenceEndCommand.GetPath()}:{seat}" }),
                 panels["Tools"]);
             Assert.Equal(new[] { $"Show Calculations:{ShowCalculationsCommand.GetPath()}:" }, panels["Graphics"]);
-            Assert.Equal(new[] { $"Help:{ShowHelpCommand.GetPath()}:", $"About:{ShowAboutCommand.GetPath()}:" }, panels["Settings"]);
+            Assert.Equal(new[] { $"Settings:{ShowSettingsCommand.GetPath()}:{PerformanceRigging.Core.AvailabilityProj.GetPath()}",
+                $"Help:{ShowHelpCommand.GetPath()}:", $"About:{ShowAboutCommand.GetPath()}:" }, panels["Settings"]);
         }
     }
 }

@@ -57,6 +57,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 trans.Commit();
             }
 
+            // The first focus point loads the family that a ready project needs.
+            CommandValidations.TestProjectReady(doc);
             return Result.Succeeded;
         }
     }

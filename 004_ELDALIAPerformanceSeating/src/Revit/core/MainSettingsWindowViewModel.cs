@@ -1,6 +1,8 @@
 using ELDALIA.MVVMToolkit.DialogServices;
+using ELDALIA.PBRevitUtils.Helpers;
 using ELDALIA.PerformanceSeating.Licensing;
 using ELDALIA.PerformanceSeating.Seating;
+using ELDALIA.PerformanceSeating.Seating.Revit;
 using PerformanceSeating.Seating.Revit;
 
 namespace ELDALIA.PerformanceSeating.Revit.core;
@@ -8,8 +10,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core;
 /// <summary>
 /// The settings window. Its tabs hold the project settings (naming conventions, reference lines,
 /// row numbering with the label preview), the user defaults and the licence. OK writes what was
-/// changed into the project settings (and the defaults, if asked) and saves them in the document;
-/// OK and Cancel both close the sub-controls, so the next window reads everything afresh.
+/// changed into the project settings (and the defaults, if asked) and saves them in the document,
+/// which gets its default venue and is tested for readiness again; OK and Cancel both close the
+/// sub-controls, so the next window reads everything afresh.
 /// </summary>
 public class MainSettingsWindowViewModel : BaseDialogViewModel
 {
@@ -45,7 +48,7 @@ public class MainSettingsWindowViewModel : BaseDialogViewModel
     public bool SaveAsDefaults { get; set; }
 
     /// <summary>
-    /// True once OK has written a changed setting.
+    /// True once OK has written a changed setting, or a project's first settings.
     /// </summary>
     public bool SettingsWereSaved { get; private set; }
 
@@ -74,6 +77,12 @@ public class MainSettingsWindowViewModel : BaseDialogViewModel
 
     private void SaveSettings()
     {
+        var doc = RevitDocument.CurrentDocument;
+        // Settings a project has never stored answer the defaults whatever is set: the defaults
+        // are stored and read back first, so that what is set below is what the project keeps.
+        SettingsWereSaved = !ProjectValidation.IsProjectSchemaValid(doc)
+            && RevitProjectSettings.Instance.SaveSettingsToDocument(doc)
+            && RevitProjectSettings.Instance.GetSettingsFromDocument(doc);
         if (NamingConventions.VerifySettingsChanged())
         {
             NamingConventions.UpdateSettings();
@@ -96,7 +105,11 @@ public class MainSettingsWindowViewModel : BaseDialogViewModel
             RowNumbers.UpdateDefaultSettings();
         }
         if (SettingsWereSaved)
-            RevitProjectSettings.Instance.SaveSettingsToDocument(RevitDocument.CurrentDocument);
+        {
+            RevitProjectSettings.Instance.SaveSettingsToDocument(doc);
+            RevitVenue.Initialize(doc);
+            CommandValidations.TestProjectReady(doc);
+        }
         CloseSettings();
     }
 
