@@ -6,7 +6,6 @@ using ELDALIA.MVVMToolkit.Dialogs.Data;
 using ELDALIA.PerformanceSeating.Revit.core;
 using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
-using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
 using Xunit;
 
 namespace ELDALIA.Tests.Pane
@@ -25,20 +24,50 @@ namespace ELDALIA.Tests.Pane
             Assert.Equal(PageType.Page4, pane.CurrentPage);
         }
 
+        /// <summary>
+        /// A new project as a user starts one, with the pages made as MainPage makes them: its
+        /// first focus point; its settings saved (OK, then the pane refreshed as the Settings
+        /// command does) make it ready, with its default venue; a section; the seat properties list
+        /// the focus point and the seat family's types. Another project is not ready until, after
+        /// its settings, its first focus point; each document keeps its seat location.
+        /// </summary>
         [Fact]
-        public void ControlsFollowTheActiveProjectsReadinessAndEachDocumentKeepsItsSeatLocation()
+        public void ANewProjectIsReadyOnceItsSettingsAreSavedAndEachDocumentKeepsItsSeatLocation()
         {
+            var seatProperties = new SeatPropertiesPageViewModel();
+            var seatTypes = new SeatTypePropertiesPageViewModel();
             Document ready = AddInSession.Open();
             SeatLocationPageViewModel readyLocation = SeatLocationPageViewModel.CurrentViewModel;
             Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
-            RevitDocuments.Change(ready, () => RevitProjectSettings.Instance.SaveSettingsToDocument(ready));
+            Assert.False(MainPageViewModel.CurrentViewModel.ControlEnabled);
 
-            AddInSession.Open();
+            RevitDocuments.Change(ready, () =>
+            {
+                MainSettingsWindowViewModel.Instance.NamingConventions.VenueDefaultName = "Hall";
+                MainSettingsWindowViewModel.Instance.OkCommand.Execute(null);
+            });
+            MainPageViewModel.Refresh(true);
+
+            Assert.True(MainPageViewModel.CurrentViewModel.ControlEnabled);
+            Venue venue = Assert.Single(readyLocation.VenueItems);
+            Assert.StartsWith("Hall-", venue.Description);
+            EditAndOk(ready, new OpenPlanAreaDialog(), "PlanAreaDialogOptionOk", Enumerable.Empty<ListItem>(), list =>
+            {
+                list.SelectedComboboxItem = new ListItem(venue.Description, venue.Id, false);
+                Edit(list, -1, list.AddCommand, "Stalls");
+            });
+            Assert.Contains(readyLocation.PlanAreaItems, a => a.Description == "Stalls");
+            Assert.Equal("Focus Point-1", Assert.Single(seatProperties.FocusPointItems).Name);
+            Assert.Equal(new[] { "Seat 18in", "Seat 20in", "Seat 22in" }, seatTypes.SeatTypeItems.Where(t => t.Family.Document == ready).Select(t => t.TypeName));
+
+            Document other = AddInSession.Open();
             Assert.False(MainPageViewModel.CurrentViewModel.ControlEnabled);
             Assert.NotSame(readyLocation, SeatLocationPageViewModel.CurrentViewModel);
+            RevitDocuments.Change(other, () => MainSettingsWindowViewModel.Instance.OkCommand.Execute(null));
+            Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
+            Assert.True(MainPageViewModel.CurrentViewModel.ControlEnabled);
 
             AddInSession.UiApp.OpenDocument(ready);
-            Assert.True(MainPageViewModel.CurrentViewModel.ControlEnabled);
             Assert.Same(readyLocation, SeatLocationPageViewModel.CurrentViewModel);
             ProjectSettings.Instance.Initialize(false);
         }

@@ -14,6 +14,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
     public class SeatPropertiesPageViewModel : BaseViewModel
     {
         private static SeatPropertiesPageViewModel _currentViewModel;
+        private ObservableCollection<SeatFamily> _seatFamilyItems;
+        private SeatFamily _selectedSeatFamily;
         private ObservableCollection<FocusPoint> _focusPointItems;
         private FocusPoint _selectedFocusPoint;
         private string _seatTypeString;
@@ -23,14 +25,42 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// </summary>
         public static SeatPropertiesPageViewModel CurrentViewModel => _currentViewModel;
 
+        public ObservableCollection<PlanCalcData> PlanCalcItems { get; } = PlanCalcData.Populate();
         public PlanCalcData SelectedPlanCalc { get; set; }
+        public IList<SortOrderData> SortOrderItems { get; } = Enum.GetValues(typeof(SortOrder)).Cast<SortOrder>().Select(x => new SortOrderData { Order = x }).ToList();
         public SortOrderData SelectedSortOrder { get; set; }
+        public IList<RowParityData> RowParityItems { get; } = Enum.GetValues(typeof(RowParity)).Cast<RowParity>().Select(x => new RowParityData { Parity = x }).ToList();
         public RowParityData SelectedRowParity { get; set; }
         public bool StaggerRows { get; set; }
+        public ObservableCollection<RowElevationData> RowElevationItems { get; } = RowElevationData.Populate();
         public RowElevationData SelectedRowElevation { get; set; }
+        public ObservableCollection<FloorDirectionData> FloorDirectionItems { get; } = FloorDirectionData.Populate();
         public FloorDirectionData SelectedFloorDirection { get; set; }
-        public SeatFamily SelectedSeatFamily { get; set; }
         public double AddGapLength { get; set; }
+
+        public ObservableCollection<SeatFamily> SeatFamilyItems
+        {
+            get => _seatFamilyItems;
+            set
+            {
+                _seatFamilyItems = value;
+                OnPropertyChanged("SeatFamilyItems");
+            }
+        }
+
+        /// <summary>
+        /// The seat type page lists the types of the family selected here.
+        /// </summary>
+        public SeatFamily SelectedSeatFamily
+        {
+            get => _selectedSeatFamily;
+            set
+            {
+                _selectedSeatFamily = value;
+                SeatTypePropertiesPageViewModel.UpdateSeatTypeItems();
+                OnPropertyChanged("SelectedSeatFamily");
+            }
+        }
 
         public ObservableCollection<FocusPoint> FocusPointItems
         {
@@ -70,11 +100,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void PopulateProperties()
         {
-            SelectedPlanCalc = PlanCalcData.GetDefault(PlanCalcData.Populate());
-            SelectedSortOrder = new SortOrderData { Order = UserSettings.Instance.DefaultSortOrder };
-            SelectedRowParity = new RowParityData { Parity = UserSettings.Instance.DefaultRowParity };
-            SelectedRowElevation = RowElevationData.GetDefault(RowElevationData.Populate());
-            SelectedFloorDirection = FloorDirectionData.GetDefault(FloorDirectionData.Populate());
+            SelectedPlanCalc = PlanCalcData.GetDefault(PlanCalcItems);
+            SelectedSortOrder = SortOrderItems.First(x => x.Order == UserSettings.Instance.DefaultSortOrder);
+            SelectedRowParity = RowParityItems.First(x => x.Parity == UserSettings.Instance.DefaultRowParity);
+            SelectedRowElevation = RowElevationData.GetDefault(RowElevationItems);
+            SelectedFloorDirection = FloorDirectionData.GetDefault(FloorDirectionItems);
             AddGapLength = UserSettings.Instance.DefaultChairGap;
             PopulateDocumentData();
             // An empty name tells a bound view that every property changed.
@@ -86,22 +116,23 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// </summary>
         private void PopulateDocumentData()
         {
-            var families = SeatFamily.GetSeatFamiliesFromDocument(RevitDocument.CurrentDocument, true);
-            SelectedSeatFamily = families?.FirstOrDefault(x => x.FamilyName == SelectedSeatFamily?.FamilyName)
-                                 ?? families?.FirstOrDefault();
+            SeatFamilyItems = SeatFamily.GetSeatFamiliesFromDocument(RevitDocument.CurrentDocument, true);
+            SelectedSeatFamily = SeatFamilyItems?.FirstOrDefault(x => x.FamilyName == SelectedSeatFamily?.FamilyName)
+                                 ?? SeatFamilyItems?.FirstOrDefault();
             PopulateFocusPoints(SelectedFocusPoint?.Name);
             UpdateSeatTypeString();
         }
 
         /// <summary>
-        /// Lists the focus points of the selected venue (all of them when no venue is selected)
-        /// and selects the one named, else the first.
+        /// Lists the focus points of the selected venue (all of them when no venue is selected),
+        /// with those placed before the project had a venue, and selects the one named, else the
+        /// first.
         /// </summary>
         private void PopulateFocusPoints(string name)
         {
             var venue = SeatLocationPageViewModel.CurrentViewModel.SelectedVenue;
             var items = FocusPoint.GetFocusPointsFromDocument(RevitDocument.CurrentDocument)?
-                .Where(x => venue == null || x.Venue?.Id == venue.Id);
+                .Where(x => venue == null || x.Venue == null || x.Venue.Id == venue.Id);
             FocusPointItems = new ObservableCollection<FocusPoint>(items ?? Enumerable.Empty<FocusPoint>());
             SelectedFocusPoint = FocusPointItems.FirstOrDefault(x => x.Name == name) ?? FocusPointItems.FirstOrDefault();
         }

@@ -7,18 +7,27 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 {
     /// <summary>
     /// The seat type page of the main pane: the types of the seat family selected on the seat
-    /// properties page, each with its check box.
+    /// properties page (in the current document), each with its check box.
     /// </summary>
     public class SeatTypePropertiesPageViewModel : BaseViewModel
     {
         private static SeatTypePropertiesPageViewModel _currentViewModel;
+        private ObservableCollection<SeatFamilyTypeData> _seatTypeItems;
 
         /// <summary>
         /// The page created last; null until the pane creates one.
         /// </summary>
         public static SeatTypePropertiesPageViewModel CurrentViewModel => _currentViewModel;
 
-        public ObservableCollection<SeatFamilyTypeData> SeatTypeItems { get; }
+        public ObservableCollection<SeatFamilyTypeData> SeatTypeItems
+        {
+            get => _seatTypeItems;
+            set
+            {
+                _seatTypeItems = value;
+                OnPropertyChanged("SeatTypeItems");
+            }
+        }
 
         /// <summary>
         /// The checked types; null when none is checked.
@@ -35,7 +44,14 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         public SeatTypePropertiesPageViewModel()
         {
             _currentViewModel = this;
-            SeatTypeItems = SeatFamilyTypeData.GetSeatTypes(SeatPropertiesPageViewModel.CurrentViewModel?.SelectedSeatFamily);
+            UpdateSeatTypeItems();
+        }
+
+        public static void UpdateSeatTypeItems()
+        {
+            if (_currentViewModel == null)
+                return;
+            _currentViewModel.SeatTypeItems = SeatFamilyTypeData.GetSeatTypes(SeatPropertiesPageViewModel.CurrentViewModel?.SelectedSeatFamily);
             SeatPropertiesPageViewModel.UpdateSeatTypeString();
         }
     }
