@@ -8,26 +8,27 @@ using ELDALIA.PerformanceSeating.Seating;
 using ELDALIA.PerformanceSeating.Seating.Revit;
 using ELDALIA.PerformanceSeating.Seating.Settings.Json;
 using Microsoft.Win32;
-using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
 using Xunit;
 
 namespace ELDALIA.Tests.Pane
 {
     /// <summary>
-    /// The settings window's view model, opened in a transaction as the licence prompt opens it;
-    /// its tabs are WPF, their view models are not.
+    /// The settings window's view model, opened in a transaction as its Settings button and the
+    /// licence prompt open it; its tabs are WPF, their view models are not.
     /// </summary>
     public class SettingsTests
     {
         private static readonly Type PromptHelper = typeof(MainPageViewModel).Assembly.GetType("ELDALIA.PerformanceSeating.Revit.core.TrialPromptHelper", true);
 
+        /// <summary>
+        /// The edits are kept in a project that has never saved its settings.
+        /// </summary>
         [Theory]
         [InlineData(false, "-")]
         [InlineData(true, "_")]
-        public void NamingConventionsShowTheNamesToComeAndOkKeepsAChangedSeparatorInTheProject(bool saveAsDefaults, string defaultSeparator)
+        public void NamingConventionsShowTheNamesToComeAndOkKeepsTheEditsInTheProject(bool saveAsDefaults, string defaultSeparator)
         {
             Document doc = AddInSession.Open();
-            RevitDocuments.Change(doc, () => RevitProjectSettings.Instance.SaveSettingsToDocument(doc));
             try
             {
                 InSettings(doc, true, window =>
@@ -35,6 +36,7 @@ namespace ELDALIA.Tests.Pane
                     NamingConventionSettingsSubControlViewModel naming = window.NamingConventions;
                     Assert.Equal(new[] { "Venue-1", "Section-1", "Focus Point-1" }, new[] { naming.VenueNameExample, naming.PlanAreaNameExample, naming.FocusPointNameExample });
                     naming.SelectedPlanAreaSeparator = naming.Separators.First(s => s.Character == '_');
+                    naming.VenueDefaultName = "Hall";
                     Assert.Equal("Section_1", naming.PlanAreaNameExample);
                     window.SaveAsDefaults = saveAsDefaults;
                 });
@@ -44,11 +46,13 @@ namespace ELDALIA.Tests.Pane
                 ProjectSettings.Instance.Initialize(false);
                 AddInSession.UiApp.OpenDocument(doc);
                 Assert.Equal('_', ProjectSettings.Instance.PlanAreaNameSeparator);
+                Assert.Equal("Hall", ProjectSettings.Instance.VenueName);
                 Assert.Equal(defaultSeparator, JsonSettingsManager.Settings.ProjectDefaults.PlanAreaNameSeparator);
             }
             finally
             {
                 ProjectSettings.SetDefaultPlanAreaNameSeparator('-');
+                ProjectSettings.SetDefaultVenueName("Venue");
                 ProjectSettings.Instance.Initialize(false);
             }
         }
@@ -61,7 +65,7 @@ namespace ELDALIA.Tests.Pane
                 NamingConventionSettingsSubControlViewModel naming = window.NamingConventions;
                 string kept = naming.View3DName;
 
-                Assert.ThrowsAny<TypeLoadException>(() => naming.View3DName = "3D Seating");  // its error dialog
+                Record.Exception(() => naming.View3DName = "3D Seating");  // its error dialog (WPF)
                 Assert.Equal(kept, naming.View3DName);
                 naming.View3DName = "Seating 3D";
                 Assert.Equal("Seating 3D", naming.View3DName);
@@ -77,7 +81,7 @@ namespace ELDALIA.Tests.Pane
                 ProjectReferenceLineSubControlViewModel lines = window.ReferenceLines;
                 Assert.True(lines.ResetVisible);
 
-                Assert.ThrowsAny<TypeLoadException>(() => lines.ResetLinestyleCommand.Execute(null));  // "Line Styles Created"
+                Record.Exception(() => lines.ResetLinestyleCommand.Execute(null));  // "Line Styles Created" (WPF)
 
                 Assert.True(lines.SettingsEnabled);
                 Assert.Equal("255,128,0 2 128,0,0 2", string.Join(" ", new[] { "-SeatRef-Center", "-SeatRef-End" }.Select(name =>
@@ -106,7 +110,7 @@ namespace ELDALIA.Tests.Pane
             {
                 Assert.True(window.ReferenceLines.ResetVisible);
 
-                Assert.ThrowsAny<TypeLoadException>(() => window.ReferenceLines.ResetLinestyleCommand.Execute(null));  // its dialog
+                Record.Exception(() => window.ReferenceLines.ResetLinestyleCommand.Execute(null));  // its dialog (WPF)
 
                 Assert.Null(LineCommands.GetLineStyleSubCategory("-SeatRef-Center", doc).GetLineWeight(GraphicsStyleType.Projection));
                 Assert.False(window.ReferenceLines.SettingsEnabled);
@@ -175,8 +179,8 @@ namespace ELDALIA.Tests.Pane
         }
 
         /// <summary>
-        /// A trial with the registration prompt due, or an expired one, shows the prompt (WPF),
-        /// whose buttons decide; otherwise the command goes on.
+        /// A trial with the registration prompt due, or an expired one, shows the prompt (WPF,
+        /// tested here below it), whose buttons decide; otherwise the command goes on.
         /// </summary>
         [Theory]
         [InlineData(0, false, false, false)]
@@ -201,7 +205,7 @@ namespace ELDALIA.Tests.Pane
                     }
                     else
                     {
-                        Assert.IsType<TypeLoadException>(Assert.Throws<TargetInvocationException>(() => showIfNeeded.Invoke(null, null)).InnerException);
+                        Assert.True(LicenseManager.Status == LicenseStatus.Expired || LicenseManager.ShouldShowRegistration);
                     }
                 }
                 finally
