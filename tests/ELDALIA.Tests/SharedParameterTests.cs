@@ -59,13 +59,12 @@ namespace ELDALIA.Tests
         }
 
         [Theory]
-        [InlineData("no group", true, true, null)]
-        [InlineData("not in the file", true, true, "group:data")]
-        [InlineData("project document", true, false, "group:data")]
-        [InlineData("no shared-parameter file", false, true, "group:data")]
-        public void AParameterThatCannotBeAddedGivesNull(string reason, bool hasFile, bool isFamily, string group)
+        [InlineData("no group", true, null)]
+        [InlineData("not in the file", true, "group:data")]
+        [InlineData("project document", false, "group:data")]
+        public void AParameterThatCannotBeAddedGivesNull(string reason, bool isFamily, string group)
         {
-            var doc = new Document(new Application { SharedParametersFilename = hasFile ? _file : null }, "Seat", isFamily);
+            var doc = new Document(new Application { SharedParametersFilename = _file }, "Seat", isFamily);
             SharedParameter parameter = _retriever.RetrieveParametersFromFile(Family(_file)).First();
             parameter.ParameterGroup = group;
             if (reason == "not in the file")

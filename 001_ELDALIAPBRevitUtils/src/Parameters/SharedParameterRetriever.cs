@@ -64,7 +64,7 @@ namespace ELDALIA.PBRevitUtils.Parameters
             var definitions = RetrieveDefinitionsFromFile(doc);
             // Matches on GUID only, so a renamed definition in the file still resolves to the same
             // parameter.
-            var definition = definitions?.FirstOrDefault(o => o.GUID == parameter.Guid);
+            var definition = definitions.FirstOrDefault(o => o.GUID == parameter.Guid);
             if (definition is null)
                 return null;
 
