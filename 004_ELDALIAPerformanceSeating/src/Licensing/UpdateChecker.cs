@@ -184,8 +184,6 @@ public static class UpdateChecker
         LatestNotesUrl = root.TryGetProperty("notes_url", out var n) && n.ValueKind == JsonValueKind.String
             ? n.GetString() : null;
 
-        // The fetch is complete here; IsUpdateAvailable reads false until it is marked so.
-        CheckCompleted = true;
         PBLogger.LogCommands.LogInfo($"UpdateChecker: latest={LatestVersion}, current={CurrentVersion}, updateAvailable={IsUpdateAvailable}");
     }
 }
