@@ -71,11 +71,10 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 return;
             }
 
-            // A batch sharing no ids with the tracked siblings is a new user edit, so both sets
-            // start over; a partial overlap keeps them.
+            // A batch sharing no ids with the tracked siblings is a new user edit, so the sibling
+            // set starts over; a partial overlap keeps it.
             if (_processedSiblingIds.Count > 0 && !modifiedIds.Any(id => _processedSiblingIds.Contains(id)))
             {
-                _processedRowReferences.Clear();
                 _processedSiblingIds.Clear();
             }
 
