@@ -12,8 +12,15 @@ namespace ELDALIA.PerformanceSeating.Revit.core
     /// point family from the add-in folders when the project lacks it. The focus point updater
     /// names the new point as the transaction commits.
     /// </summary>
-    public abstract class CreateFocusPointCommand(FocusPointTypeColor color) : ToolCommand
+    public abstract class CreateFocusPointCommand : ToolCommand
     {
+        private readonly FocusPointTypeColor _color;
+
+        protected CreateFocusPointCommand(FocusPointTypeColor color)
+        {
+            _color = color;
+        }
+
         protected override Result Run(UIDocument uiDoc)
         {
             Document doc = uiDoc.Document;
@@ -45,7 +52,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     return Result.Failed;
                 }
 
-                FamilySymbol symbol = FocusPointFamilyType.GetFocusPointFamilyType(doc, color).Symbol;
+                FamilySymbol symbol = FocusPointFamilyType.GetFocusPointFamilyType(doc, _color).Symbol;
                 if (!symbol.IsActive)
                 {
                     symbol.Activate();
@@ -61,43 +68,59 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         }
     }
 
-    public class CreateBlueFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Blue)
+    public class CreateBlueFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateBlueFocusPointCommand() : base(FocusPointTypeColor.Blue) { }
+
         public static string GetPath() => typeof(CreateBlueFocusPointCommand).FullName;
     }
 
-    public class CreateCyanFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Cyan)
+    public class CreateCyanFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateCyanFocusPointCommand() : base(FocusPointTypeColor.Cyan) { }
+
         public static string GetPath() => typeof(CreateCyanFocusPointCommand).FullName;
     }
 
-    public class CreateGreenFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Green)
+    public class CreateGreenFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateGreenFocusPointCommand() : base(FocusPointTypeColor.Green) { }
+
         public static string GetPath() => typeof(CreateGreenFocusPointCommand).FullName;
     }
 
-    public class CreateMagentaFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Magenta)
+    public class CreateMagentaFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateMagentaFocusPointCommand() : base(FocusPointTypeColor.Magenta) { }
+
         public static string GetPath() => typeof(CreateMagentaFocusPointCommand).FullName;
     }
 
-    public class CreateOrangeFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Orange)
+    public class CreateOrangeFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateOrangeFocusPointCommand() : base(FocusPointTypeColor.Orange) { }
+
         public static string GetPath() => typeof(CreateOrangeFocusPointCommand).FullName;
     }
 
-    public class CreateRedFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Red)
+    public class CreateRedFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateRedFocusPointCommand() : base(FocusPointTypeColor.Red) { }
+
         public static string GetPath() => typeof(CreateRedFocusPointCommand).FullName;
     }
 
-    public class CreateVioletFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Violet)
+    public class CreateVioletFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateVioletFocusPointCommand() : base(FocusPointTypeColor.Violet) { }
+
         public static string GetPath() => typeof(CreateVioletFocusPointCommand).FullName;
     }
 
-    public class CreateYellowFocusPointCommand() : CreateFocusPointCommand(FocusPointTypeColor.Yellow)
+    public class CreateYellowFocusPointCommand : CreateFocusPointCommand
     {
+        public CreateYellowFocusPointCommand() : base(FocusPointTypeColor.Yellow) { }
+
         public static string GetPath() => typeof(CreateYellowFocusPointCommand).FullName;
     }
 }

@@ -10,8 +10,15 @@ namespace ELDALIA.PerformanceSeating.Revit.core
     /// first, in the centre or end row reference line style of the project settings. The line
     /// style is made from the project settings when the project lacks it.
     /// </summary>
-    public abstract class PlaceReferenceCommand(bool center) : ToolCommand
+    public abstract class PlaceReferenceCommand : ToolCommand
     {
+        private readonly bool _center;
+
+        protected PlaceReferenceCommand(bool center)
+        {
+            _center = center;
+        }
+
         protected override Result Run(UIDocument uiDoc)
         {
             Document doc = uiDoc.Document;
@@ -22,11 +29,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             using (Transaction trans = new Transaction(doc, "Place Row Reference"))
             {
                 trans.Start();
-                LineCommands.CreateLineCategory(center ? settings.LineStyleCenterName : settings.LineStyleEndName,
-                    center ? settings.LineStyleCenterColor : settings.LineStyleEndColor,
-                    center ? settings.CenterLineStyleWeight : settings.EndLineStyleWeight,
+                LineCommands.CreateLineCategory(_center ? settings.LineStyleCenterName : settings.LineStyleEndName,
+                    _center ? settings.LineStyleCenterColor : settings.LineStyleEndColor,
+                    _center ? settings.CenterLineStyleWeight : settings.EndLineStyleWeight,
                     settings.LineStyleType, doc);
-                Category style = center ? RowReferenceCurve.GetCenterReferenceCategory(doc) : RowReferenceCurve.GetEndReferenceCategory(doc);
+                Category style = _center ? RowReferenceCurve.GetCenterReferenceCategory(doc) : RowReferenceCurve.GetEndReferenceCategory(doc);
                 SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, start));
                 ModelCurve curve = doc.Create.NewModelCurve(Line.CreateBound(start, new XYZ(end.X, end.Y, start.Z)), plane);
                 curve.LineStyle = style.GetGraphicsStyle(GraphicsStyleType.Projection);
@@ -37,13 +44,17 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         }
     }
 
-    public class PlaceReferenceCenterCommand() : PlaceReferenceCommand(true)
+    public class PlaceReferenceCenterCommand : PlaceReferenceCommand
     {
+        public PlaceReferenceCenterCommand() : base(true) { }
+
         public static string GetPath() => typeof(PlaceReferenceCenterCommand).FullName;
     }
 
-    public class PlaceReferenceEndCommand() : PlaceReferenceCommand(false)
+    public class PlaceReferenceEndCommand : PlaceReferenceCommand
     {
+        public PlaceReferenceEndCommand() : base(false) { }
+
         public static string GetPath() => typeof(PlaceReferenceEndCommand).FullName;
     }
 }
