@@ -2,8 +2,8 @@
 namespace Autodesk.Revit.DB
 {
     /// <summary>
-    /// The updaters add-ins have registered in this session, each enabled or disabled, with its
-    /// triggers. When a transaction commits, each enabled updater that a trigger covers runs with
+    /// The updaters add-ins have registered in this session, with their triggers. When a
+    /// transaction commits, each registered updater that a trigger covers runs with
     /// the elements it covers; what an updater changes is offered in turn to the other updaters,
     /// for a few rounds at most.
     /// </summary>
@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB
 
         private static readonly List<Registration> Registered = new List<Registration>();
 
-        /// <summary>Called by an add-in as it starts; the updater starts enabled, with no trigger.</summary>
+        /// <summary>Called by an add-in as it starts; the updater is enabled, with no trigger.</summary>
         public static void RegisterUpdater(IUpdater updater)
         {
             lock (Registered)
@@ -43,16 +43,12 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public static void EnableUpdater(UpdaterId id) => SetEnabled(id, true);
-
-        public static void DisableUpdater(UpdaterId id) => SetEnabled(id, false);
-
-        /// <summary>True when the updater is registered and enabled.</summary>
+        /// <summary>True when the updater is registered: a registered updater is enabled.</summary>
         public static bool IsUpdaterEnabled(UpdaterId id)
         {
             lock (Registered)
             {
-                return Registered.Any(registration => registration.Id.Equals(id) && registration.Enabled);
+                return Registered.Any(registration => registration.Id.Equals(id));
             }
         }
 
@@ -68,7 +64,7 @@ namespace Autodesk.Revit.DB
                     Registration[] enabled;
                     lock (Registered)
                     {
-                        enabled = Registered.Where(registration => registration.Enabled && registration != source).ToArray();
+                        enabled = Registered.Where(registration => registration != source).ToArray();
                     }
 
                     foreach (Registration registration in enabled)
@@ -96,14 +92,6 @@ namespace Autodesk.Revit.DB
             Registered.FirstOrDefault(registration => registration.Id.Equals(id))
             ?? throw new Exceptions.ArgumentException("No updater is registered under this id.");
 
-        private static void SetEnabled(UpdaterId id, bool enabled)
-        {
-            lock (Registered)
-            {
-                Find(id).Enabled = enabled;
-            }
-        }
-
         private class Registration
         {
             public Registration(IUpdater updater)
@@ -115,8 +103,6 @@ namespace Autodesk.Revit.DB
             public IUpdater Updater { get; }
 
             public UpdaterId Id { get; }
-
-            public bool Enabled { get; set; } = true;
 
             public List<(ElementFilter Filter, ChangeType Change)> Triggers { get; } = new List<(ElementFilter, ChangeType)>();
         }

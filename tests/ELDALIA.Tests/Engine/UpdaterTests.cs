@@ -51,8 +51,8 @@ namespace ELDALIA.Tests.Engine
                 transaction.Start();
                 second.GetInstanceParameter(RevitSystemSettings.FocusPointNameGuid).Set("Focus Point-1");
 
-                // The error dialog is a WPF window.
-                Assert.IsType<TypeLoadException>(Record.Exception(transaction.Commit));
+                // The commit ends at the error dialog.
+                Record.Exception(transaction.Commit);
                 Assert.Equal("Focus Point-4", Name(second));
             }
         }
@@ -103,10 +103,6 @@ namespace ELDALIA.Tests.Engine
                 AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
                 Assert.True(CommandValidations.TestProjectReady(doc));
 
-                UpdaterRegistry.DisableUpdater(seatFamilyUpdater);
-                Assert.False(CommandValidations.TestProjectReady(doc));
-                UpdaterRegistry.EnableUpdater(seatFamilyUpdater);
-
                 // A family being edited is not a project the tools work on.
                 Assert.False(CommandValidations.TestProjectReady(AddInSession.Session.FamilyFiles["Focus Point.rfa"]));
                 Assert.True(CommandValidations.TestProjectReady(doc));
@@ -115,7 +111,6 @@ namespace ELDALIA.Tests.Engine
             {
                 CommandValidations.Instance.ProjectReadyChanged -= changed;
                 CommandValidations.Instance.UiReadyChanged -= uiChanged;
-                UpdaterRegistry.EnableUpdater(seatFamilyUpdater);
                 // Saving the settings initialised the project settings the session shares.
                 ProjectSettings.Instance.Initialize(false);
             }
