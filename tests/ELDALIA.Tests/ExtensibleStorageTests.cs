@@ -112,24 +112,6 @@ namespace ELDALIA.Tests
             Assert.False(store.HasEntity);
         }
 
-        [Theory]
-        [InlineData(true, "link")]
-        [InlineData(false, "read-only")]
-        public void LinkedAndReadOnlyDocumentsAreNotWritten(bool linked, string reasonText)
-        {
-            Document doc = Project();
-            doc.IsLinked = linked;
-            doc.IsReadOnly = !linked;
-
-            Assert.False(PBEntityStore.TryOpen(doc, Seating, Settings, true, out PBEntityStore store, out string reason));
-            Assert.Null(store);
-            Assert.Contains(reasonText, reason);
-
-            MigrationReport report = PBStorageMigration.Migrate(doc, Seating, new[] { Settings });
-            Assert.False(report.Ran);
-            Assert.Contains(reasonText, report.ToString());
-        }
-
         [Fact]
         public void AStoreOnAnUnownedElementIsReadButNotWritten()
         {

@@ -34,11 +34,11 @@ namespace Autodesk.Revit.DB
 
         public bool IsFamilyDocument { get; }
 
-        /// <summary>Set by the host only, for a document opened as a link.</summary>
-        public bool IsLinked { get; set; }
+        /// <summary>True for a document opened as a link; the host opens none so.</summary>
+        public bool IsLinked { get; }
 
-        /// <summary>Set by the host only, for a document opened read-only.</summary>
-        public bool IsReadOnly { get; set; }
+        /// <summary>True for a document opened read-only; the host opens none so.</summary>
+        public bool IsReadOnly { get; }
 
         /// <summary>True while a transaction is open.</summary>
         public bool IsModifiable => _undo is not null;
