@@ -11,8 +11,8 @@ namespace Autodesk.Revit.ApplicationServices
     /// </summary>
     public class Application
     {
-        /// <summary>The shared-parameter file the user chose; set by the host.</summary>
-        public string SharedParametersFilename { get; set; }
+        /// <summary>The shared-parameter file the user chose; the host chooses none.</summary>
+        public string SharedParametersFilename { get; }
 
         /// <summary>Host only: the build of Revit the host stands for.</summary>
         public string VersionBuild { get; set; }
