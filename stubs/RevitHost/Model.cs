@@ -9,8 +9,9 @@ namespace RevitHost
 {
     /// <summary>
     /// A model as a small JSON file: its family files (parameters with their shared GUIDs, types
-    /// with their values; "loaded" ones are in the project), its plan view and the family
-    /// instances placed in it, each with a key that actions name it by.
+    /// with their values; "loaded" ones are in the project), its plan view, the reference planes
+    /// drawn in it (named, from one end to the other) and the family instances placed in it, each
+    /// with a key that actions name it by.
     /// </summary>
     internal class Model
     {
@@ -79,6 +80,13 @@ namespace RevitHost
                 View view = View.Create(doc, plan.GetProperty("name").GetString());
                 view.SketchPlane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, plan.GetProperty("elevation").GetDouble())));
                 doc.ActiveView = view;
+
+                foreach (JsonElement plane in _root.TryGetProperty("planes", out JsonElement planes) ? planes.EnumerateArray().ToList() : new List<JsonElement>())
+                {
+                    ReferencePlane referencePlane = doc.Create.NewReferencePlane(Point(plane.GetProperty("from")), Point(plane.GetProperty("to")), XYZ.BasisZ, view);
+                    referencePlane.Name = plane.GetProperty("name").GetString();
+                    Keys[referencePlane.Name] = referencePlane.Id;
+                }
 
                 foreach (JsonElement element in _root.GetProperty("elements").EnumerateArray())
                 {

@@ -41,8 +41,8 @@ namespace Autodesk.Revit.Creation
         }
 
         /// <summary>
-        /// Adds a reference plane through the line from the bubble end to the free end, standing
-        /// along the cut vector; the view is where the user draws it.
+        /// Host only: adds a reference plane of the model, through the line from the bubble end to
+        /// the free end, standing along the cut vector; the view is where the user drew it.
         /// </summary>
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView)
         {

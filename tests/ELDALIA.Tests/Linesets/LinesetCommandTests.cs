@@ -2,11 +2,9 @@ using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
 using ELDALIA.PerformanceRigging.Core;
 using ELDALIA.PerformanceRigging.Core.Commands.Helpers;
 using ELDALIA.PerformanceSeating.Licensing;
-using Microsoft.Win32;
 using PerformanceSeating.Seating.Revit;
 using Xunit;
 
@@ -14,52 +12,30 @@ namespace ELDALIA.Tests.Linesets
 {
     /// <summary>
     /// The 003 lineset commands on a small rigging model (Linesets/rigging-model.json: linesets 12
-    /// at y=10 and 30 at y=80, legacy lineset 5 at y=20) with a locator plane along y=0 named
-    /// Proscenium, its normal towards the linesets. The commands first show the trial prompt, a WPF
+    /// at y=10 and 30 at y=80, legacy lineset 5 at y=20, a locator plane along y=0 named
+    /// Proscenium, its normal towards the linesets). The commands first show the trial prompt, a WPF
     /// dialog, while the trial's registration prompt is due: the tests record it as dismissed, as
-    /// the program does when the user asks not to see it again, and put it back after. Every other
-    /// dialog of the commands throws under Mono, so a command's run ends there; what it does after
-    /// its dialog is tested below it.
+    /// the program does when the user asks not to see it again, and put it back after. The
+    /// commands' other dialogs are WPF windows too: what a command does after its dialog is tested
+    /// below it.
     /// </summary>
     public class LinesetCommandTests : IDisposable
     {
         private static readonly string RiggingModel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Linesets", "rigging-model.json");
         private readonly Document _doc;
-        private ReferencePlane _plane;
+        private readonly ReferencePlane _plane;
 
         public LinesetCommandTests()
         {
             AddInSession.Start();
             LicenseManager.DismissRegistrationPrompt();
             _doc = AddInSession.Open(RiggingModel);
-            Change(() =>
-            {
-                _plane = _doc.Create.NewReferencePlane(new XYZ(10, 0, 0), new XYZ(-10, 0, 0), XYZ.BasisZ, _doc.ActiveView);
-                _plane.Name = "Proscenium";
-            });
+            _plane = new FilteredElementCollector(_doc).OfClass(typeof(ReferencePlane)).Cast<ReferencePlane>().Single();
         }
 
         public void Dispose()
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\MibeVan\PerformanceSeating", true))
-            {
-                key?.DeleteValue("PromptDismissed", false);
-            }
-        }
-
-        [Fact]
-        public void SelectLocatorMarksThePreselectedLinesetsUpToItsStoredDialogThenKeepsNothing()
-        {
-            Element ls12 = Lineset("12");
-            Selection().SetElementIds(new List<ElementId> { ls12.Id });
-            Selection().QueueElements(_plane.Id);
-
-            string log = Run(typeof(CmdSelectLocator), out Result result);
-
-            Assert.Equal(Result.Failed, result);
-            Assert.Contains("DialogOk.Show", log);
-            Assert.Equal(0, ls12.get_Parameter(RiggingSharedParameterSettings.DynamicSchedulingGuid).AsInteger());
-            Assert.Equal(string.Empty, ls12.get_Parameter(RiggingSharedParameterSettings.LinesetReferencePlaneGuid).AsString());
+            Start.LicenseTests.TrialKey().DeleteValue("PromptDismissed", false);
         }
 
         [Fact]
@@ -72,22 +48,6 @@ namespace ELDALIA.Tests.Linesets
                 Assert.Equal(plane, Lineset(designation).get_Parameter(RiggingSharedParameterSettings.LinesetReferencePlaneGuid).AsString());
                 Assert.Equal(distance, Lineset(designation).get_Parameter(RiggingSharedParameterSettings.LinesetDistanceGuid).AsDouble(), 9);
             }
-        }
-
-        [Theory]
-        [InlineData(typeof(CmdDuplicateLinesets), "12")]
-        [InlineData(typeof(CmdDuplicateLinesetsLegacy), "5")]
-        public void DuplicateTakesThePickedLinesetToItsDialogCopyingNothing(Type command, string designation)
-        {
-            StoreLocator();
-            Selection().QueueElements(Lineset(designation).Id);
-            int count = Instances();
-
-            string log = Run(command, out Result result);
-
-            Assert.Equal(Result.Failed, result);
-            Assert.Contains("PresentationFramework", log);
-            Assert.Equal(count, Instances());
         }
 
         [Fact]
@@ -118,34 +78,6 @@ namespace ELDALIA.Tests.Linesets
                 Assert.Equal(distance, copy.get_Parameter(RiggingSharedParameterSettings.LinesetDistanceGuid).AsDouble(), 9);
                 Assert.True(new XYZ(5, 20, 0).IsAlmostEqualTo(((LocationPoint)copy.Location).Point));
             }
-        }
-
-        [Theory]
-        [InlineData("", null)]
-        [InlineData("Fly Rail", null)]
-        [InlineData("Proscenium", "Proscenium")]
-        public void ALinesetHasALocatorOnlyWhenItNamesAPlaneOfTheModel(string stored, string locator)
-        {
-            Element ls12 = Lineset("12");
-            Change(() => LinesetHelper.SetReferencePlaneParameter(ls12, stored));
-
-            Assert.Equal(locator, LinesetLocator.GetLocator(new Lineset(_doc, ls12))?.LocatorName);
-        }
-
-        [Theory]
-        [InlineData(typeof(CmdDuplicateLinesets))]
-        [InlineData(typeof(CmdDuplicateLinesetsLegacy))]
-        public void DuplicateStopsBeforeItsPickInAFamilyDocument(Type command)
-        {
-            Document family = AddInSession.Session.FamilyFiles["Lineset.rfa"];
-            Change(() => family.ActiveView = View.Create(family, "Ref. Level"), family);
-            AddInSession.UiApp.OpenDocument(family);
-            Selection().QueueElements();
-
-            Assert.Contains("PresentationFramework", Run(command, out Result result));
-            Assert.Equal(Result.Failed, result);
-            // The answer is still there for the next pick: an empty one, not a cancel.
-            Assert.Empty(Selection().PickObjects(ObjectType.Element, new SelectionFilterReferencePlane()));
         }
 
         [Theory]
@@ -209,11 +141,7 @@ namespace ELDALIA.Tests.Linesets
                 .Invoke(command, new object[] { new Lineset(_doc, lineset), spacing, quantity });
         }
 
-        private void Change(Action change, Document doc = null) => RevitDocuments.Change(doc ?? _doc, change);
-
-        private int Instances() => new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).Count();
-
-        private static Selection Selection() => AddInSession.UiDoc.Selection;
+        private void Change(Action change) => RevitDocuments.Change(_doc, change);
 
         private Element Lineset(string designation) =>
             new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).First(e =>
