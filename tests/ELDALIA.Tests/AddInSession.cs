@@ -60,15 +60,13 @@ namespace ELDALIA.Tests
         internal static UIDocument UiDoc => new UIApplication(Session).ActiveUIDocument;
 
         /// <summary>Runs the command as the host runs a click, the points queued as its picks.</summary>
-        internal static Result Click(IExternalCommand command, params XYZ[] picks) => Click(command, out _, picks);
-
-        internal static Result Click(IExternalCommand command, out string message, params XYZ[] picks)
+        internal static Result Click(IExternalCommand command, params XYZ[] picks)
         {
             foreach (XYZ pick in picks)
             {
                 UiDoc.Selection.QueuePoint(pick);
             }
-            message = string.Empty;
+            string message = string.Empty;
             return command.Execute(new ExternalCommandData(new UIApplication(Session)), ref message, new ElementSet());
         }
     }

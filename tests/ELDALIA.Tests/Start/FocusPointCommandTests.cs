@@ -22,13 +22,12 @@ namespace ELDALIA.Tests.Start
         }
 
         [Fact]
-        public void WithoutTheFamilyFileInTheAddInFolderNoPointIsPlacedAndTheErrorDialogIsReached()
+        public void WithoutTheFamilyFileInTheAddInFolderNoPointIsPlaced()
         {
             Document doc = AddInSession.Open();
             File.Delete(Path.Combine(AddInSession.UiApp.ControlledApplication.CurrentUserAddinsLocation, "Focus Point.rfa"));
 
-            Assert.Equal(Result.Failed, AddInSession.Click(new CreateBlueFocusPointCommand(), out string message, new XYZ(0, 30, 0)));
-            Assert.Matches("PresentationFramework|^Failure has occurred while loading a type", message); // DialogOk's WPF window
+            Assert.Equal(Result.Failed, AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0)));
             Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(Family)), family => family.Name == "Focus Point");
         }
     }

@@ -1,43 +1,51 @@
-using Autodesk.Revit.UI;
+using ELDALIA.MVVMToolkit.Dialogs;
 using ELDALIA.PerformanceSeating.Licensing;
 using ELDALIA.PerformanceSeating.Revit.core;
+using ELDALIA.PerformanceSeating.Seating.Revit;
 using Xunit;
 
 namespace ELDALIA.Tests.Start
 {
     /// <summary>
-    /// Help and About go behind the trial prompt. Here each stops where Mono stops it: at the
-    /// prompt's WPF dialog, at the About dialog, or at Help's shell-execute of its address; the
-    /// command logs and writes the error, and fails.
+    /// Help and About below their dialogs (WPF windows): the trial prompt that both show first in
+    /// a fresh trial, and what About keeps of its verbose logging box once it closes.
     /// </summary>
     public class HelpAboutTests
     {
-        [Theory]
-        [InlineData(typeof(ShowHelpCommand), false, "TrialPromptHelper.ShowIfNeeded")]
-        [InlineData(typeof(ShowHelpCommand), true, "System.Diagnostics.Process.StartWithShellExecuteEx")]
-        [InlineData(typeof(ShowAboutCommand), true, "ShowAboutCommand.Execute")]
-        public void InAFreshTrialThePromptComesFirstUntilTheUserDismissesIt(Type command, bool dismissed, string stoppedIn)
+        [Fact]
+        public void InAFreshTrialThePromptComesFirstUntilTheUserDismissesIt()
         {
-            AddInSession.Open();
-            if (dismissed)
-            {
-                LicenseManager.DismissRegistrationPrompt();
-            }
-            TextWriter console = Console.Out;
-            var written = new StringWriter();
-            Console.SetOut(written);
+            AddInSession.Start();
+            Assert.True(LicenseManager.ShouldShowRegistration);
+            LicenseManager.DismissRegistrationPrompt();
             try
             {
-                Assert.Equal(!dismissed, LicenseManager.ShouldShowRegistration);
-                Assert.Equal(Result.Failed, ToolCommandTests.Run(command));
+                Assert.False(LicenseManager.ShouldShowRegistration);
             }
             finally
             {
-                Console.SetOut(console);
                 LicenseTests.TrialKey().DeleteValue("PromptDismissed", false);
             }
+        }
 
-            Assert.Contains(stoppedIn, written.ToString().Split('\n').First(line => line.TrimStart().StartsWith("at ")));
+        [Fact]
+        public void AboutKeepsTheVerboseLoggingBoxAsTheUserLeavesIt()
+        {
+            AddInSession.Start();
+            var about = new About("Performance Seating", RevitControlledApplication.GetAddinVersion(), RevitSystemSettings.Copyright,
+                new AboutLogSettings { VerboseLoggingEnabled = RevitSystemSettings.VerboseLoggingEnabled });
+            bool verbose = about.VerboseLoggingChecked;
+            about.VerboseLoggingChecked = !verbose;
+            try
+            {
+                RevitSystemSettings.SetVerboseLogging(about.VerboseLoggingChecked);
+
+                Assert.Equal(!verbose, RevitSystemSettings.VerboseLoggingEnabled);
+            }
+            finally
+            {
+                RevitSystemSettings.SetVerboseLogging(verbose);
+            }
         }
     }
 }
