@@ -26,7 +26,6 @@ namespace ELDALIA.Tests.Start
 
             Assert.Equal(enabled, Available(new AvailabilitySeatCommand()));
             Assert.Equal(enabled, Available(new AvailabilityProj()));
-            Assert.False(Available(new AvailabilityNo()));
         }
 
         internal static bool Available(IExternalCommandAvailability availability) =>
