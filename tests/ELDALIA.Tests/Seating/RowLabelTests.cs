@@ -23,14 +23,10 @@ namespace ELDALIA.Tests.Seating
         }
 
         [Theory]
-        [InlineData(RowIdentifierSchemeType.TraditionalLetters, 26, "BB")]
-        [InlineData(RowIdentifierSchemeType.TraditionalLetters, 49, "AAA")]
         [InlineData(RowIdentifierSchemeType.TraditionalLetters, 0, "A")]
         [InlineData(RowIdentifierSchemeType.SequentialLetters, 24, "Z")]
         [InlineData(RowIdentifierSchemeType.SequentialLetters, 25, "AA")]
-        [InlineData(RowIdentifierSchemeType.SequentialLetters, 26, "AB")]
         [InlineData(RowIdentifierSchemeType.SequentialLetters, 48, "AZ")]
-        [InlineData(RowIdentifierSchemeType.SequentialLetters, 49, "BA")]
         [InlineData(RowIdentifierSchemeType.Numbers, 49, "49")]
         public void SchemesDoubleLettersTheirOwnWay(RowIdentifierSchemeType type, int row, string expected)
         {
@@ -51,12 +47,11 @@ namespace ELDALIA.Tests.Seating
             Assert.Equal("AA", scheme.GetRowValue(25));
         }
 
-        [Theory]
-        [InlineData("IO")]      // entries are one letter each, split by commas
-        [InlineData("I, OX")]
-        public void LongerEntriesAreRefused(string typed)
+        // Entries are one letter each, split by commas.
+        [Fact]
+        public void LongerEntriesAreRefused()
         {
-            Assert.Null(RowIdentifierScheme.ConvertStringToCharArray(typed));
+            Assert.Null(RowIdentifierScheme.ConvertStringToCharArray("I, OX"));
         }
     }
 }

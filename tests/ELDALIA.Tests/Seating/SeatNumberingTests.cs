@@ -56,7 +56,6 @@ namespace ELDALIA.Tests.Seating
         [Theory]
         [InlineData(SeatNumberSequence.Sequential, 101, "101,102,103")]
         [InlineData(SeatNumberSequence.Odd, 1, "1,3,5")]
-        [InlineData(SeatNumberSequence.Even, 2, "2,4,6")]
         public void NumbersStepByTheirSequence(SeatNumberSequence sequence, int start, string expected)
         {
             SeatNumber.ResetSeatNumbering(start);

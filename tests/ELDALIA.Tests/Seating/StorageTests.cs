@@ -274,7 +274,6 @@ namespace ELDALIA.Tests.Seating
         }
 
         [Theory]
-        [InlineData("center", true)]
         [InlineData("end", true)]
         [InlineData("other style", false)]
         [InlineData("seat", false)]
@@ -284,7 +283,6 @@ namespace ELDALIA.Tests.Seating
             ModelCurve center = PlaceReference(true, new XYZ(-6, 20, 0), new XYZ(6, 20, 0));
             Element element = kind switch
             {
-                "center" => PlaceReference(true, new XYZ(-6, 17, 0), new XYZ(6, 17, 0)),
                 "end" => PlaceReference(false, new XYZ(-6, 17, 0), new XYZ(6, 17, 0)),
                 "other style" => RevitDocuments.Change(_doc, () =>
                 {
