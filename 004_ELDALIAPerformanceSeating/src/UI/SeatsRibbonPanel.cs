@@ -4,7 +4,7 @@ using ELDALIA.PerformanceSeating.Revit.core;
 namespace ELDALIA.PerformanceSeating.UI;
 
 /// <summary>
-/// Seats ribbon panel: the row update and the seat replacement.
+/// Seats ribbon panel: the seat placement, the row update and the seat replacement.
 /// </summary>
 internal class SeatsRibbonPanel
 {
@@ -13,6 +13,15 @@ internal class SeatsRibbonPanel
     internal RibbonPanel Create(UIControlledApplication uiApp, string tabName, string helpFilePath)
     {
         var panel = uiApp.CreateRibbonPanel(tabName, "Seats");
+        RevitPushButton.Create(new RevitPushButtonData
+        {
+            Label = "Place\nSeats",
+            Panel = panel,
+            Tooltip = "Place seats along the selected row references",
+            CommandNamespacePath = PlaceSeatsCommand.GetPath(),
+            LongDescription = "Places seats of the checked types along the selected row references within a single transaction.",
+            AvailabilityClassName = AvailabilitySeatCommand.GetPath()
+        });
         RevitPushButton.Create(new RevitPushButtonData
         {
             Label = "Update\nRow",

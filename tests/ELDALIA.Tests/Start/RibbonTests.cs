@@ -17,7 +17,7 @@ namespace ELDALIA.Tests.Start
             Assert.Contains("P-Seating", AddInSession.UiApp.RibbonTabNames);
             Assert.Equal(new[] { "Seats", "Tools", "Graphics", "Settings" }, panels.Keys);
             string seat = AvailabilitySeatCommand.GetPath();
-            Assert.Equal(new[] { $"Update Row:{UpdateRowCommand.GetPath()}:{seat}", $"Replace Seats:{ReplaceSeatsCommand.GetPath()}:{seat}" }, panels["Seats"]);
+            Assert.Equal(new[] { $"Place Seats:{PlaceSeatsCommand.GetPath()}:{seat}", $"Update Row:{UpdateRowCommand.GetPath()}:{seat}", $"Replace Seats:{ReplaceSeatsCommand.GetPath()}:{seat}" }, panels["Seats"]);
             Assert.Equal(new[] { "Blue", "Cyan", "Green", "Magenta", "Orange", "Red", "Violet", "Yellow" }
                     .Select(color => $"{color} Focus Point:ELDALIA.PerformanceSeating.Revit.core.Create{color}FocusPointCommand:{seat}")
                     .Concat(new[] { $"Place Center Reference:{PlaceReferenceCenterCommand.GetPath()}:{seat}", $"Place End Reference:{PlaceReferenceEndCommand.GetPath()}:{seat}" }),
