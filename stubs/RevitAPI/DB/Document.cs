@@ -43,6 +43,12 @@ namespace Autodesk.Revit.DB
         /// <summary>True while a transaction is open.</summary>
         public bool IsModifiable => _undo is not null;
 
+        /// <summary>
+        /// True once the host has opened the document; what the host builds before, as Revit loads
+        /// a document, runs no updaters.
+        /// </summary>
+        internal bool IsOpen { get; set; }
+
         /// <summary>The family's parameters; null in a project document.</summary>
         public FamilyManager FamilyManager { get; }
 
@@ -190,11 +196,11 @@ namespace Autodesk.Revit.DB
 
         internal void EndTransaction(bool commit)
         {
-            if (commit)
+            if (commit && IsOpen)
             {
                 UpdaterRegistry.Run(this, Changes);
             }
-            else
+            else if (!commit)
             {
                 UndoTo((0, null));
             }

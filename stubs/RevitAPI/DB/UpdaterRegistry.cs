@@ -3,7 +3,7 @@ namespace Autodesk.Revit.DB
 {
     /// <summary>
     /// The updaters add-ins have registered in this session, with their triggers. When a
-    /// transaction commits, each registered updater that a trigger covers runs with
+    /// transaction commits on an open document, each registered updater that a trigger covers runs with
     /// the elements it covers; what an updater changes is offered in turn to the other updaters,
     /// for a few rounds at most.
     /// </summary>

@@ -110,6 +110,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Host only: opens the document as the user's active document, and activates its active view.</summary>
         public void OpenDocument(Document document)
         {
+            document.IsOpen = true;
             ControlledApplication.Application.ActiveDocument = document;
             ControlledApplication.RaiseDocumentOpened(document);
             ActivateDocument(document);
