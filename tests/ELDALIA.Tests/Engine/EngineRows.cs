@@ -17,7 +17,7 @@ namespace ELDALIA.Tests.Engine
     /// </summary>
     internal static class EngineRows
     {
-        private static readonly string ModelFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Engine", "engine-model.json");
+        internal static readonly string ModelFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Engine", "engine-model.json");
 
         /// <summary>The model with a focus point; no seats yet.</summary>
         internal static Document Open()

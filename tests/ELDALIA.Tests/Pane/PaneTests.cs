@@ -36,7 +36,7 @@ namespace ELDALIA.Tests.Pane
         {
             var seatProperties = new SeatPropertiesPageViewModel();
             var seatTypes = new SeatTypePropertiesPageViewModel();
-            Document ready = AddInSession.Open();
+            Document ready = AddInSession.Open(Engine.EngineRows.ModelFile);
             SeatLocationPageViewModel readyLocation = SeatLocationPageViewModel.CurrentViewModel;
             Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
             Assert.False(MainPageViewModel.CurrentViewModel.ControlEnabled);
@@ -60,7 +60,7 @@ namespace ELDALIA.Tests.Pane
             Assert.Equal("Focus Point-1", Assert.Single(seatProperties.FocusPointItems).Name);
             Assert.Equal(new[] { "Seat 18in", "Seat 20in", "Seat 22in" }, seatTypes.SeatTypeItems.Where(t => t.Family.Document == ready).Select(t => t.TypeName));
 
-            Document other = AddInSession.Open();
+            Document other = AddInSession.Open(Engine.EngineRows.ModelFile);
             Assert.False(MainPageViewModel.CurrentViewModel.ControlEnabled);
             Assert.NotSame(readyLocation, SeatLocationPageViewModel.CurrentViewModel);
             RevitDocuments.Change(other, () => MainSettingsWindowViewModel.Instance.OkCommand.Execute(null));
@@ -124,7 +124,7 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void SectionDialogOkCreatesRenamesAndDeletesSections()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             IList<PlanArea> areas = AddVenue(doc, "Main", "Stalls", "Circle");
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
             var items = areas.Select(a => new ListItem(a.Description, a.Id, false) { Parent = new ListItem("Main", a.Venue.Id, false) });
@@ -144,7 +144,7 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void VenueDialogOkCreatesRenamesAndDeletesVenues()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             AddVenue(doc, "Main");
             AddVenue(doc, "Annex");
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
@@ -195,22 +195,13 @@ namespace ELDALIA.Tests.Pane
         });
 
         /// <summary>
-        /// A row reference in the section, carrying the row, with the sample's seats on it.
+        /// The sample's row of seats A1-A4 put in the section, carrying the row.
         /// </summary>
-        private static void SeatRow(Document doc, PlanArea section, int row)
+        private static void SeatRow(Document doc, PlanArea section, int row) => RevitDocuments.Change(doc, () =>
         {
-            Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0));
-            Click(new PlaceReferenceCenterCommand(), new XYZ(-4, 20, 0), new XYZ(5, 20, 0));
-            var instances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
-            RevitDocuments.Change(doc, () =>
-            {
-                var reference = new RowReference(new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Cast<ModelCurve>().Single(),
-                    new FocusPoint(instances.Single(i => i.Symbol.FamilyName == "Focus Point")));
-                reference.AddPlanArea(section);
-                reference.AddRowIdentifier(new RowIdentifier(row, row.ToString()));
-                foreach (FamilyInstance seat in instances.Where(i => i.Symbol.FamilyName != "Focus Point"))
-                    SeatSchema.AddDataToSeatElement(new SeatFamilyElement(seat, reference) { SeatNumber = new SeatNumber(1, "1") });
-            });
-        }
+            RowReference reference = Assert.Single(RowReference.GetRowReferences(doc));
+            reference.AddPlanArea(section);
+            reference.AddRowIdentifier(new RowIdentifier(row, row.ToString()));
+        });
     }
 }

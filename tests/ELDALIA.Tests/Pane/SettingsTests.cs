@@ -75,7 +75,7 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void ResetMakesTheTwoReferenceLineStylesWithTheStoredNamesColoursAndWeights()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             InSettings(doc, false, window =>
             {
                 ProjectReferenceLineSubControlViewModel lines = window.ReferenceLines;
@@ -99,7 +99,7 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void ResetLeavesStylesThatExist()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             RevitDocuments.Change(doc, () =>
             {
                 Category lines = doc.Settings.Categories[BuiltInCategory.OST_Lines];

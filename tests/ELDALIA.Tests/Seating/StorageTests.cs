@@ -90,8 +90,8 @@ namespace ELDALIA.Tests.Seating
                 row.AddRowIdentifier(rowId);
             });
 
-            RowReference read = Assert.Single(RowReference.GetRowReferences(_doc));
-            Assert.Equal((line.UniqueId, focusPoint.UniqueId), (read.UniqueId, read.FocusPoint.UniqueId));
+            RowReference read = RowReference.GetRowReferences(_doc).Single(r => r.UniqueId == line.UniqueId);
+            Assert.Equal(focusPoint.UniqueId, read.FocusPoint.UniqueId);
             Assert.Equal((area.Id, area.Description, venue.Id), (read.PlanArea.Id, read.PlanArea.Description, read.PlanArea.Venue.Id));
             Assert.Equal((rowId.Id, rowId.Description), (read.RowIdentifier.Id, read.RowIdentifier.Description));
         }
@@ -125,7 +125,7 @@ namespace ELDALIA.Tests.Seating
                 Assert.True(revitRow.PlaceSeats());
             });
 
-            IList<SeatFamilyElement> seats = SeatFamilyElement.GetSeatFamilyElementsFromDocument(_doc);
+            IList<SeatFamilyElement> seats = SeatFamilyElement.GetSeatFamilyElementsFromDocument(_doc).Where(s => s.RowReference.UniqueId == row.UniqueId).ToList();
             Assert.Equal(revitRow.Seats.Select(s => s.SeatNumber.Description), seats.Select(s => s.SeatNumber.Description));
             Assert.All(seats, seat => Assert.Equal((row.UniqueId, area.Id), (seat.RowReference.UniqueId, seat.PlanArea.Id)));
             FamilyInstance first = seats.First().FamilyInstance;
@@ -167,7 +167,7 @@ namespace ELDALIA.Tests.Seating
         {
             SaveSettings(_doc, "Hall", '_', "IOQ", SeatNumberSchemeType.NumericalSequentialGroups, 501, "-Row-");
 
-            Document fresh = AddInSession.Open();
+            Document fresh = AddInSession.Open(Engine.EngineRows.ModelFile);
 
             Assert.Equal((0, "[Project Not Initialized]"), Assert.Single(RevitVenue.Populate(fresh).Select(v => (v.Id, v.Description))));
             Assert.Empty(RevitPlanArea.GetPlanAreasFromDocument(fresh));
@@ -268,7 +268,7 @@ namespace ELDALIA.Tests.Seating
                 revitRow.PlaceSeats();
             });
 
-            IList<SeatFamilyElement> seats = SeatFamilyElement.GetSeatFamilyElementsFromDocument(_doc);
+            IList<SeatFamilyElement> seats = SeatFamilyElement.GetSeatFamilyElementsFromDocument(_doc).Where(s => s.RowReference.UniqueId == row.UniqueId).ToList();
             Assert.True(RevitPlanArea.IsUsed(_doc, area, seats));
             Assert.False(RevitPlanArea.IsUsed(_doc, other, seats));
         }
@@ -362,7 +362,7 @@ namespace ELDALIA.Tests.Seating
         private FocusPoint PlaceFocusPoint(XYZ at)
         {
             Assert.Equal(Result.Succeeded, AddInSession.Click(new CreateBlueFocusPointCommand(), at));
-            return FocusPoint.GetFocusPointsFromDocument(_doc).Single(fp => fp.Location.IsAlmostEqualTo(at));
+            return FocusPoint.GetFocusPointsFromDocument(_doc).Last(fp => fp.Location.IsAlmostEqualTo(at));
         }
 
         private ModelCurve PlaceReference(bool center, XYZ start, XYZ end) => Engine.EngineRows.PlaceReference(_doc, start, end, center);

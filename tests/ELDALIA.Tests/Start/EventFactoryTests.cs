@@ -32,7 +32,7 @@ namespace ELDALIA.Tests.Start
         [Fact]
         public void AnOpenedProjectIsTestedForTheTools()
         {
-            AddInSession.Open();
+            AddInSession.Open(Engine.EngineRows.ModelFile);
 
             Assert.True(CommandValidations.Instance.UIReady);
             Assert.False(CommandValidations.Instance.ProjectReady); // the focus point family isn't loaded yet
@@ -48,7 +48,7 @@ namespace ELDALIA.Tests.Start
             {
                 Assert.Empty(ProjectValidation.UpdaterIds);
                 Assert.DoesNotContain(RevitSystemSettings.DefaultFocusPointFamilyName, ProjectValidation.FamilyNames);
-                Document unfollowed = AddInSession.Open();
+                Document unfollowed = AddInSession.Open(Engine.EngineRows.ModelFile);
                 Assert.NotSame(unfollowed, RevitDocument.CurrentDocument);
                 Assert.Equal(string.Empty, PlaceFocusPoint(unfollowed));
             }
@@ -58,7 +58,7 @@ namespace ELDALIA.Tests.Start
             }
 
             Assert.Equal(3, ProjectValidation.UpdaterIds.Count(UpdaterRegistry.IsUpdaterEnabled));
-            Document followed = AddInSession.Open();
+            Document followed = AddInSession.Open(Engine.EngineRows.ModelFile);
             Assert.Same(followed, RevitDocument.CurrentDocument);
             Assert.Equal("Focus Point-1", PlaceFocusPoint(followed));
         }

@@ -12,7 +12,7 @@ namespace ELDALIA.Tests.Start
         [Fact]
         public void BlueFocusPointLoadsTheFamilyAndPlacesANamedPointWherePicked()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
 
             Assert.Equal(Result.Succeeded, AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0)));
             FamilyInstance point = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>(), fi => fi.Symbol.FamilyName == "Focus Point");
@@ -24,7 +24,7 @@ namespace ELDALIA.Tests.Start
         [Fact]
         public void WithoutTheFamilyFileInTheAddInFolderNoPointIsPlaced()
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             File.Delete(Path.Combine(AddInSession.UiApp.ControlledApplication.CurrentUserAddinsLocation, "Focus Point.rfa"));
 
             Assert.Equal(Result.Failed, AddInSession.Click(new CreateBlueFocusPointCommand(), new XYZ(0, 30, 0)));

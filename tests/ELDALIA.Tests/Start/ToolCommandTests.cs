@@ -14,7 +14,7 @@ namespace ELDALIA.Tests.Start
         [InlineData(typeof(PlaceReferenceEndCommand), false)]
         public void PlaceReferenceDrawsALevelLineBetweenThePickedPointsInTheProjectsLineStyle(Type command, bool center)
         {
-            Document doc = AddInSession.Open();
+            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             Assert.Equal(Result.Succeeded, Run(command, new XYZ(-4, 20, 1), new XYZ(5, 22, 3)));
 
             ModelCurve line = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Cast<ModelCurve>());
