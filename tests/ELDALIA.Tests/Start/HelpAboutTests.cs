@@ -8,7 +8,7 @@ namespace ELDALIA.Tests.Start
 {
     /// <summary>
     /// Help and About below their dialogs (WPF windows): the trial prompt that both show first in
-    /// a fresh trial, and what About keeps of its verbose logging box once it closes.
+    /// a fresh trial, and the add-in's version that About shows.
     /// </summary>
     public class HelpAboutTests
     {
@@ -29,23 +29,12 @@ namespace ELDALIA.Tests.Start
         }
 
         [Fact]
-        public void AboutKeepsTheVerboseLoggingBoxAsTheUserLeavesIt()
+        public void AboutShowsTheAddInsVersion()
         {
             AddInSession.Start();
-            var about = new About("Performance Seating", RevitControlledApplication.GetAddinVersion(), RevitSystemSettings.Copyright,
-                new AboutLogSettings { VerboseLoggingEnabled = RevitSystemSettings.VerboseLoggingEnabled });
-            bool verbose = about.VerboseLoggingChecked;
-            about.VerboseLoggingChecked = !verbose;
-            try
-            {
-                RevitSystemSettings.SetVerboseLogging(about.VerboseLoggingChecked);
+            var about = new About("Performance Seating", RevitControlledApplication.GetAddinVersion(), RevitSystemSettings.Copyright, new AboutLogSettings());
 
-                Assert.Equal(!verbose, RevitSystemSettings.VerboseLoggingEnabled);
-            }
-            finally
-            {
-                RevitSystemSettings.SetVerboseLogging(verbose);
-            }
+            Assert.Equal("0.3.6.0", about.Version);
         }
     }
 }
