@@ -16,14 +16,17 @@ namespace Autodesk.Revit.Creation
 
         /// <summary>Places an instance on the host's plane (a sketch plane), its X axis along the plane's.</summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
-            FamilyInstance.Place(symbol, location, PlaneOf(host).XVec);
+            NewFamilyInstance(location, symbol, PlaneOf(host).XVec, host, structuralType);
 
-        /// <summary>Places an instance on the host's plane (a sketch plane), its X axis along the reference direction.</summary>
+        /// <summary>
+        /// Places an instance on the host's plane (a sketch plane), at the location's foot on it, its
+        /// X axis along the reference direction.
+        /// </summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, XYZ referenceDirection, Element host, StructuralType structuralType)
         {
             Plane plane = PlaneOf(host);
             XYZ inPlane = referenceDirection - plane.Normal * referenceDirection.DotProduct(plane.Normal);
-            return FamilyInstance.Place(symbol, location, inPlane.Normalize());
+            return FamilyInstance.Place(symbol, location - plane.Normal * plane.SignedDistanceTo(location), inPlane.Normalize());
         }
 
         /// <summary>Draws the curve on the sketch plane, which it must lie in.</summary>

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ELDALIA.PBRevitUtils.Families;
@@ -11,9 +12,10 @@ namespace ELDALIA.Tests.Engine
 {
     /// <summary>
     /// Rows of seats as the add-in lays them: engine-model.json holds single seats of 18, 20 and
-    /// 22 in and a 40 in pair, each with a 2 in shared standard; the commands place a blue focus
-    /// point at (0, 30) and centre row references along y; RevitRow numbers and places the seats
-    /// in the row's venue, plan area and row identifier. Seats are listed from the row's HL end.
+    /// 22 in and a 40 in pair, each with a 2 in shared standard, and a stage floor at y = 45; the
+    /// commands place a blue focus point at (0, 30) and centre row references along y; RevitRow
+    /// numbers and places the seats in the row's venue, plan area and row identifier. Seats are
+    /// listed from the row's HL end.
     /// </summary>
     internal static class EngineRows
     {
@@ -89,6 +91,14 @@ namespace ELDALIA.Tests.Engine
         /// <summary>Deletes the row's seats and places the result's seats in one transaction, as the managers do.</summary>
         internal static bool Place(Document doc, SeatReplacementResult result, ReplacementRowData rowData) =>
             RevitDocuments.Change(doc, () => new SeatReplacementPlacer(doc).PlaceReplacementRow(result, rowData.Seats, RowCalcParameters.FromUserDefaultsForElevation()));
+
+        /// <summary>The manager's result for a row that fits: its own seats, placed again.</summary>
+        internal static SeatReplacementResult Respace(ReplacementRowData rowData)
+        {
+            MethodInfo existing = typeof(UpdateRowManager).GetMethod("BuildSeatListFromExisting", BindingFlags.NonPublic | BindingFlags.Instance);
+            var seats = (IList<ReplacementSeatInfo>)existing.Invoke(new UpdateRowManager(AddInSession.UiDoc), [rowData.Seats]);
+            return SeatReplacementResult.Succeeded(rowData.RowReference, "A", 0, 0, seats.Count, seats);
+        }
 
         /// <summary>The row's types once a successful result is placed; null for a failed one.</summary>
         internal static string Fit(Document doc, ReplacementRowData rowData, SeatReplacementResult result) =>

@@ -33,7 +33,10 @@ namespace ELDALIA.Tests.Engine
         public void EachSelectedRowGetsSeatsOfTheCheckedTypesAlongItsLineWithTheRowAndSeatNumbersOfThePages()
         {
             Check("Seat 18in", "Seat 20in");
-            ModelCurve near = EngineRows.PlaceReference(_doc, new XYZ(-5, 20, 0), new XYZ(5, 20, 0));
+            SeatPropertiesPageViewModel page = SeatPropertiesPageViewModel.CurrentViewModel;
+            page.SelectedPlanCalc = page.PlanCalcItems.First(item => item.Calculation == PlanCalc.MaximumSeats);
+            page.SelectedSortOrder = page.SortOrderItems.First(item => item.Order == SortOrder.SmallToLarge);
+            ModelCurve near = EngineRows.PlaceReference(_doc, new XYZ(-6.3, 20, 0), new XYZ(6.3, 20, 0));
             ModelCurve far = EngineRows.PlaceReference(_doc, new XYZ(-6, 15, 0), new XYZ(6, 15, 0));
             AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { far.Id, near.Id });
 
@@ -52,6 +55,47 @@ namespace ELDALIA.Tests.Engine
                 Assert.All(seats, seat => Assert.Equal(seat.SeatNumber.Description, seat.FamilyInstance.get_Parameter(RevitSystemSettings.SeatNumberGuid).AsString()));
                 Assert.All(seats, seat => Assert.Equal(seat.RowReference.RowIdentifier.Description, seat.FamilyInstance.get_Parameter(RevitSystemSettings.RowIdentifierGuid).AsString()));
             }
+            // The most seats, from the smallest: the page's defaults lay six on this 12.6 ft row.
+            Assert.Equal("18,18,18,18,18,18,20", EngineRows.Types(_doc, RowReference.GetRowReference(_doc, near.UniqueId)));
+
+            ModelCurve next = EngineRows.PlaceReference(_doc, new XYZ(-6, 10, 0), new XYZ(6, 10, 0));
+            AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { next.Id });
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new PlaceSeatsCommand()));
+            Assert.Equal("C", RowReference.GetRowReference(_doc, next.UniqueId).RowIdentifier.Description);
+        }
+
+        [Fact]
+        public void ARowJustPlacedKeepsItsSeatsWhereTheyAreWhenUpdateRowRespacesIt()
+        {
+            Check("Seat 20in");
+            ModelCurve line = EngineRows.PlaceReference(_doc, new XYZ(-5, 20, 0), new XYZ(5, 20, 0));
+            AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { line.Id });
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new PlaceSeatsCommand()));
+            RowReference row = RowReference.GetRowReference(_doc, line.UniqueId);
+            // Five 20 in seats with the page's 3 in gap each.
+            Assert.Equal(new[] { -46.0, -23, 0, 23, 46 }, Places(row));
+
+            ReplacementRowData rowData = EngineRows.Select(_doc, row, 0);
+            Assert.True(EngineRows.Place(_doc, EngineRows.Respace(rowData), rowData));
+
+            Assert.Equal(new[] { -46.0, -23, 0, 23, 46 }, Places(row));
+        }
+
+        [Fact]
+        public void OnTheFloorThePageChoosesTheSeatsStandOnTheFloorUnderTheRow()
+        {
+            Check("Seat 20in");
+            SeatPropertiesPageViewModel page = SeatPropertiesPageViewModel.CurrentViewModel;
+            page.SelectedRowElevation = page.RowElevationItems.First(item => item.Alignment == RowElevation.Floor);
+            // The host gives the model's stage its extent: its top is 1.5 ft above the line.
+            new FilteredElementCollector(_doc).OfCategory(BuiltInCategory.OST_Floors).OfClass(typeof(FamilyInstance)).Single().BoundingBox =
+                new BoundingBoxXYZ { Min = new XYZ(-10, 40, -1), Max = new XYZ(10, 50, 1.5) };
+            ModelCurve line = EngineRows.PlaceReference(_doc, new XYZ(-5, 45, 0), new XYZ(5, 45, 0));
+            AddInSession.UiDoc.Selection.SetElementIds(new List<ElementId> { line.Id });
+
+            Assert.Equal(Result.Succeeded, AddInSession.Click(new PlaceSeatsCommand()));
+
+            Assert.All(EngineRows.Seats(_doc, RowReference.GetRowReference(_doc, line.UniqueId)), seat => Assert.Equal(1.5, ((LocationPoint)seat.Location).Point.Z, 6));
         }
 
         [Fact]
@@ -71,7 +115,13 @@ namespace ELDALIA.Tests.Engine
 
             Assert.Equal(elements, new FilteredElementCollector(_doc).OfClass(typeof(Element)).Count());
             Assert.Null(RowReference.GetRowReference(_doc, line.UniqueId)?.RowIdentifier);
+            // The section the run made went with it.
+            Assert.False(SeatLocationPageViewModel.CurrentViewModel.SelectedPlanArea.IsValidPlanArea());
         }
+
+        /// <summary>The x of each seat of the row, in inches, from its HL end.</summary>
+        private IEnumerable<double> Places(RowReference row) =>
+            EngineRows.Seats(_doc, row).Select(seat => Math.Round(((LocationPoint)seat.Location).Point.X * 12, 6));
 
         /// <summary>Checks those seat types on the seat types page, and only those.</summary>
         private void Check(params string[] types)

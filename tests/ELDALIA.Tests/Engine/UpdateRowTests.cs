@@ -1,4 +1,3 @@
-using System.Reflection;
 using Autodesk.Revit.DB;
 using ELDALIA.PerformanceSeating.Revit.core;
 using ELDALIA.PerformanceSeating.Seating.Revit;
@@ -71,7 +70,7 @@ namespace ELDALIA.Tests.Engine
             EngineRows.Lock(doc, EngineRows.Seats(doc, row)[1]);
             ReplacementRowData rowData = EngineRows.Select(doc, row, 0);
 
-            SeatReplacementResult result = respace ? Respace(rowData) : new UpdateRowCalculator(doc, true, true, true).Calculate(rowData);
+            SeatReplacementResult result = respace ? EngineRows.Respace(rowData) : new UpdateRowCalculator(doc, true, true, true).Calculate(rowData);
 
             Assert.True(EngineRows.Place(doc, result, rowData));
             Assert.Equal([false, true, false, false], EngineRows.Seats(doc, row).Select(EngineRows.IsLocked));
@@ -88,14 +87,6 @@ namespace ELDALIA.Tests.Engine
             Assert.False(EngineRows.Place(doc, SeatReplacementResult.Succeeded(row, "A", 1, 0, 1, [unknown]), rowData));
 
             Assert.Equal(rowData.Seats.Select(seat => seat.FamilyInstance.Id), EngineRows.Seats(doc, row).Select(seat => seat.Id));
-        }
-
-        /// <summary>The manager's result for a row that fits: its own seats, placed again.</summary>
-        private static SeatReplacementResult Respace(ReplacementRowData rowData)
-        {
-            MethodInfo existing = typeof(UpdateRowManager).GetMethod("BuildSeatListFromExisting", BindingFlags.NonPublic | BindingFlags.Instance);
-            var seats = (IList<ReplacementSeatInfo>)existing.Invoke(new UpdateRowManager(AddInSession.UiDoc), [rowData.Seats]);
-            return SeatReplacementResult.Succeeded(rowData.RowReference, "A", 0, 0, seats.Count, seats);
         }
     }
 }

@@ -35,13 +35,27 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             RowReferenceCmds.AddLocationDataToRow(sortedRowReferences, rowCalcParameters, doc);
 
             var seatSizes = new SeatCalcParameters().GetUiParameters(doc).SeatSizes;
-            // A row can't be laid out to the best fit: each row takes the parity that leaves the
-            // least of it unused.
+            // A row can't be laid out to the best fit: each row, calculated as the page says,
+            // takes the parity that leaves the least of it unused, and is raised as the page says.
             var parities = rowCalcParameters.Parity == RowParity.BestFit ? new[] { RowParity.Even, RowParity.Odd } : new[] { rowCalcParameters.Parity };
             var rows = sortedRowReferences
-                .Select(rowReference => parities.Select(parity => new RevitRow(rowReference, parity, seatSizes)).OrderBy(row => row.RemRowLength).First())
+                .Select(rowReference => parities.Select(parity => Calculate(new RevitRow(rowReference, parity, seatSizes), rowCalcParameters)).OrderBy(row => row.RemRowLength).First())
                 .ToList();
+            rows.ForEach(row => SeatReplacementPlacer.SetElevation(row, rowCalcParameters));
             return RowReferenceCmds.ApplySeatNumberToRows(rows, rowCalcParameters).All(row => row.PlaceSeats());
+        }
+
+        /// <summary>The seat location page offers the next row, in a section the document holds.</summary>
+        protected override void TransactionEnded()
+        {
+            SeatLocationPageViewModel.CurrentViewModel.UpdatePlanAreaCombo();
+        }
+
+        private static RevitRow Calculate(RevitRow row, RowCalcParameters rowCalcParameters)
+        {
+            row.SetPlanCalc(rowCalcParameters.PlanCalculation);
+            row.Sort(rowCalcParameters.SortOrder);
+            return row;
         }
     }
 }

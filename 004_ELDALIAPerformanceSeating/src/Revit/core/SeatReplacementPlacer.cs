@@ -127,7 +127,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         // ELEVATION
         // ================================================================
 
-        private static void SetElevation(RevitRow row, RowCalcParameters rowCalcParameters)
+        internal static void SetElevation(RevitRow row, RowCalcParameters rowCalcParameters)
         {
             // A null parameter set falls back to the reference plane, the same as the
             // ReferencePlane and None cases.

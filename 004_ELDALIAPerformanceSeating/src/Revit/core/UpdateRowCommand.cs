@@ -34,6 +34,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             return updateRowManager.Execute();
         }
 
+        /// <summary>Runs once the transaction has ended, committed or not; commands made this way override it.</summary>
+        protected virtual void TransactionEnded()
+        {
+        }
+
         /// <summary>
         /// A null result from the manager means the user cancelled and a false result means
         /// failure; both roll the transaction back so no partial row change stays in the document.
@@ -102,6 +107,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     finally
                     {
                         SeatLocationUpdater.IsSuppressed = false;
+                        TransactionEnded();
                     }
                 }
 

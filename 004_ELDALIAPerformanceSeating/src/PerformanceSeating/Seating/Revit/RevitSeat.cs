@@ -75,12 +75,14 @@ public class RevitSeat : Seat
     }
 
     /// <summary>
-    /// Places the seat in the document, inside the caller's transaction. False when there is no
-    /// work plane, family type or focus point to place it with.
+    /// Places the seat in the document, inside the caller's transaction, with its added width in
+    /// its AddGap parameter. False when there is no work plane, family type or focus point to
+    /// place it with.
     /// </summary>
     public bool PlaceSeat()
     {
         SeatElement = SeatFamilyElement.InsertSeatFamilyElement(this);
+        SeatElement?.FamilyInstance.GetInstanceParameter(RevitSystemSettings.AddGapGuid)?.Set(AddedWidth);
         return SeatElement != null;
     }
 }
