@@ -11,8 +11,8 @@ namespace Autodesk.Revit.ApplicationServices
     /// </summary>
     public class Application
     {
-        /// <summary>The shared-parameter file the user chose; the host chooses none.</summary>
-        public string SharedParametersFilename { get; }
+        /// <summary>The shared-parameter file the user chose; an add-in may choose it too. The host chooses none.</summary>
+        public string SharedParametersFilename { get; set; }
 
         /// <summary>Host only: the build of Revit the host stands for.</summary>
         public string VersionBuild { get; set; }

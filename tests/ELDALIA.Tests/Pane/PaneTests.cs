@@ -72,6 +72,21 @@ namespace ELDALIA.Tests.Pane
             ProjectSettings.Instance.Initialize(false);
         }
 
+        [Fact]
+        public void ARefreshKeepsTheSeatFamilyThatTheBoundListClears()
+        {
+            AddInSession.Open(Engine.EngineRows.ModelFile);
+            var seatProperties = new SeatPropertiesPageViewModel();
+            seatProperties.SelectedSeatFamily = seatProperties.SeatFamilyItems.Single(f => f.FamilyName == "PB_Fixed_Pair");
+            Assert.NotSame(seatProperties.SelectedSeatFamily, seatProperties.SeatFamilyItems.First());
+            // A ComboBox bound two-way to the selection clears it when its list is replaced.
+            seatProperties.PropertyChanged += (sender, e) => { if (e.PropertyName == "SeatFamilyItems") seatProperties.SelectedSeatFamily = null; };
+
+            SeatPropertiesPageViewModel.UpdateViewModelData();
+
+            Assert.Equal("PB_Fixed_Pair", seatProperties.SelectedSeatFamily.FamilyName);
+        }
+
         /// <summary>
         /// The next row is one past the highest row seated in the section, back to the first once
         /// the last of the 72 rows is used.

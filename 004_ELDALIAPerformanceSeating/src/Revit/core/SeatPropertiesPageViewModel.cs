@@ -116,8 +116,10 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// </summary>
         private void PopulateDocumentData()
         {
+            // Read first: a list bound to the selection clears it when the items are replaced.
+            var seatFamilyName = SelectedSeatFamily?.FamilyName;
             SeatFamilyItems = SeatFamily.GetSeatFamiliesFromDocument(RevitDocument.CurrentDocument, true);
-            SelectedSeatFamily = SeatFamilyItems?.FirstOrDefault(x => x.FamilyName == SelectedSeatFamily?.FamilyName)
+            SelectedSeatFamily = SeatFamilyItems?.FirstOrDefault(x => x.FamilyName == seatFamilyName)
                                  ?? SeatFamilyItems?.FirstOrDefault();
             PopulateFocusPoints(SelectedFocusPoint?.Name);
             UpdateSeatTypeString();

@@ -14,6 +14,8 @@ namespace ELDALIA.PBUtils.PBLogger
         private bool _isVerbose;
         public bool IsVerbose { get => _isVerbose; }
         private string _documentHashCode = string.Empty;
+        // One for every logger, so lines from the add-in's and the update check's threads take turns.
+        private static readonly object WriteLock = new object();
 
         public FileLogger(string logFilePath, bool isVerbose = false)
         {
@@ -38,8 +40,11 @@ namespace ELDALIA.PBUtils.PBLogger
         {
             // The hash code segment stays empty until SetDocumentHashCode is called.
             var logMessage = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} - {_documentHashCode} - [{level}]: {message}";
-            // Opens and closes the file on every line; nothing here serialises concurrent writers.
-            File.AppendAllText(_logFilePath, logMessage + Environment.NewLine);
+            // Opens and closes the file on every line.
+            lock (WriteLock)
+            {
+                File.AppendAllText(_logFilePath, logMessage + Environment.NewLine);
+            }
         }
 
         public void SetDocumentHashCode(string hashCode)
