@@ -61,6 +61,18 @@ namespace ELDALIA.Tests
         }
 
         [Fact]
+        public async Task ALibraryWhoseFileWasBrokenIsResetToSolid()
+        {
+            string file = Path.Combine(_folder, "LinePatterns.json");
+            LinePatternManager manager = LinePatternManager.Initialize(file);
+            File.WriteAllText(file, "{\"Elements\":[");
+
+            await manager.ResetLinePatternStorageAsync();
+            Assert.Equal(new[] { "Solid" }, manager.Elements.Select(pattern => pattern.Name));
+            Assert.True(await LinePatternManager.Initialize(file).Validate());
+        }
+
+        [Fact]
         public async Task AJsonFileThatIsNoPatternLibraryIsNotTakenForOne()
         {
             string file = Path.Combine(_folder, "Settings.json");

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace ELDALIA.PBRevitUtils.LineStyles.Storage
 {
@@ -20,6 +21,7 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         /// Each read opens and parses the whole file, and an existing file with malformed JSON
         /// makes this throw.
         /// </summary>
+        [JsonIgnore]
         public bool IsValidFile => ValidateFile();
 
         private string _fileName;
