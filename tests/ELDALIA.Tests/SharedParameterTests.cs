@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ELDALIA.Tests
 {
-    /// <summary>001's shared parameters: the file set on the session, read, and one of its parameters added to a family.</summary>
+    /// <summary>001's shared parameters: the file set on the session, read, and one of its parameters added to a family; with no file, none listed or added.</summary>
     public class SharedParameterTests
     {
         [Fact]
@@ -36,6 +36,10 @@ namespace ELDALIA.Tests
             FamilyParameter added = RevitDocuments.Change(family, () => retriever.LoadParameter(family, parameters[1]));
             Assert.Equal((linesetNumber, true), (added.GUID, added.IsShared));
             Assert.Equal(linesetNumber, retriever.RetrieveParametersFromFamilyDocument(family).Single().Guid);
+
+            family.Application.SharedParametersFilename = Path.Combine(TempSettings.Folder, "no-shared-parameters.txt");
+            Assert.Null(retriever.RetrieveParametersFromFile(family));
+            Assert.Null(retriever.LoadParameter(family, parameters[0]));
         }
     }
 }

@@ -31,9 +31,9 @@ namespace ELDALIA.PBRevitUtils.Parameters
 
         public IList<SharedParameter> RetrieveParametersFromFile(Document doc)
         {
-            // Passes on the null from RetrieveDefinitionsFromFile, so this throws when no shared
-            // parameter file is available.
-            return RetrieveDefinitionsFromFile(doc).Select(item => new SharedParameter(item)).ToList();
+            // Passes on the null from RetrieveDefinitionsFromFile, so this returns null when no
+            // shared parameter file is available.
+            return RetrieveDefinitionsFromFile(doc)?.Select(item => new SharedParameter(item)).ToList();
         }
 
         public IList<SharedParameter> RetrieveParametersFromFamilyDocument(Document doc)
@@ -64,7 +64,7 @@ namespace ELDALIA.PBRevitUtils.Parameters
             var definitions = RetrieveDefinitionsFromFile(doc);
             // Matches on GUID only, so a renamed definition in the file still resolves to the same
             // parameter.
-            var definition = definitions.FirstOrDefault(o => o.GUID == parameter.Guid);
+            var definition = definitions?.FirstOrDefault(o => o.GUID == parameter.Guid);
             if (definition is null)
                 return null;
 
