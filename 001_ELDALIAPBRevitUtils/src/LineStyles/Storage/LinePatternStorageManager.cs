@@ -40,7 +40,10 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         {
             // Elements is null when the file failed validation, and then this line throws.
             Elements.Add(linePattern);
-            return UpdateElements();
+            var isStored = UpdateElements();
+            if (!isStored)
+                Elements.RemoveAt(Elements.Count - 1);
+            return isStored;
         }
 
         internal bool ResetLinePatternStorage()
