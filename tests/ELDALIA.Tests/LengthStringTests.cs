@@ -1,4 +1,6 @@
+using ELDALIA.PBUtils.Enumerators;
 using ELDALIA.PBUtils.Strings;
+using PBUtils.UI.Validation;
 using Xunit;
 
 namespace ELDALIA.Tests
@@ -42,6 +44,15 @@ namespace ELDALIA.Tests
             LengthString length = new LengthString(typed, format);
             Assert.False(length.ConfirmFormat());
             Assert.Equal("Error", length.Result());
+        }
+
+        // A length held in decimal feet is shown in millimetres and still kept in feet.
+        [Fact]
+        public void MetricLengthValidationDataShowsItsFeetInMillimetres()
+        {
+            var data = new LengthValidationData(10, UnitSystem.Metric);
+            Assert.Equal("3048 mm", data.LengthDisplay);
+            Assert.Equal(10, data.Length, 6);
         }
     }
 }

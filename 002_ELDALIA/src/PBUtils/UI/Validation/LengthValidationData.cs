@@ -51,9 +51,9 @@ namespace PBUtils.UI.Validation
         {
             DisplayUnits = units;
             Length = originalLength;
-            // Runs before _defaultLength is set, so an invalid starting value would reach the
-            // TrimEnd on a null default.
-            LengthDisplay = SetLengthDisplay(Length.ToString());
+            // Runs before _defaultLength is set, so an invalid starting value falls back to 0.
+            // Metric shows the decimal feet as millimetres.
+            LengthDisplay = SetLengthDisplay(DisplayUnits == UnitSystem.Metric ? (Length * 304.8).ToString() : Length.ToString());
             _defaultLength = LengthDisplay;
         }
 
@@ -97,8 +97,8 @@ namespace PBUtils.UI.Validation
             {
                 DialogOk.Show("Value must be 0 or a positive value in #'-#\" format", "Error", DialogImage.Error);
                 // Falls back to the value shown at construction, with the inch mark stripped
-                // because the getter adds it back.
-                return _defaultLength.TrimEnd('"');
+                // because the getter adds it back, or to 0 during construction.
+                return (_defaultLength ?? "0").TrimEnd('"');
             }
             // A bare number is read as feet, so "3" becomes "3'" before formatting.
             input = NumberToFeet(input);
