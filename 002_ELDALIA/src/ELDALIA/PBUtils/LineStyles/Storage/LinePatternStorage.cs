@@ -19,8 +19,7 @@ namespace ELDALIA.PBUtils.LineStyles.Storage
 
         public string FileValidation { get; set; }
         /// <summary>
-        /// Each read re-reads and deserialises the file, and a file that is not JSON throws instead
-        /// of returning false.
+        /// Each read re-reads and deserialises the file; a file that is not JSON is not valid.
         /// </summary>
         public bool IsValidFile => ValidateFile();
 
@@ -133,7 +132,10 @@ namespace ELDALIA.PBUtils.LineStyles.Storage
         private bool ValidateFile() => IsFileExists() && IsValidFileType();
 
         private bool IsValidFileType()
-            => Deserialize(_fileName).FileValidation == _validationText;
+        {
+            try { return Deserialize(_fileName).FileValidation == _validationText; }
+            catch (JsonException) { return false; }
+        }
 
         private bool IsFileExists() => File.Exists(_fileName);
     }
