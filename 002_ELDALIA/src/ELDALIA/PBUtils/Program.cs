@@ -50,12 +50,18 @@ namespace ELDALIA.PBUtils
         {
             Console.Write("Enter string to convert to decimal feet ([exit] to exit): ");
             string s = Console.ReadLine();
-            // Loops until the literal "exit"; a null from a closed input stream never equals it
-            // and keeps looping.
-            while (s != "exit")
+            // Loops until the literal "exit", or until the input stream closes and gives null.
+            while (s != null && s != "exit")
             {
-                double feetDimStr = DimStringConvert.MillimeterStrToDecFeet(s);
-                Console.WriteLine("Result: {0}", feetDimStr.ToString());
+                if (DimStringConvert.StringMetricFilter(s) != "Error")
+                {
+                    double feetDimStr = DimStringConvert.MillimeterStrToDecFeet(s);
+                    Console.WriteLine("Result: {0}", feetDimStr.ToString());
+                }
+                else
+                {
+                    Console.WriteLine("Result: Error");
+                }
                 Console.Write("Enter string to convert to decimal feet ([exit] to exit): ");
                 s = Console.ReadLine();
             }
@@ -68,11 +74,17 @@ namespace ELDALIA.PBUtils
         {
             Console.Write("Enter value in millimeters to convert ([exit] to exit): ");
             string s = Console.ReadLine();
-            while (s != "exit")
+            while (s != null && s != "exit")
             {
-                double val = Convert.ToDouble(s);
-                double sideInches = new MetricLength(val).ToImperialLength().ToInches();
-                Console.WriteLine("{0} millimeters = {1} inches", val.ToString(), sideInches.ToString());
+                if (double.TryParse(s, out double val))
+                {
+                    double sideInches = new MetricLength(val).ToImperialLength().ToInches();
+                    Console.WriteLine("{0} millimeters = {1} inches", val.ToString(), sideInches.ToString());
+                }
+                else
+                {
+                    Console.WriteLine("Result: Error");
+                }
                 Console.Write("Enter value in inches to convert ([exit] to exit): ");
                 s = Console.ReadLine();
             }
@@ -109,7 +121,7 @@ namespace ELDALIA.PBUtils
                 default:
                     break;
             }
-            while (s != "exit")
+            while (s != null && s != "exit")
             {
                 string test = new LengthString(s, format).ConfirmFormat().ToString();
                 Console.WriteLine("Result: {0}", test);
@@ -126,11 +138,17 @@ namespace ELDALIA.PBUtils
         {
             Console.Write("Enter value in inches to convert ([exit] to exit): ");
             string s = Console.ReadLine();
-            while (s != "exit")
+            while (s != null && s != "exit")
             {
-                double val = Convert.ToDouble(s);
-                double sideInches = new ImperialLength(val).ToMetricLength().ToMillimeters();
-                Console.WriteLine("{0} inches = {1} millimeters", val.ToString(), sideInches.ToString());
+                if (double.TryParse(s, out double val))
+                {
+                    double sideInches = new ImperialLength(val).ToMetricLength().ToMillimeters();
+                    Console.WriteLine("{0} inches = {1} millimeters", val.ToString(), sideInches.ToString());
+                }
+                else
+                {
+                    Console.WriteLine("Result: Error");
+                }
                 Console.Write("Enter value in inches to convert ([exit] to exit): ");
                 s = Console.ReadLine();
             }
@@ -143,7 +161,7 @@ namespace ELDALIA.PBUtils
         {
             Console.Write("Enter string to test a fraction ([exit] to exit): ");
             string s = Console.ReadLine();
-            while (s != "exit")
+            while (s != null && s != "exit")
             {
                 string decimalStr = "";
                 // Rounds to the nearest eighth of an inch, 0.125.
