@@ -19,11 +19,11 @@ namespace ELDALIA.PBUtils.PBLogger
 
         public FileLogger(string logFilePath, bool isVerbose = false)
         {
-            // Path.GetDirectoryName returns null for a root path, and CreateDirectory then throws.
+            // A bare file name (or a root path) has no directory part to create.
             _logFilePath = logFilePath ?? throw new ArgumentNullException(nameof(logFilePath));
             _isVerbose = isVerbose;
             var directory = Path.GetDirectoryName(_logFilePath);
-            Directory.CreateDirectory(directory);
+            if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
         }
 
         public void Info(string message) => WriteLog("INFO", message);

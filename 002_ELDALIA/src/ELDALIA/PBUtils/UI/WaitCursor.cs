@@ -3,10 +3,10 @@ using System.Windows.Forms;
 namespace ELDALIA.PBUtils.UI
 {
     /// <summary>
-    /// Shows the wait cursor from construction; the old cursor returns only when the finalizer
-    /// runs, which is not at a fixed time.
+    /// Shows the wait cursor from construction until Dispose (the end of a using block), when
+    /// the old cursor returns.
     /// </summary>
-    public class WaitCursor
+    public class WaitCursor : IDisposable
     {
         private readonly Cursor _oldCursor;
 
@@ -16,7 +16,7 @@ namespace ELDALIA.PBUtils.UI
             Cursor.Current = Cursors.WaitCursor;
         }
 
-        ~WaitCursor()
+        public void Dispose()
         {
             Cursor.Current = _oldCursor;
         }
