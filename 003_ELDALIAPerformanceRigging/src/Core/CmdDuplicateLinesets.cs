@@ -177,13 +177,13 @@ namespace ELDALIA.PerformanceRigging.Core
         /// <returns></returns>
         private bool DuplicateLineset(Lineset lineset, double spacing, int quantity)
         {
+            bool updaterOn = UpdaterTriggers.RelocateLinesetUpdaterOn;
             try
             { 
 
             PBLogger.LogCommands.LogVerbose("Duplicate Lineset Initiated...");
 
             // Check the status of the lineset updater, and disable if it is on
-            bool updaterOn = UpdaterTriggers.RelocateLinesetUpdaterOn;
             // The updater is disabled while copying, so it does not react to the new elements and
             // their parameter changes inside this transaction.
             if (updaterOn)
@@ -270,6 +270,11 @@ namespace ELDALIA.PerformanceRigging.Core
             catch(Exception ex)
             {
                 PBLogger.LogCommands.LogError(GetPath() + " - Exception during lineset duplication: " + ex.Message);
+                // a failed copy turns the updater back on too
+                if (updaterOn)
+                {
+                    UpdaterTriggers.EnableUpdaters(_doc);
+                }
                 return false;
             }
 

@@ -66,6 +66,23 @@ namespace ELDALIA.Tests.Linesets
         }
 
         [Fact]
+        public void ADuplicateThatFailsTurnsTheLinesetUpdaterBackOn()
+        {
+            StoreLocator();
+            UpdaterTriggers.EnableUpdaters(_doc);
+            try
+            {
+                // the copy of legacy lineset 5 has no lineset number to write
+                Assert.False(Duplicate(new CmdDuplicateLinesets(), Lineset("5"), 1.5, 1));
+                Assert.True(UpdaterTriggers.RelocateLinesetUpdaterOn);
+            }
+            finally
+            {
+                UpdaterTriggers.DisableUpdaters();
+            }
+        }
+
+        [Fact]
         public void LegacyDuplicateCopiesInPlaceWritingTheSpacingAndNamingTheCopiesOnFromTheOriginal()
         {
             StoreLocator();
