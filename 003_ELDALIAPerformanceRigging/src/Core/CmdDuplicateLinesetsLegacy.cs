@@ -23,6 +23,7 @@ namespace ELDALIA.PerformanceRigging.Core
     public class CmdDuplicateLinesetsLegacy : IExternalCommand
     {
         private Document? _doc;
+        private bool _commandCancelled;
 
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -71,6 +72,11 @@ namespace ELDALIA.PerformanceRigging.Core
                 dialog.OkClicked += OptionOk;
                 dialog.CancelClicked += OptionCancel;
                 dialogService?.ShowDialog(dialog);
+                if (_commandCancelled)
+                {
+                    LogCommands.LogCommandComplete(GetPath());
+                    return Result.Cancelled;
+                }
                 spacing = dialog.LinesetSpacingValue;
                 // The quantity comes back as text, and a non-integer stops the command before any
                 // transaction starts. Zero or a negative number passes this check, and the copy
@@ -182,6 +188,7 @@ namespace ELDALIA.PerformanceRigging.Core
 
         private void OptionCancel(object? sender, EventArgs e)
         {
+            _commandCancelled = true;
         }
 
         /// <summary>
