@@ -71,6 +71,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Enable\nLineset Updater",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Enables the Lineset Updater.",
                 CommandNamespacePath = CmdToggleLinesetUpdaterButton.GetPath(),
                 IconImageName = ImageNames.AutoUpdateLinesetOnIcon,
@@ -98,6 +99,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Select\nReference",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Select the reference plane to base lineset placement.",
                 CommandNamespacePath = CmdSelectLocator.GetPath(),
                 IconImageName = ImageNames.SelectReferenceIcon,
@@ -119,6 +121,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Duplicate\nLineset",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Duplicate Linesets on Specified Centers",
                 CommandNamespacePath = CmdDuplicateLinesets.GetPath(),
                 IconImageName = ImageNames.DuplicateLinesetIcon,
@@ -137,6 +140,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Pin\nLinesets",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Pin all linesets in the model.",
                 CommandNamespacePath = CmdPinLinesets.GetPath(),
                 IconImageName = ImageNames.PinLinesetIcon,
@@ -149,6 +153,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "UnPin\nLinesets",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "UnPin all linesets in the model.",
                 CommandNamespacePath = CmdUnpinLinesets.GetPath(),
                 IconImageName = ImageNames.UnpinLinesetIcon,
@@ -164,6 +169,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Renumber",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Renumbers all linesets in the model.",
                 CommandNamespacePath = CmdRenumberLinesets.GetPath(),
                 IconImageName = ImageNames.NumberLinesetIcon,
@@ -193,6 +199,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Sync\nSchedule",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Updates the lineset schedule distance parameters to match" +
                 " the distances from the reference plane.",
                 CommandNamespacePath = CmdSynchLsSchedule.GetPath(),
@@ -216,6 +223,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Update\nLocations",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Relocates the lineset objects to the distance in their distance " +
                 "parameter relative to the selected reference plane.",
                 CommandNamespacePath = CmdSyncLsLocation.GetPath(),
