@@ -80,6 +80,11 @@ namespace ELDALIA.Tests.Engine
             RowReference stored = RowReference.GetRowReference(doc, row.UniqueId);
             Assert.Equal(values.Skip(1), [stored.PlanArea.Description, stored.RowIdentifier.Description]);
             Assert.All(seats, seat => Assert.Equal(values, location.Select(guid => seat.GetInstanceParameter(guid).AsString())));
+
+            // A later edit of a seat that took the row's location goes on in turn.
+            RevitDocuments.Change(doc, () => seats[0].GetInstanceParameter(RevitSystemSettings.RowIdentifierGuid).Set("CC"));
+            Assert.Equal("CC", RowReference.GetRowReference(doc, row.UniqueId).RowIdentifier.Description);
+            Assert.All(seats, seat => Assert.Equal("CC", seat.GetInstanceParameter(RevitSystemSettings.RowIdentifierGuid).AsString()));
         }
 
         [Fact]

@@ -18,8 +18,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private static AddInId _addinId;
         private static UpdaterId _updaterId;
         /// <summary>
-        /// Static state is shared across all Execute calls, so the sibling set persists between
-        /// transactions; the processed rows start over with each pass.
+        /// Static state is shared across all Execute calls; the processed rows start over with each
+        /// pass, and the sibling set is emptied as each pass ends, so a later edit of a sibling is synced.
         /// </summary>
         private static readonly string LogPath = typeof(SeatLocationUpdater).FullName;
 
@@ -167,6 +167,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 UserSettings.SetAutoUpdateLocation(false);
                 LogCommands.LogVerbose(LogPath, "Execute: Updater disabled due to exception. Re-enable via Settings > User Defaults > Miscellaneous Settings > Auto Update Location.");
             }
+            _processedSiblingIds.Clear();
         }
 
         public UpdaterId GetUpdaterId()
@@ -278,8 +279,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 if (rowIdValue != null)
                     FamilyCommands.GetInstanceParameter(sibSeat.FamilyInstance, RevitSystemSettings.RowIdentifierGuid)?.Set(rowIdValue);
 
-                // Recording the sibling lets the re-entrant call caused by these writes be
-                // recognised and skipped.
+                // Recording the sibling lets it be skipped if it comes later in this pass.
                 _processedSiblingIds.Add(sibSeat.FamilyInstance.Id);
             }
         }
