@@ -46,6 +46,7 @@ namespace ELDALIA.Tests.Engine
         [InlineData(false, true, false, 85, "22,22,22,22", "22,22,22")] // seats go from the HR end
         [InlineData(false, true, true, 85, "22,22,22,22", "22,22")] // and one more to keep the parity
         [InlineData(false, true, true, 121, "P,20,20,P", "P,20,20")] // a pair is two seats: the parity holds
+        [InlineData(false, true, true, 170, "20,20,P,P,P,20", "20,P,P,P")] // the seat taken for the parity is a single, not a pair
         [InlineData(true, true, false, 96, "20,20,20", "22,20,22,22")] // widened from the middle, then filled
         public void TheRowIsFittedByTheDialogsChoicesAroundItsUserLockedSeat(bool adjustWidths, bool allowSeatCountChange, bool preserveRowParity, double inches, string seats, string expected)
         {

@@ -266,7 +266,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// Removes seats from the end of the row (last index first) until the
         /// excess is covered. Skips user-locked and consumed seats.
         /// When parity preservation is on and an odd number of seats was
-        /// removed, one more seat is removed from that same end.
+        /// removed, one more seat of an odd group count is removed from that same end.
         /// </summary>
         private int RemoveSeats(IList<ExistingSeatData> seats, ref double excess, string rowDesc)
         {
@@ -298,12 +298,12 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             }
 
             // Handle parity: if the logical count removed is odd and parity preservation is on,
-            // remove one more seat from that same end
+            // remove one more seat of an odd group count (a pair would not change it) from that same end
             if (_preserveRowParity && logicalRemoved % 2 != 0)
             {
                 for (int idx = seats.Count - 1; idx >= 0; idx--)
                 {
-                    if (seats[idx].IsUserLocked || seats[idx].IsConsumed) continue;
+                    if (seats[idx].IsUserLocked || seats[idx].IsConsumed || EffectiveSeatCount(seats[idx].SeatGroupCount) % 2 == 0) continue;
 
                     double extraWidth = seats[idx].TotalWidth;
                     seats[idx].IsConsumed = true;
