@@ -39,6 +39,21 @@ namespace ELDALIA.Tests.Engine
             Assert.Equal("18,22,20,18", EngineRows.Fit(doc, rowData, calculator.Calculate(rowData)));
         }
 
+        [Fact]
+        public void AUserLockedNeighbourKeepsItsWidthSoTheReplacementTakesASeat()
+        {
+            Document doc = EngineRows.Open();
+            // A 22 in seat with its 3 in gap for the 18 in one, beside a user-locked 20 in seat:
+            // narrowing the others still leaves 83 in on a 82 in row.
+            RowReference row = EngineRows.PlaceRow(doc, 20, 82, "20,18,20,20");
+            EngineRows.Lock(doc, EngineRows.Seats(doc, row)[0]);
+            ReplacementRowData rowData = EngineRows.Select(doc, row, 1);
+
+            SeatReplacementCalculator calculator = Calculator(doc, "22", adjustWidths: true, preserveRowParity: false);
+
+            Assert.Equal("20,22,22", EngineRows.Fit(doc, rowData, calculator.Calculate(rowData)));
+        }
+
         [Theory]
         [InlineData("20,20,20,20", 86, -1, "1", "P", false, "20,P,20")] // a pair takes the seat on its right
         [InlineData("20,20,P,20", 102, -1, "1", "P", false, "20,P,20")] // a pair for a pair: one seat more

@@ -419,9 +419,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                             // Find smallest compatible type for this seat
                             var sizes = GetFamilyTypeWidths(seats[ii].FamilyName);
                             // The list is sorted by width ascending, so sizes[0] is the smallest
-                            // selected type. With no types known, the seat's current width is
-                            // used.
-                            var minWidth = sizes.Count > 0 ? sizes[0].Width : seats[ii].Width;
+                            // selected type. With no types known, or for a user-locked seat that
+                            // resizing keeps, the seat's current width is used.
+                            var minWidth = sizes.Count > 0 && !seats[ii].IsUserLocked ? sizes[0].Width : seats[ii].Width;
                             projectedMinTotal += minWidth + seats[ii].AddedWidth;
                         }
                     }
