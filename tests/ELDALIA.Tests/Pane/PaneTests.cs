@@ -134,13 +134,15 @@ namespace ELDALIA.Tests.Pane
         }
 
         /// <summary>
-        /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes.
+        /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes. A
+        /// section stored with an id below 1, which the dialog does not list, stays.
         /// </summary>
         [Fact]
         public void SectionDialogOkCreatesRenamesAndDeletesSections()
         {
             Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             IList<PlanArea> areas = AddVenue(doc, "Main", "Stalls", "Circle");
+            RevitDocuments.Change(doc, () => RevitPlanArea.CreateNewPlanArea("Unlisted", -1, areas[0].Venue, doc));
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
             var items = areas.Select(a => new ListItem(a.Description, a.Id, false) { Parent = new ListItem("Main", a.Venue.Id, false) });
 
@@ -152,7 +154,7 @@ namespace ELDALIA.Tests.Pane
                 Edit(list, -1, list.AddCommand, "Balcony");
             });
 
-            Assert.Equal(new[] { "Circle", "Balcony" }, RevitPlanArea.GetPlanAreasFromDocument(doc).OrderBy(a => a.Id).Select(a => a.Description));
+            Assert.Equal(new[] { "Unlisted", "Circle", "Balcony" }, RevitPlanArea.GetPlanAreasFromDocument(doc).OrderBy(a => a.Id).Select(a => a.Description));
             Assert.Contains(SeatLocationPageViewModel.CurrentViewModel.PlanAreaItems, a => a.Description == "Balcony");
         }
 

@@ -155,8 +155,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 ObservableCollection<PlanArea> removePlanAreas = new ObservableCollection<PlanArea>();
                 foreach (PlanArea planAreaItem in _planAreaItems)
                 {
-                    // New areas were added to _planAreaItems above, so they find their entry and stay.
-                    if (listItems.Any(x => x.Id == planAreaItem.Id) == false)
+                    // New areas were added to _planAreaItems above, so they find their entry and stay;
+                    // areas that are not valid were never listed, so they stay too.
+                    if (planAreaItem.IsValidPlanArea() && listItems.Any(x => x.Id == planAreaItem.Id) == false)
                     {
                         removePlanAreas.Add(planAreaItem);
                     }
