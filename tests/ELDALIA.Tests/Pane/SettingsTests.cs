@@ -57,6 +57,36 @@ namespace ELDALIA.Tests.Pane
             }
         }
 
+        /// <summary>
+        /// A separator the list does not hold (here the default, as settings.json may give it) is
+        /// shown unselected; OK with another name edited keeps it, in the project and the defaults.
+        /// </summary>
+        [Fact]
+        public void ASeparatorTheListDoesNotHoldIsKeptWhenTheOtherNamesAreSaved()
+        {
+            Document doc = AddInSession.Open();
+            ProjectSettings.SetDefaultVenueNameSeparator('/');
+            try
+            {
+                InSettings(doc, true, window =>
+                {
+                    Assert.Null(window.NamingConventions.SelectedVenueSeparator);
+                    window.NamingConventions.FocusPointDefaultName = "Stage";
+                    window.SaveAsDefaults = true;
+                });
+
+                Assert.Equal("Stage", ProjectSettings.Instance.FocusPointName);
+                Assert.Equal('/', ProjectSettings.Instance.VenueNameSeparator);
+                Assert.Equal("/", JsonSettingsManager.Settings.ProjectDefaults.VenueNameSeparator);
+            }
+            finally
+            {
+                ProjectSettings.SetDefaultVenueNameSeparator('-');
+                ProjectSettings.SetDefaultFocusPointName("Focus Point");
+                ProjectSettings.Instance.Initialize(false);
+            }
+        }
+
         [Fact]
         public void AViewNameThatDoesNotBeginWithALetterIsRefused()
         {

@@ -311,7 +311,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         #region Public methods
         /// <summary>
         /// Compares the edited values with the current project settings, not with the saved
-        /// defaults. It stops at the first difference found.
+        /// defaults. It stops at the first difference found. A separator with no selection (no
+        /// list entry matched the stored one) is unchanged, and saving keeps the stored one.
         /// </summary>
         public bool VerifySettingsChanged()
         {
@@ -333,7 +334,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private bool VerifyVenueSeparatorChanged()
         {
-            return SelectedVenueSeparator.Character != ProjectSettings.Instance.VenueNameSeparator;
+            return SelectedVenueSeparator != null && SelectedVenueSeparator.Character != ProjectSettings.Instance.VenueNameSeparator;
         }
 
         private bool VerifyPlanAreaNameChanged()
@@ -343,7 +344,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private bool VerifyPlanAreaSeparatorChanged()
         {
-            return SelectedPlanAreaSeparator.Character != ProjectSettings.Instance.PlanAreaNameSeparator;
+            return SelectedPlanAreaSeparator != null && SelectedPlanAreaSeparator.Character != ProjectSettings.Instance.PlanAreaNameSeparator;
         }
 
         private bool VerifyFocusPointNameChanged()
@@ -353,7 +354,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private bool VerifyFocusPointSeparatorChanged()
         {
-            return SelectedFocusPointSeparator.Character != ProjectSettings.Instance.FocusPointNameSeparator;
+            return SelectedFocusPointSeparator != null && SelectedFocusPointSeparator.Character != ProjectSettings.Instance.FocusPointNameSeparator;
         }
 
         private bool VerifyView3DNameChanged()
@@ -383,7 +384,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdateVenueSeparatorSetting()
         {
-            ProjectSettings.Instance.VenueNameSeparator = SelectedVenueSeparator.Character;
+            ProjectSettings.Instance.VenueNameSeparator = SelectedVenueSeparator?.Character ?? ProjectSettings.Instance.VenueNameSeparator;
         }
 
         private void UpdatePlanAreaNameSetting()
@@ -393,7 +394,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdatePlanAreaSeparatorSetting()
         {
-            ProjectSettings.Instance.PlanAreaNameSeparator = SelectedPlanAreaSeparator.Character;
+            ProjectSettings.Instance.PlanAreaNameSeparator = SelectedPlanAreaSeparator?.Character ?? ProjectSettings.Instance.PlanAreaNameSeparator;
         }
 
         private void UpdateFocusPointNameSetting()
@@ -403,7 +404,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdateFocusPointSeparatorSetting()
         {
-            ProjectSettings.Instance.FocusPointNameSeparator = SelectedFocusPointSeparator.Character;
+            ProjectSettings.Instance.FocusPointNameSeparator = SelectedFocusPointSeparator?.Character ?? ProjectSettings.Instance.FocusPointNameSeparator;
         }
 
         private void UpdateView3DName()
@@ -433,7 +434,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdateDefaultVenueSeparatorSetting()
         {
-            ProjectSettings.SetDefaultVenueNameSeparator(SelectedVenueSeparator.Character);
+            ProjectSettings.SetDefaultVenueNameSeparator(SelectedVenueSeparator?.Character ?? ProjectSettings.Instance.VenueNameSeparator);
         }
 
         private void UpdateDefaultPlanAreaNameSetting()
@@ -443,7 +444,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdateDefaultPlanAreaSeparatorSetting()
         {
-            ProjectSettings.SetDefaultPlanAreaNameSeparator(SelectedPlanAreaSeparator.Character);
+            ProjectSettings.SetDefaultPlanAreaNameSeparator(SelectedPlanAreaSeparator?.Character ?? ProjectSettings.Instance.PlanAreaNameSeparator);
         }
 
         private void UpdateDefaultFocusPointNameSetting()
@@ -453,7 +454,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private void UpdateDefaultFocusPointSeparatorSetting()
         {
-            ProjectSettings.SetDefaultFocusPointNameSeparator(SelectedFocusPointSeparator.Character);
+            ProjectSettings.SetDefaultFocusPointNameSeparator(SelectedFocusPointSeparator?.Character ?? ProjectSettings.Instance.FocusPointNameSeparator);
         }
 
         private void UpdateDefaultView3DName()
