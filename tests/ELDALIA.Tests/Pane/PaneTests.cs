@@ -133,6 +133,22 @@ namespace ELDALIA.Tests.Pane
             Assert.Equal(int.Parse(kept), location.SelectedSeatNumberScheme.EvenScheme.StartNumber);
         }
 
+        [Fact]
+        public void ASeatNumberSequenceListReplacedUnderItsComboKeepsTheSchemesSequence()
+        {
+            AddInSession.Open();
+            SeatLocationPageViewModel location = SeatLocationPageViewModel.CurrentViewModel;
+            location.SelectedSeatNumberScheme = location.SeatNumberSchemeItems.Last();
+            location.SelectedSeatNumberSequence = location.SeatNumberSequenceItems.First(s => s.Sequence == SeatNumberSequence.Even);
+            // A ComboBox bound two-way to the selection clears it when its list is replaced.
+            location.PropertyChanged += (sender, e) => { if (e.PropertyName == "SeatNumberSequenceItems") location.SelectedSeatNumberSequence = null; };
+
+            location.SelectedSeatNumberScheme = location.SeatNumberSchemeItems.Last();
+
+            Assert.Equal(SeatNumberSequence.Even, location.SelectedSeatNumberSequence.Sequence);
+            Assert.Equal("2", location.SeatNumberStart);
+        }
+
         /// <summary>
         /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes. A
         /// section stored with an id below 1, which the dialog does not list, stays.

@@ -184,8 +184,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 _selectedSeatNumberSequence = value;
                 // This writes the chosen sequence into the selected scheme before the starting
                 // number is reloaded, so the reload reads the start number that belongs to the new
-                // sequence.
-                SelectedSeatNumberScheme.ManualSequence = _selectedSeatNumberSequence.Sequence;
+                // sequence. No selection (the combo cleared, or no item matched) keeps the scheme's.
+                SelectedSeatNumberScheme.ManualSequence = _selectedSeatNumberSequence?.Sequence ?? SelectedSeatNumberScheme.ManualSequence;
                 TestProperty(value);
                 PopulateManualStartingNumber();
                 OnPropertyChanged("SelectedSeatNumberSequence");
@@ -199,7 +199,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             {
                 // The stored text is whatever validation returns, so rejected input leaves the old
                 // value, and PropertyChanged still fires so the bound field reverts.
-                _seatNumberStart = StartingNumberChanged(SelectedSeatNumberSequence.Sequence, _seatNumberStart, value);
+                _seatNumberStart = StartingNumberChanged(SelectedSeatNumberSequence?.Sequence ?? SelectedSeatNumberScheme.ManualSequence, _seatNumberStart, value);
                 SetManualStartingNumber(SelectedSeatNumberScheme, _seatNumberStart);
                 OnPropertyChanged("SeatNumberStart");
             }
