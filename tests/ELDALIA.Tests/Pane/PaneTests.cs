@@ -133,14 +133,32 @@ namespace ELDALIA.Tests.Pane
             Assert.Equal(int.Parse(kept), location.SelectedSeatNumberScheme.EvenScheme.StartNumber);
         }
 
+        [Fact]
+        public void ASeatNumberSequenceListReplacedUnderItsComboKeepsTheSchemesSequence()
+        {
+            AddInSession.Open();
+            SeatLocationPageViewModel location = SeatLocationPageViewModel.CurrentViewModel;
+            location.SelectedSeatNumberScheme = location.SeatNumberSchemeItems.Last();
+            location.SelectedSeatNumberSequence = location.SeatNumberSequenceItems.First(s => s.Sequence == SeatNumberSequence.Even);
+            // A ComboBox bound two-way to the selection clears it when its list is replaced.
+            location.PropertyChanged += (sender, e) => { if (e.PropertyName == "SeatNumberSequenceItems") location.SelectedSeatNumberSequence = null; };
+
+            location.SelectedSeatNumberScheme = location.SeatNumberSchemeItems.Last();
+
+            Assert.Equal(SeatNumberSequence.Even, location.SelectedSeatNumberSequence.Sequence);
+            Assert.Equal("2", location.SeatNumberStart);
+        }
+
         /// <summary>
-        /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes.
+        /// Circle is deleted and Stalls renamed to Circle in the same edit: the old Circle goes. A
+        /// section stored with an id below 1, which the dialog does not list, stays.
         /// </summary>
         [Fact]
         public void SectionDialogOkCreatesRenamesAndDeletesSections()
         {
             Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
             IList<PlanArea> areas = AddVenue(doc, "Main", "Stalls", "Circle");
+            RevitDocuments.Change(doc, () => RevitPlanArea.CreateNewPlanArea("Unlisted", -1, areas[0].Venue, doc));
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
             var items = areas.Select(a => new ListItem(a.Description, a.Id, false) { Parent = new ListItem("Main", a.Venue.Id, false) });
 
@@ -152,7 +170,7 @@ namespace ELDALIA.Tests.Pane
                 Edit(list, -1, list.AddCommand, "Balcony");
             });
 
-            Assert.Equal(new[] { "Circle", "Balcony" }, RevitPlanArea.GetPlanAreasFromDocument(doc).OrderBy(a => a.Id).Select(a => a.Description));
+            Assert.Equal(new[] { "Unlisted", "Circle", "Balcony" }, RevitPlanArea.GetPlanAreasFromDocument(doc).OrderBy(a => a.Id).Select(a => a.Description));
             Assert.Contains(SeatLocationPageViewModel.CurrentViewModel.PlanAreaItems, a => a.Description == "Balcony");
         }
 
