@@ -98,6 +98,20 @@ namespace ELDALIA.Tests.Engine
             Assert.All(EngineRows.Seats(_doc, RowReference.GetRowReference(_doc, line.UniqueId)), seat => Assert.Equal(1.5, ((LocationPoint)seat.Location).Point.Z, 6));
         }
 
+        // A line too short for a seat gets none: its row has none to number or place.
+        [Fact]
+        public void ARowTooShortForASeatHasNoSeatToNumberOrPlace()
+        {
+            ModelCurve line = EngineRows.PlaceReference(_doc, new XYZ(-0.5, 20, 0), new XYZ(0.5, 20, 0));
+            RowReference row = RevitDocuments.Change(_doc, () => new RowReference(line, FocusPoint.GetFocusPointsFromDocument(_doc).First()));
+            var revitRow = new RevitRow(row, RowParity.Even, [EngineRows.Seat(_doc, "20")]);
+
+            revitRow.NumberSeats(101);
+
+            Assert.Empty(revitRow.Seats);
+            Assert.False(RevitDocuments.Change(_doc, () => revitRow.PlaceSeats()));
+        }
+
         [Fact]
         public void ACancelledPickOrNoCheckedSeatTypeChangesNothing()
         {

@@ -132,7 +132,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         /// </summary>
         private IList<RevitSeat> SetSeatPlanGeometry(IList<RevitSeat> rvtSeats)
         {
-            if (rvtSeats != null)
+            if (rvtSeats != null && rvtSeats.Count > 0)
             {
                 // The first seat starts from the row's start point geometry, which is rebuilt here
                 // from the current remaining length.
@@ -272,7 +272,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 isSuccessful = true;
                 foreach (var seat in this.Seats)
                 {
-                    isSuccessful = seat.PlaceSeat();
+                    isSuccessful &= seat.PlaceSeat();
                 }
             }
             return isSuccessful;
