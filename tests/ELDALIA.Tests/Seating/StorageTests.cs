@@ -52,6 +52,25 @@ namespace ELDALIA.Tests.Seating
                 RevitVenue.GetVenuesFromDocument(_doc).Select(v => (v.Id, v.Description)).OrderBy(v => v.Id));
         }
 
+        // A venue the document doesn't hold is added when renamed and leaves the map as it is
+        // when removed; a section it doesn't hold is not removed.
+        [Fact]
+        public void AVenueOrSectionNotStoredIsAddedWhenRenamedAndLeavesTheRestWhenRemoved()
+        {
+            Venue first = InitializeVenue();
+            PlanArea stalls = RevitDocuments.Change(_doc, () => RevitPlanArea.CreateNewPlanArea(first, _doc));
+            RevitDocuments.Change(_doc, () =>
+            {
+                Assert.True(RevitVenue.RemoveVenueFromDocument(new RevitVenue(2002, "Studio"), _doc));
+                Assert.True(RevitVenue.ModifyVenueInDocument(new RevitVenue(2001, "Balcony"), "Upper Balcony", _doc));
+                Assert.False(RevitPlanArea.RemovePlanAreaFromDocument(new PlanArea(3009, "Box", first), _doc));
+            });
+
+            Assert.Equal(new[] { (first.Id, first.Description), (2001, "Upper Balcony") }.OrderBy(v => v.Item1),
+                RevitVenue.GetVenuesFromDocument(_doc).Select(v => (v.Id, v.Description)).OrderBy(v => v.Id));
+            Assert.Equal(stalls.Id, Assert.Single(RevitPlanArea.GetPlanAreasFromDocument(_doc)).Id);
+        }
+
         [Fact]
         public void SectionsAreCreatedRenamedRemovedAndListedWithTheirVenue()
         {

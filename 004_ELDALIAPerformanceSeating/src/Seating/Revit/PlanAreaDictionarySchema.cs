@@ -210,7 +210,7 @@ public static class PlanAreaDictionarySchema
 
             // An id of 0 reads as not found, so a plan area whose id is 0 can never be removed or
             // modified.
-            var removedPlanAreaID = GetPlanAreaEntityId(planAreaMap, removedPlanArea.Id, doc);
+            var removedPlanAreaID = GetPlanAreaEntityId(planAreaMap, removedPlanArea?.Id ?? 0, doc);
             if(removedPlanAreaID == 0)
             {
                 return false;

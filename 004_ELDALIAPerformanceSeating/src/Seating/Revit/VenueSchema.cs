@@ -210,7 +210,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 }
 
                 // The venue is looked up again in the document, so the id that gets removed is the
-                // stored one, not the caller's object.
+                // stored one, not the caller's object; with none stored, the caller's id is used.
                 Venue venueToRemove = GetVenueFromDocument(doc, venue.Id);
                 Entity ent = new Entity(schema);
                 if (ent == null)
@@ -239,7 +239,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 }
                 // Dictionary.Remove returns false instead of throwing when the id is absent, so
                 // the map is written back either way.
-                venues.Remove(venueToRemove.Id);
+                venues.Remove(venueToRemove?.Id ?? venue.Id);
                 ent.Set(venueField, venues);
 
                 prootSettings.SetEntity(ent);
@@ -309,7 +309,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 {
                     return false;
                 }
-                venues.Remove(venueToRemove.Id);
+                venues.Remove(venueToRemove?.Id ?? venue.Id);
                 // The entry is removed first so that Add does not throw on the existing id; if no
                 // venue was stored under that id, this simply adds a new entry.
                 venues.Add(venue.Id, description);
