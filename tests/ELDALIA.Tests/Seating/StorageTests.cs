@@ -247,6 +247,28 @@ namespace ELDALIA.Tests.Seating
             }
         }
 
+        // Revit project settings stored under an older schema of the same name are valid: the check
+        // carries them over to the current schema.
+        [Fact]
+        public void RevitProjectSettingsUnderAnOlderSchemaAreValidOnceCarriedOver()
+        {
+            RevitDocuments.Change(_doc, () => Assert.True(RevitProjectSettingsSchema.RemoveSchema(_doc)));
+            var old = new RevitSchema(Guid.NewGuid(), "RevitProjectSettings");
+            old.RegisterSimpleField("LineStylePrefix", typeof(string), "");
+            old.Create();
+            try
+            {
+                RevitDocuments.Change(_doc, () => PBEntityStore.Open(_doc, RevitSystemSettings.StorageOwner, old.Schema, true).UpdateField("LineStylePrefix", "-Old-"));
+
+                Assert.True(RevitProjectSettings.Instance.IsSchemaValid(_doc));
+                Assert.Equal("-Old-", PBEntityStore.Open(_doc, RevitSystemSettings.StorageOwner, RevitProjectSettingsSchema.GetSchema()).GetField<string>("LineStylePrefix"));
+            }
+            finally
+            {
+                RevitDocuments.Change(_doc, () => ExtensibleStorageCommands.RemoveSchema(_doc, Schema.Lookup(old.Schema.GUID)));
+            }
+        }
+
         // The last venue is always in use; another is in use while a section, seat or focus point
         // refers to it.
         [Fact]

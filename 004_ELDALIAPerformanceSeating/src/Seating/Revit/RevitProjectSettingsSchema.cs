@@ -208,7 +208,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         public static bool IsValid(RevitProjectSettings settings, Document doc)
         {
             LogCommands.LogVerbose("Validating RevitProjectSettingsSchema");
-            if (ValidateSchema() == null || ValidateProjectSettings(settings, doc) == null)
+            if (ValidateProjectSettings(settings, doc) == null || ValidateSchema() == null)
             {
                 LogCommands.LogWarning("ProjectSchema IsValid Failed");
                 return false;
