@@ -577,7 +577,8 @@ public class RevitProjectSettings
                 RevitProjectSettingsSchema.CreateSchema(this);
 
                 //save settings to document
-                SaveSettingsToDocument(doc);
+                if (!SaveSettingsToDocument(doc))
+                    return false;
 
                 LogCommands.LogVerbose("RevitProjectSettings Schema Re-Initialized");
                 return true;
@@ -610,7 +611,8 @@ public class RevitProjectSettings
                 ProjectSettingsSchema.CreateSchema(ELDALIA.PerformanceSeating.Seating.ProjectSettings.Instance);
 
                 //save settings to document
-                SaveSettingsToDocument(doc); //saves project settings
+                if (!SaveSettingsToDocument(doc)) //saves project settings
+                    return false;
 
                 // Marked valid only after the schema has been recreated and saved.
                 ELDALIA.PerformanceSeating.Seating.ProjectSettings.Instance.SetSchemaValid();
