@@ -102,9 +102,10 @@ public static class NewSettingsSchema
         }
         catch(Exception ex)
         {
-            // Errors are only written to the console, so a failed field leaves the later fields
-            // unwritten and the caller is not told.
+            // A failed field leaves the later fields unwritten; the error is passed on, so a
+            // migration stops before it removes the old schema.
             Console.WriteLine(ex);
+            throw;
         }
     }
 
@@ -204,7 +205,7 @@ public static class NewSettingsSchema
         // Returns null without creating the new schema when the document has no storage for the
         // old one.
         var oldDataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, oldSchema, false);
-        if (oldDataStorage == null)
+        if (oldDataStorage == null || !oldDataStorage.HasEntity)
         {
             return null;
         }
@@ -220,10 +221,10 @@ public static class NewSettingsSchema
     private static RevitDataStorage? ValidateDataStorage(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.ExtensibleStorage.Schema schema)
     {
         var dataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, false);
-        if (dataStorage == null)
+        if (dataStorage == null || !dataStorage.HasEntity)
         {
             LogCommands.LogVerbose("RevitProjectSettingsSchema.GetProjectSettings: Datastorage does not exist");
-            return dataStorage;
+            return null;
         }
         return dataStorage;
     }
