@@ -192,7 +192,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
 
                 Schema schema = GetSchema();
                 Entity ent = fi.GetEntity(schema);
-                if (ent == null)
+                if (ent == null || !ent.IsValid())
                     return null;
 
                 if (!ent.RecognizedField(schema.GetField(_rowReferenceField)))
