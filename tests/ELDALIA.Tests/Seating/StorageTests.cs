@@ -52,6 +52,25 @@ namespace ELDALIA.Tests.Seating
                 RevitVenue.GetVenuesFromDocument(_doc).Select(v => (v.Id, v.Description)).OrderBy(v => v.Id));
         }
 
+        // A venue the document doesn't hold is added when renamed and leaves the map as it is
+        // when removed; a section it doesn't hold is not removed.
+        [Fact]
+        public void AVenueOrSectionNotStoredIsAddedWhenRenamedAndLeavesTheRestWhenRemoved()
+        {
+            Venue first = InitializeVenue();
+            PlanArea stalls = RevitDocuments.Change(_doc, () => RevitPlanArea.CreateNewPlanArea(first, _doc));
+            RevitDocuments.Change(_doc, () =>
+            {
+                Assert.True(RevitVenue.RemoveVenueFromDocument(new RevitVenue(2002, "Studio"), _doc));
+                Assert.True(RevitVenue.ModifyVenueInDocument(new RevitVenue(2001, "Balcony"), "Upper Balcony", _doc));
+                Assert.False(RevitPlanArea.RemovePlanAreaFromDocument(new PlanArea(3009, "Box", first), _doc));
+            });
+
+            Assert.Equal(new[] { (first.Id, first.Description), (2001, "Upper Balcony") }.OrderBy(v => v.Item1),
+                RevitVenue.GetVenuesFromDocument(_doc).Select(v => (v.Id, v.Description)).OrderBy(v => v.Id));
+            Assert.Equal(stalls.Id, Assert.Single(RevitPlanArea.GetPlanAreasFromDocument(_doc)).Id);
+        }
+
         [Fact]
         public void SectionsAreCreatedRenamedRemovedAndListedWithTheirVenue()
         {
@@ -221,6 +240,28 @@ namespace ELDALIA.Tests.Seating
                 ProjectSettings project = ProjectSettings.Instance;
                 Assert.Equal(("Old Hall", 701, SeatNumberSchemeType.NumericalEvenOdd), (project.VenueName, project.SeatStartNumberGroupHL, project.SeatNumberSchemeType));
                 Assert.Equal(ProjectSettingsSchema.GetSchema().GUID, RevitSchema.GetRevitSchema("ProjectSettings").Schema.GUID);
+            }
+            finally
+            {
+                RevitDocuments.Change(_doc, () => ExtensibleStorageCommands.RemoveSchema(_doc, Schema.Lookup(old.Schema.GUID)));
+            }
+        }
+
+        // Revit project settings stored under an older schema of the same name are valid: the check
+        // carries them over to the current schema.
+        [Fact]
+        public void RevitProjectSettingsUnderAnOlderSchemaAreValidOnceCarriedOver()
+        {
+            RevitDocuments.Change(_doc, () => Assert.True(RevitProjectSettingsSchema.RemoveSchema(_doc)));
+            var old = new RevitSchema(Guid.NewGuid(), "RevitProjectSettings");
+            old.RegisterSimpleField("LineStylePrefix", typeof(string), "");
+            old.Create();
+            try
+            {
+                RevitDocuments.Change(_doc, () => PBEntityStore.Open(_doc, RevitSystemSettings.StorageOwner, old.Schema, true).UpdateField("LineStylePrefix", "-Old-"));
+
+                Assert.True(RevitProjectSettings.Instance.IsSchemaValid(_doc));
+                Assert.Equal("-Old-", PBEntityStore.Open(_doc, RevitSystemSettings.StorageOwner, RevitProjectSettingsSchema.GetSchema()).GetField<string>("LineStylePrefix"));
             }
             finally
             {
