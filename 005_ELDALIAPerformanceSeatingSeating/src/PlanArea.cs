@@ -24,7 +24,7 @@ namespace ELDALIA.PerformanceSeating.Seating
             Venue = venue;
             // An explicit id moves the shared counter forward so later auto ids continue after it.
             // Passing 0 leaves it unchanged.
-            if (id != 0) { IncrementId = id; }
+            if (id > IncrementId) { IncrementId = id; }
         }
         private PlanArea(int id, string description)
         {

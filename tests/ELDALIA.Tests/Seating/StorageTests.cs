@@ -72,6 +72,23 @@ namespace ELDALIA.Tests.Seating
             Assert.Equal((stalls.Id, "Stalls", venue.Id, venue.Description), (read.Id, read.Description, read.Venue.Id, read.Venue.Description));
         }
 
+        // The document's sections are read in the order stored, not by id; a new auto-numbered
+        // one takes an id after all of them.
+        [Fact]
+        public void ANewSectionTakesAnIdAfterThoseRead()
+        {
+            Venue venue = InitializeVenue();
+            RevitDocuments.Change(_doc, () =>
+            {
+                RevitPlanArea.CreateNewPlanArea("Circle", 3002, venue, _doc);
+                RevitPlanArea.CreateNewPlanArea("Box", 3001, venue, _doc);
+            });
+            Assert.Equal(new[] { 3002, 3001 }, RevitPlanArea.GetPlanAreasFromDocument(_doc).Select(a => a.Id));
+            RevitDocuments.Change(_doc, () => Assert.NotNull(RevitPlanArea.CreateNewPlanArea(venue, _doc)));
+
+            Assert.Equal(3, RevitPlanArea.GetPlanAreasFromDocument(_doc).Select(a => a.Id).Distinct().Count());
+        }
+
         [Fact]
         public void ARowReferenceKeepsItsFocusPointSectionAndRowOnItsLine()
         {
