@@ -238,8 +238,8 @@ namespace ELDALIA.PerformanceSeating.Seating
         }
 
         /// <summary>
-        /// Unlike Translate, the added seat is a clone of the source template, so it keeps the
-        /// source width; the destination must still have a template seat.
+        /// Unlike Translate, the added seat is a clone of the seat removed from the source, so it
+        /// keeps the source width; the destination must still have a template seat.
         /// </summary>
         public static bool Move(SeatList source, SeatList destination)
         {
@@ -249,7 +249,7 @@ namespace ELDALIA.PerformanceSeating.Seating
 
                 if (destination.Seat == null) { return false; } // check if destination seats has a seat - if not return false
 
-                Seat seat = source.Seat; // get source seat
+                Seat seat = source.Seats[source.Count - 1]; // get the source seat that is removed
 
                 if (source.RemoveSeat()) // remove seat from source - if successful add seat to destination and return true
                 {

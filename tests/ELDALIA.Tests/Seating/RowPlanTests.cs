@@ -56,6 +56,17 @@ namespace ELDALIA.Tests.Seating
             Assert.Throws<Exception>(() => new TestRow(length, parity, TestSeat.Sizes(inches), PlanCalc.EvenDistribution));
         }
 
+        // A seat moves whole from a list with no template seat, such as a group's totals.
+        [Fact]
+        public void ASeatMovesFromAListWithoutATemplate()
+        {
+            SeatList totals = SeatList.GetTotals(new List<SeatList> { new SeatList(new TestSeat(18), 2) });
+            SeatList wide = new SeatList(new TestSeat(22), 1);
+
+            Assert.True(SeatList.Move(totals, wide));
+            Assert.Equal(("18", "22,18"), (TestSeat.Inches(totals.Seats), TestSeat.Inches(wide.Seats)));
+        }
+
         // The job: seats handed out in a sort order, widest in the centre by default.
         [Theory]
         [InlineData(SortOrder.Default, "18,18,22,22,22,22,18,18")]
