@@ -175,10 +175,9 @@ namespace ELDALIA.PerformanceSeating.Seating
             {
                 /////////// Find Smallest Seat //////////////////////////////
                 double smallSeatSize = 0;
-                // This scans from the widest size down and keeps the first size with a non-zero
-                // share. Because sizes are sorted ascending, that is the widest used size and not
-                // the narrowest.
-                for (int x = maxIndex; (smallSeatSize == 0) && (x >= 0); x--) 
+                // This scans from the narrowest size up and keeps the first size with a non-zero
+                // share. Because sizes are sorted ascending, that is the narrowest used size.
+                for (int x = 0; (smallSeatSize == 0) && (x <= maxIndex); x++) 
                 {
                     if (seatSizes[x].Perc > 0) { smallSeatSize = seatSizes[x].SfpSeat.Width; }
                 }
@@ -219,9 +218,9 @@ namespace ELDALIA.PerformanceSeating.Seating
                     foreach (SeatList sl in seatLists) { sl.AddSeats(sl.Seat, sl.Count); }
                     //////////////Add Middle Seat and Spaces//////////////////
                     preferredLength = Length;
-                    // For an odd row, the middle seat is always taken from index 0, the narrowest
-                    // size.
-                    if (RowParity == RowParity.Odd) { seatLists[0].AddSeats(1); }
+                    // For an odd row, the middle seat is the narrowest size with a share, the
+                    // width set aside for it above.
+                    if (RowParity == RowParity.Odd) { seatLists.First(o => o.Width == smallSeatSize).AddSeats(1); }
                     seatLists = FillSpacesByPerc(slg, maxIndex, preferredLength);
                 }
                 //////////////Check If Seats Are Remaining//////////////////////

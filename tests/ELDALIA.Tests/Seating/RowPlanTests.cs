@@ -15,7 +15,7 @@ namespace ELDALIA.Tests.Seating
         [InlineData(PlanCalc.MaximumSeats, RowParity.Even, "18x20", 0)]
         [InlineData(PlanCalc.MaximumSeatSize, RowParity.Even, "22x16", 8)]
         [InlineData(PlanCalc.MinRemainingLength, RowParity.Odd, "18x10 20x9", 0)]
-        [InlineData(PlanCalc.EvenDistribution, RowParity.Odd, "18x2 20x3 22x12", 0)]
+        [InlineData(PlanCalc.EvenDistribution, RowParity.Odd, "18x1 20x5 22x11", 0)]
         [InlineData(PlanCalc.CustomPercentDistribution, RowParity.Even, "18x8 20x2 22x8", 0)]
         public void EachCalculationFillsTheRow(PlanCalc planCalc, RowParity parity, string seats, double remainingInches)
         {
