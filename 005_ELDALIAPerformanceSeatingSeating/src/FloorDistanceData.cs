@@ -123,7 +123,7 @@ namespace ELDALIA.PerformanceSeating.Seating
             if (double.TryParse(input, out double result))
             {
                 result = Math.Round(result, 6);
-                result = Math.Round(result / 0.1, MidpointRounding.AwayFromZero) * 0.1;
+                result = Math.Round(result * 10, MidpointRounding.AwayFromZero) / 10;
                 input = result.ToString("0.#");
             }
             ls = new LengthString(input, LengthFormat.Millimeters, 0);
