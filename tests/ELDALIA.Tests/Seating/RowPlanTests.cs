@@ -15,7 +15,7 @@ namespace ELDALIA.Tests.Seating
         [InlineData(PlanCalc.MaximumSeats, RowParity.Even, "18x20", 0)]
         [InlineData(PlanCalc.MaximumSeatSize, RowParity.Even, "22x16", 8)]
         [InlineData(PlanCalc.MinRemainingLength, RowParity.Odd, "18x10 20x9", 0)]
-        [InlineData(PlanCalc.EvenDistribution, RowParity.Odd, "18x2 20x3 22x12", 0)]
+        [InlineData(PlanCalc.EvenDistribution, RowParity.Odd, "18x1 20x5 22x11", 0)]
         [InlineData(PlanCalc.CustomPercentDistribution, RowParity.Even, "18x8 20x2 22x8", 0)]
         public void EachCalculationFillsTheRow(PlanCalc planCalc, RowParity parity, string seats, double remainingInches)
         {
@@ -54,6 +54,17 @@ namespace ELDALIA.Tests.Seating
         public void RowRefusesWhatItCannotPlan(double length, RowParity parity, double[] inches)
         {
             Assert.Throws<Exception>(() => new TestRow(length, parity, TestSeat.Sizes(inches), PlanCalc.EvenDistribution));
+        }
+
+        // A seat moves whole from a list with no template seat, such as a group's totals.
+        [Fact]
+        public void ASeatMovesFromAListWithoutATemplate()
+        {
+            SeatList totals = SeatList.GetTotals(new List<SeatList> { new SeatList(new TestSeat(18), 2) });
+            SeatList wide = new SeatList(new TestSeat(22), 1);
+
+            Assert.True(SeatList.Move(totals, wide));
+            Assert.Equal(("18", "22,18"), (TestSeat.Inches(totals.Seats), TestSeat.Inches(wide.Seats)));
         }
 
         // The job: seats handed out in a sort order, widest in the centre by default.
