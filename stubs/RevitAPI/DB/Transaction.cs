@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document _document;
         private bool _open;
+        private bool _started;
 
         public Transaction(Document document)
         {
@@ -24,9 +25,13 @@ namespace Autodesk.Revit.DB
         {
             _document.StartTransaction();
             _open = true;
+            _started = true;
         }
 
         public void Start(string name) => Start();
+
+        /// <summary>True once Start has succeeded, even after the transaction has ended.</summary>
+        public bool HasStarted() => _started;
 
         public void Commit() => End(true);
 

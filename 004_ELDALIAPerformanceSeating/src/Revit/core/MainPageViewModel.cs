@@ -80,9 +80,10 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private static void Initialize()
         {
-            if (!_docInitialized && _currentViewModel != null)
+            if (!_docInitialized)
             {
                 UserSettings userSettings = UserSettings.Instance;
+                _docInitialized = true;
             }
         }
 

@@ -25,7 +25,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// <summary>
         /// Gets the family name from the FamilySymbol.
         /// </summary>
-        public string FamilyName => Family.FamilyName;
+        public string FamilyName => Family != null && Family.IsValidObject ? Family.FamilyName : null;
 
         /// <summary>
         /// Gets the type name, handling cases where Family might be null.

@@ -30,7 +30,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     Console.WriteLine(exception);
                     // The rollback and rethrow leave the document unchanged and let the caller
                     // handle the error.
-                    trans.RollBack();
+                    if (trans.HasStarted())
+                        trans.RollBack();
                     trans.Dispose();
                     throw;
                 }

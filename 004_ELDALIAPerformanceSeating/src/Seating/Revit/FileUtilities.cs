@@ -44,7 +44,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             // Path.GetFileName returns null only when the path itself is null.
             if (fileName != null)
             {
-                SaveFileDialog dlg = new()
+                using SaveFileDialog dlg = new()
                 {
                     FileName = fileName,
                     Filter = "Log File|*.log",

@@ -34,10 +34,10 @@ public class RevitPlanArea : PlanArea
             if (venues.Count == 0)
                 return false;
 
-            // The result is not checked, so a failed save still reports true.
+            // A failed save returns no plan area, so it reports false.
             var planArea = CreateNewPlanArea(venues.First(), doc); 
             
-            return true;
+            return planArea != null;
         }
         catch (Exception e)
         {
