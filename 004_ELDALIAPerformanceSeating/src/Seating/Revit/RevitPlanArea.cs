@@ -115,12 +115,12 @@ public class RevitPlanArea : PlanArea
     }
     /// <summary>
     /// Compares by Id, so a different PlanArea object with the same Id counts as used; a seat with
-    /// a null PlanArea would throw.
+    /// a null PlanArea is in no section.
     /// </summary>
     public static bool IsUsed(Document doc, PlanArea planArea)
     {
         var seatFamilyElements = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
-        if (seatFamilyElements.Any(x => x.PlanArea.Id == planArea.Id)) return true;
+        if (seatFamilyElements.Any(x => x.PlanArea?.Id == planArea.Id)) return true;
 
         return false;
     }
@@ -129,7 +129,7 @@ public class RevitPlanArea : PlanArea
     /// </summary>
     public static bool IsUsed(Document doc, PlanArea planArea, IList<SeatFamilyElement> seats)
     {
-        if (seats.Any(x => x.PlanArea.Id == planArea.Id)) return true;
+        if (seats.Any(x => x.PlanArea?.Id == planArea.Id)) return true;
 
         return false;
     }
