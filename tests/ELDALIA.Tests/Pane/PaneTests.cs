@@ -156,10 +156,12 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void SectionDialogOkCreatesRenamesAndDeletesSections()
         {
-            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
+            Document doc = AddInSession.Open();
             IList<PlanArea> areas = AddVenue(doc, "Main", "Stalls", "Circle");
             RevitDocuments.Change(doc, () => RevitPlanArea.CreateNewPlanArea("Unlisted", -1, areas[0].Venue, doc));
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
+            // The dialog lists each section as in use or not; the sample's row A is in none.
+            Assert.DoesNotContain(areas, a => RevitPlanArea.IsUsed(doc, a));
             var items = areas.Select(a => new ListItem(a.Description, a.Id, false) { Parent = new ListItem("Main", a.Venue.Id, false) });
 
             EditAndOk(doc, new OpenPlanAreaDialog(), "PlanAreaDialogOptionOk", items, list =>
@@ -177,10 +179,11 @@ namespace ELDALIA.Tests.Pane
         [Fact]
         public void VenueDialogOkCreatesRenamesAndDeletesVenues()
         {
-            Document doc = AddInSession.Open(Engine.EngineRows.ModelFile);
+            Document doc = AddInSession.Open();
             AddVenue(doc, "Main");
             AddVenue(doc, "Annex");
             MainPageViewModel.CurrentViewModel.MainPageRefresh.Execute(null);
+            Assert.DoesNotContain(RevitVenue.GetVenuesFromDocument(doc), v => RevitVenue.IsUsed(doc, v));
             var items = RevitVenue.GetVenuesFromDocument(doc).OrderBy(v => v.Id).Select(v => new ListItem(v.Description, v.Id, false));
 
             EditAndOk(doc, new OpenVenueDialog(), "VenueDialogOptionOk", items, list =>

@@ -29,7 +29,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     Console.WriteLine(exception);
                     // After rollback the exception is rethrown, so callers still see the failure;
                     // disposing here is repeated by the using block.
-                    trans.RollBack();
+                    if (trans.HasStarted())
+                        trans.RollBack();
                     trans.Dispose();
                     throw;
                 }

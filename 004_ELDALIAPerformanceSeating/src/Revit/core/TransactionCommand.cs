@@ -34,7 +34,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     PBLogger.LogCommands.LogError(GetMethod(), exception);
 
                     Console.WriteLine(exception);
-                    trans.RollBack();
+                    if (trans.HasStarted())
+                        trans.RollBack();
                     trans.Dispose();
                     throw;
                 }

@@ -195,7 +195,7 @@ public class RevitVenue : Venue
             }
 
             var seatFamilyTypes = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
-            if (seatFamilyTypes.Count > 0 && seatFamilyTypes.Any(x => x.Venue.Id == venue.Id))
+            if (seatFamilyTypes.Count > 0 && seatFamilyTypes.Any(x => x.Venue?.Id == venue.Id))
             {
                 return true;
             }

@@ -40,7 +40,7 @@ public class SeatFamilyElement
     /// <summary>
     /// Venue of the plan area
     /// </summary>
-    public Venue Venue { get => PlanArea.Venue; }
+    public Venue Venue { get => PlanArea?.Venue; }
     public SeatFamilyElement(FamilyInstance fi, RowReference rowReference)
     {
         FamilyInstance = fi;
@@ -235,7 +235,7 @@ public class SeatFamilyElement
             {
                 // Applied only to non-empty results; a null result is returned as null rather than
                 // filtered.
-                family = family.Where(x => x.PlanArea.Id == planArea.Id).ToList();
+                family = family.Where(x => x.PlanArea?.Id == planArea.Id).ToList();
             }
 
         return family;
@@ -257,7 +257,7 @@ public class SeatFamilyElement
         if (elements == null) return;
 
         // Add Venue Data to all seat families with the same venue id.
-        foreach (SeatFamilyElement sfe in elements.Where(x => x.Venue.Id == venue.Id).ToList())
+        foreach (SeatFamilyElement sfe in elements.Where(x => x.Venue?.Id == venue.Id).ToList())
         {
             sfe.AddVenueToFamily();
         }
@@ -266,7 +266,7 @@ public class SeatFamilyElement
     {
         // Unlike the venue update, a null element list is not checked here and throws.
         foreach (SeatFamilyElement sfe in GetSeatFamilyElementsFromDocument(doc)
-                     .Where(x => x.PlanArea.Id == planArea.Id).ToList())
+                     .Where(x => x.PlanArea?.Id == planArea.Id).ToList())
             {
                 sfe.AddPlanAreaToFamily();
             }
