@@ -66,6 +66,7 @@ namespace ELDALIA.Tests
             string file = Path.Combine(_folder, "LinePatterns.json");
             LinePatternManager manager = LinePatternManager.Initialize(file);
             File.WriteAllText(file, "{\"Elements\":[");
+            Assert.False(await LinePatternManager.Initialize(file).Validate());
 
             await manager.ResetLinePatternStorageAsync();
             Assert.Equal(new[] { "Solid" }, manager.Elements.Select(pattern => pattern.Name));

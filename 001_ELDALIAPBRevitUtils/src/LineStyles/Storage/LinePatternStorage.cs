@@ -18,8 +18,8 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         public string FileValidation { get; set; }
 
         /// <summary>
-        /// Each read opens and parses the whole file, and an existing file with malformed JSON
-        /// makes this throw.
+        /// Each read opens and parses the whole file; an existing file with malformed JSON is not
+        /// valid.
         /// </summary>
         [JsonIgnore]
         public bool IsValidFile => ValidateFile();
@@ -168,7 +168,8 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
 
         private bool IsValidFileType()
         {
-            return Deserialize(_fileName).FileValidation == _validationText;
+            try { return Deserialize(_fileName).FileValidation == _validationText; }
+            catch (JsonException) { return false; }
         }
 
         private bool IsFileExists()
