@@ -64,6 +64,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Settings",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Open The Settings Window",
                 CommandNamespacePath = ShowSettingsCommand.GetPath(),
                 IconImageName = ImageNames.BlankButton,
@@ -85,6 +86,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "Help",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Open The Application Help File",
                 CommandNamespacePath = ShowHelpCommand.GetPath(),
                 IconImageName = helpIcon,
@@ -106,6 +108,7 @@ namespace ELDALIA.PerformanceRigging.UI
             {
                 Label = "About",
                 Panel = panel,
+                ContextualHelpData = contextualHelp,
                 Tooltip = "Open About Window",
                 CommandNamespacePath = ShowAboutCommand.GetPath(),
                 IconImageName = aboutIcon,
