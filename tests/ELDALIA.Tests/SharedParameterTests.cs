@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ELDALIA.Tests
 {
-    /// <summary>001's shared parameters: the file set on the session, read, and one of its parameters added to a family; with no file, none listed or added.</summary>
+    /// <summary>PBRevitUtils' shared parameters: the file set on the session, read, and one of its parameters added to a family; with no file, none listed or added.</summary>
     public class SharedParameterTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 namespace ELDALIA.Tests.Linesets
 {
     /// <summary>
-    /// The 003 lineset commands on a small rigging model (Linesets/rigging-model.json: linesets 12
+    /// The rigging lineset commands on a small rigging model (Linesets/rigging-model.json: linesets 12
     /// at y=10 and 30 at y=80, legacy lineset 5 at y=20, a locator plane along y=0 named
     /// Proscenium, its normal towards the linesets). The commands first show the trial prompt, a WPF
     /// dialog, while the trial's registration prompt is due: the tests record it as dismissed, as
