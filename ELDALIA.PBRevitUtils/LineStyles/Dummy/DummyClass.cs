@@ -1,7 +1,7 @@
 namespace ELDALIA.PBRevitUtils.LineStyles.Dummy
 {
     /// <summary>
-    /// Has no members and is not used in the code shown.
+    /// Has no members and nothing uses it.
     /// </summary>
     internal class DummyClass
     {
