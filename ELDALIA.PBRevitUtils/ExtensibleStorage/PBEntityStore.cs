@@ -10,7 +10,7 @@ using ArgumentNullException = System.ArgumentNullException;
 namespace ELDALIA.PBRevitUtils.ExtensibleStorage
 {
   /// <summary>
-  /// Static logic class for handling Autodesk Revit entity storage (customized). Entity storage is an element in the document.
+  /// Handles one schema's Autodesk Revit entity storage for one owner. Entity storage is an element in the document.
   /// </summary>
   public sealed class PBEntityStore
   {
@@ -404,7 +404,7 @@ namespace ELDALIA.PBRevitUtils.ExtensibleStorage
       }
       else
       {
-        return (FieldType)(object)entity.Get<FieldType>(fieldName);
+        return entity.Get<FieldType>(fieldName);
       }
     }
   }
