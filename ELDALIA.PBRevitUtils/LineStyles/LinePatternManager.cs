@@ -44,7 +44,7 @@ namespace ELDALIA.PBRevitUtils.LineStyles
         {
             var element = _storageManager.Elements.FirstOrDefault(x => x.LongId == guid);
 
-            return Task.FromResult(element ?? null);
+            return Task.FromResult(element);
         }
 
         public async Task<ILinePatternData> ReturnDefaultPatternAsync()

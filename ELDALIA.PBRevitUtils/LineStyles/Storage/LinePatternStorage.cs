@@ -55,9 +55,7 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         /// </summary>
         public static bool Validate(string fileName)
         {
-            var obj = new LinePatternStorage(fileName);
-
-            return obj.IsValidFile;
+            return new LinePatternStorage(fileName).IsValidFile;
         }
 
         /// <summary>
@@ -156,9 +154,8 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         private static LinePatternStorage Deserialize(string fileName)
         {
             var json   = File.ReadAllText(fileName);
-            var result = JsonSerializer.Deserialize<LinePatternStorage>(json);
 
-            return result;
+            return JsonSerializer.Deserialize<LinePatternStorage>(json);
         }
 
         private bool ValidateFile()

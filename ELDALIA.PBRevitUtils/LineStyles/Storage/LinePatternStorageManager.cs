@@ -57,19 +57,19 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
         {
             var element = Elements?.FirstOrDefault(x => x.LongId == Guid.Empty);
 
-            return Task.FromResult(element ?? null);
+            return Task.FromResult(element);
         }
 
         private static LinePatternStorageManager CreateJsonFile(string fileName)
         {
-            var obj = new LinePatternStorageManager(fileName);
+            var manager = new LinePatternStorageManager(fileName);
             
-            if (obj._storage.CreateNewFile(fileName) == null)
+            if (manager._storage.CreateNewFile(fileName) == null)
                 return null;
 
-            obj.Elements = obj.RetrieveElements();
+            manager.Elements = manager.RetrieveElements();
             
-            return obj;
+            return manager;
         }
 
         private IList<ILinePatternData> RetrieveElements()
@@ -87,7 +87,7 @@ namespace ELDALIA.PBRevitUtils.LineStyles.Storage
                 return false;
             
             // Writes the whole list, not only the new item.
-            return Elements != null && _storage.StoreElements(ConvertFromType((Elements)));
+            return Elements != null && _storage.StoreElements(ConvertFromType(Elements));
         }
 
 
