@@ -14,11 +14,10 @@ namespace ELDALIA.PBRevitUtils.Parameters
             if (definitionsFile is null)
                 return null;
 
-            var groups = (definitionsFile.Groups);
             var definitions = new List<ExternalDefinition>();
             // Only ExternalDefinition entries are collected; every group in the file is flattened
             // into one list.
-            foreach (DefinitionGroup group in groups)
+            foreach (DefinitionGroup group in definitionsFile.Groups)
             {
                 foreach (var definition in group.Definitions)
                 {
@@ -70,14 +69,14 @@ namespace ELDALIA.PBRevitUtils.Parameters
 
             // A parameter without a group cannot be added, so null is returned instead of choosing
             // a default group.
-            if (!CreateParameterGroup(parameter, out var parameterGroup))
+            if (!TryGetParameterGroup(parameter, out var parameterGroup))
                 return null;
             
             // Changes the document, so the caller must have an open transaction.
             return doc.FamilyManager.AddParameter(definition, parameterGroup, parameter.IsInstance);
         }
 
-        private bool CreateParameterGroup(ISharedParameter parameter, out ForgeTypeId paramGroup)
+        private bool TryGetParameterGroup(ISharedParameter parameter, out ForgeTypeId paramGroup)
         {
             paramGroup = parameter.Group;
             return paramGroup != null;
