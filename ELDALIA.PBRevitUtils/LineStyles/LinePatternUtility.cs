@@ -71,14 +71,12 @@ namespace ELDALIA.PBRevitUtils.LineStyles
                     ElementId = element.Id.IntegerValue,
                     Name      = element.Name,
                 };
-                var segments = element.GetLinePattern().GetSegments().Select(segment => new LineSegmentData
+                data.Segments = element.GetLinePattern().GetSegments().Select(segment => new LineSegmentData
                 {
                     Length      = segment.Length,
                     Description = segment.Type.ToString(),
                     TypeId      = (int)segment.Type
                 }).ToList();
-
-                data.Segments = segments;
 
                 patterns.Add(data);
             }
