@@ -115,10 +115,10 @@ namespace ELDALIA.PBUtils.Strings
             // Example: 2.30 ft gives feet 2 and 0.30*12 = 3.6 in, so 3 whole inches and 0.6 left
             // over.
             inches = inches * 12;
-            double fractionalInForInches = Math.Floor(inches);
+            double wholeInches = Math.Floor(inches);
 
 
-            double inchesFraction = inches - fractionalInForInches;
+            double inchesFraction = inches - wholeInches;
 
             // With a 1/16 step, 0.6 rounds to 10/16 = 0.625.
             inchesFraction = RoundToNearestDouble(inchesFraction, _roundValue);
@@ -133,12 +133,12 @@ namespace ELDALIA.PBUtils.Strings
             }
             else if (fractionAsString == "1")
             {
-                fractionalInForInches++;
+                wholeInches++;
                 fractionAsString = "";
-                if (fractionalInForInches == 12)
+                if (wholeInches == 12)
                 {
                     feet++;
-                    fractionalInForInches = 0;
+                    wholeInches = 0;
                 }
             }
             else
@@ -147,7 +147,7 @@ namespace ELDALIA.PBUtils.Strings
             }
 
             // A carry that reaches 12 inches passes on to the feet.
-            return feet.ToString() + @"' - " + fractionalInForInches.ToString() + fractionAsString + "\"";
+            return feet.ToString() + @"' - " + wholeInches.ToString() + fractionAsString + "\"";
         }
 
         private double _roundValue = .03125;
