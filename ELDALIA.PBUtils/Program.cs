@@ -55,8 +55,8 @@ namespace ELDALIA.PBUtils
             {
                 if (DimStringConvert.StringMetricFilter(s) != "Error")
                 {
-                    double feetDimStr = DimStringConvert.MillimeterStrToDecFeet(s);
-                    Console.WriteLine("Result: {0}", feetDimStr.ToString());
+                    double feet = DimStringConvert.MillimeterStrToDecFeet(s);
+                    Console.WriteLine("Result: {0}", feet.ToString());
                 }
                 else
                 {
@@ -78,8 +78,8 @@ namespace ELDALIA.PBUtils
             {
                 if (double.TryParse(s, out double val))
                 {
-                    double sideInches = new MetricLength(val).ToImperialLength().ToInches();
-                    Console.WriteLine("{0} millimeters = {1} inches", val.ToString(), sideInches.ToString());
+                    double inches = new MetricLength(val).ToImperialLength().ToInches();
+                    Console.WriteLine("{0} millimeters = {1} inches", val.ToString(), inches.ToString());
                 }
                 else
                 {
@@ -142,8 +142,8 @@ namespace ELDALIA.PBUtils
             {
                 if (double.TryParse(s, out double val))
                 {
-                    double sideInches = new ImperialLength(val).ToMetricLength().ToMillimeters();
-                    Console.WriteLine("{0} inches = {1} millimeters", val.ToString(), sideInches.ToString());
+                    double millimeters = new ImperialLength(val).ToMetricLength().ToMillimeters();
+                    Console.WriteLine("{0} inches = {1} millimeters", val.ToString(), millimeters.ToString());
                 }
                 else
                 {
@@ -163,11 +163,10 @@ namespace ELDALIA.PBUtils
             string s = Console.ReadLine();
             while (s != null && s != "exit")
             {
-                string decimalStr = "";
                 // Rounds to the nearest eighth of an inch, 0.125.
                 LengthString lengthString = new LengthString(s, LengthFormat.FeetInches, .125);
-                decimalStr = lengthString.Result();
-                Console.WriteLine("Result: {0}", decimalStr);
+                string feetInches = lengthString.Result();
+                Console.WriteLine("Result: {0}", feetInches);
                 Console.Write("Enter value in inches to convert ([exit] to exit): ");
                 s = Console.ReadLine();
             }
