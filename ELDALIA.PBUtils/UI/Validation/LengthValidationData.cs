@@ -40,8 +40,8 @@ namespace PBUtils.UI.Validation
             set {
                 // The text is normalised first and the decimal feet are then parsed from that
                 // normalised text, so the two always describe the same value.
-                _lengthDisplay = SetLengthDisplay(value);
-                _length = SetLength(_lengthDisplay);
+                _lengthDisplay = FormatLengthDisplay(value);
+                _length = ParseLength(_lengthDisplay);
             }
         }
 
@@ -53,28 +53,28 @@ namespace PBUtils.UI.Validation
             Length = originalLength;
             // Runs before _defaultLength is set, so an invalid starting value falls back to 0.
             // Metric shows the decimal feet as millimetres.
-            LengthDisplay = SetLengthDisplay(DisplayUnits == UnitSystem.Metric ? (Length * 304.8).ToString() : Length.ToString());
+            LengthDisplay = FormatLengthDisplay(DisplayUnits == UnitSystem.Metric ? (Length * 304.8).ToString() : Length.ToString());
             _defaultLength = LengthDisplay;
         }
 
-        private double SetLength(string d)
+        private double ParseLength(string display)
         {
             // Empty text counts as zero length instead of being passed to the converters.
-            if (d == "") return 0;
+            if (display == "") return 0;
             double result = 0;
             switch (DisplayUnits)
             {
                 case UnitSystem.Metric:
-                    result = DimStringConvert.MillimeterStrToDecFeet(d);
+                    result = DimStringConvert.MillimeterStrToDecFeet(display);
                     break;
                 case UnitSystem.Imperial:
-                    result = DimStringConvert.ImperialStrToDecFeet(d);
+                    result = DimStringConvert.ImperialStrToDecFeet(display);
                     break;
             }
             return result;
         }
 
-        private string SetLengthDisplay(string input)
+        private string FormatLengthDisplay(string input)
         {
             string result = "";
             switch (DisplayUnits)
