@@ -122,12 +122,12 @@ namespace ELDALIA.PerformanceRigging.Core
                 spacing = vm.LinesetSpacingValue;
 
                 string qty = vm.LinesetQty;
-                int temp2;
+                int parsedQuantity;
                 // TryParse accepts zero and negative numbers. A quantity below 1 makes the loop
                 // run no iterations, so DuplicateLineset reports failure.
-                if (int.TryParse(qty, out temp2))
+                if (int.TryParse(qty, out parsedQuantity))
                 {
-                    quantity = temp2;
+                    quantity = parsedQuantity;
                 }
                 else
                 {
