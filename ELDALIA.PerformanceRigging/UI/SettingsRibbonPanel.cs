@@ -104,7 +104,7 @@ namespace ELDALIA.PerformanceRigging.UI
 
             // Like Help, About has no availability class and so does not depend on the document
             // type or on any linesets.
-            RevitPushButtonData btnData2 = new RevitPushButtonData()
+            RevitPushButtonData btnDataAbout = new RevitPushButtonData()
             {
                 Label = "About",
                 Panel = panel,
@@ -116,7 +116,7 @@ namespace ELDALIA.PerformanceRigging.UI
                 LongDescription = longDesc
             };
 
-            RevitPushButton.Create(btnData2);
+            RevitPushButton.Create(btnDataAbout);
         }
 
 
