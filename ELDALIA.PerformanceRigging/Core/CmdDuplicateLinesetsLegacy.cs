@@ -128,8 +128,8 @@ namespace ELDALIA.PerformanceRigging.Core
                     XYZ loc = new XYZ(0, 0, 0);
                     for (int i = 1; i <= quantity; i++)
                     {
-                        var newLine = ElementTransformUtils.CopyElement(_doc, lineset.LinesetElement.Id, loc);
-                        Element newLineset = _doc.GetElement(newLine.First());
+                        var newIds = ElementTransformUtils.CopyElement(_doc, lineset.LinesetElement.Id, loc);
+                        Element newLineset = _doc.GetElement(newIds.First());
                         // Each offset is measured from the original, not from the previous copy.
                         // For example, distance 10, spacing 2, quantity 3 gives 12, 14, 16, and
                         // number 5 gives designations "6", "7", "8".
