@@ -27,7 +27,7 @@ namespace ELDALIA.PerformanceSeating.Seating
         /// </summary>
         public static FloorDirectionData GetDefault(ObservableCollection<FloorDirectionData> items)
         {
-            return items.Cast<FloorDirectionData>().Where(item => item.Direction.Equals(UserSettings.Instance.DefaultFloorDirection)).First();
+            return items.Where(item => item.Direction.Equals(UserSettings.Instance.DefaultFloorDirection)).First();
         }
     }
 }

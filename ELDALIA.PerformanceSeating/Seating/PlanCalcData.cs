@@ -29,7 +29,7 @@ namespace ELDALIA.PerformanceSeating.Seating
         /// </summary>
         public static PlanCalcData GetDefault(ObservableCollection<PlanCalcData> items)
         {
-            return items.Cast<PlanCalcData>().Where(item => item.Calculation.Equals(UserSettings.Instance.DefaultPlanCalc)).First();
+            return items.Where(item => item.Calculation.Equals(UserSettings.Instance.DefaultPlanCalc)).First();
         }
     }
 }

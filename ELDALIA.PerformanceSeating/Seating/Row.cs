@@ -209,7 +209,7 @@ namespace ELDALIA.PerformanceSeating.Seating
             if (seat.HasEndStandard) // most common standard
             {
                 // For example, a standard of 2 and an end standard of 3 give 2 + (3-2)*2 = 4.
-                standardAddLength = seat.StandardWidth + ((seat.EndStandardWidth - seat.StandardWidth) * (double)2);
+                standardAddLength = seat.StandardWidth + ((seat.EndStandardWidth - seat.StandardWidth) * 2);
             }
             else if(seat.IsSharedStandard)
             {

@@ -44,7 +44,7 @@ namespace ELDALIA.PerformanceSeating.Seating
         {
             // Throws InvalidOperationException when no item matches the saved default, including
             // on an empty list, because First is used rather than FirstOrDefault.
-            return items.Cast<RowElevationData>().Where(item => item.Alignment.Equals(UserSettings.Instance.DefaultRowElevation)).First();
+            return items.Where(item => item.Alignment.Equals(UserSettings.Instance.DefaultRowElevation)).First();
         }
     }
 }

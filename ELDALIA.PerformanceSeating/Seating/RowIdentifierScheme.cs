@@ -108,7 +108,7 @@ namespace ELDALIA.PerformanceSeating.Seating
             if (i < 1) { return "A"; }
             string rowIdChars = GetRowIdentifierString(ExcludedCharacters); // alphabet excluding excluded characters
             string temp = "";
-            int slotDepth = (int)(Math.Ceiling((double)i / (double)rowIdChars.Length));
+            int slotDepth = (int)(Math.Ceiling((double)i / rowIdChars.Length));
             int slotIndex = i % rowIdChars.Length;
             if (slotIndex == 0) { slotIndex = rowIdChars.Length; }
            
