@@ -43,8 +43,7 @@ namespace ELDALIA.PerformanceSeating.Seating
 
         internal RowPlanCalcs(IList<Seat> seatSizes, double length, RowParity rowParity)
         {
-            List<Seat> l = seatSizes.OrderBy(o => o.Width).ToList();
-            SeatSizes = l;
+            SeatSizes = seatSizes.OrderBy(o => o.Width).ToList();
             Length = length;
             // BestFit can't be used to lay out a row, because the caller must pick even or odd
             // first.
@@ -267,8 +266,7 @@ namespace ELDALIA.PerformanceSeating.Seating
                 for (int i = maxIndex; i > 0; i--)
                 {
                     double? gap = (seatLists[i].Width - seatLists[i - 1].Width);
-                    double gapDif = diff;
-                    if ((gap <= gapDif) && (seatLists[i - 1].Count != 0))
+                    if ((gap <= diff) && (seatLists[i - 1].Count != 0))
                     {
                         SeatList.Translate(seatLists[i - 1], seatLists[i], 1);
                         diff = length - slg.Length;
