@@ -53,45 +53,45 @@ namespace ELDALIA.PerformanceSeating.Seating
 
         private RowPlanCalcResult CalcByMinRemLength()
         {
-            IList<RowPlanCalcResult> resets = new List<RowPlanCalcResult>();
+            IList<RowPlanCalcResult> results = new List<RowPlanCalcResult>();
             for (int i=0; i < SeatSizes.Count(); i++)
             {
-                resets.Add(CalcByIndex(i));
+                results.Add(CalcByIndex(i));
             }
             // The layout with the least leftover length wins. For equal leftovers, the stable sort
             // keeps the lower index.
-            return resets.OrderBy(o => o.RemLength).ToList()[0];
+            return results.OrderBy(o => o.RemLength).ToList()[0];
         }
 
         private RowPlanCalcResult CalcMaxSeats()
         {
-            IList<RowPlanCalcResult> resets = new List<RowPlanCalcResult>();
+            IList<RowPlanCalcResult> results = new List<RowPlanCalcResult>();
             if (SeatSizes.Count() > 1)
             {
                 // The widest size is never tried as the starting size for the most seats.
                 for (int i = 0; i < (SeatSizes.Count() - 1); i++)
                 {
-                    resets.Add(CalcByIndex(i));
+                    results.Add(CalcByIndex(i));
                 }
             }
-            else { resets.Add(CalcByIndex(0)); }
-            List<RowPlanCalcResult> l = resets.OrderBy(o => o.TotalSeats).ToList();
-            return l[l.Count() - 1];
+            else { results.Add(CalcByIndex(0)); }
+            List<RowPlanCalcResult> sorted = results.OrderBy(o => o.TotalSeats).ToList();
+            return sorted[sorted.Count() - 1];
         }
 
         private RowPlanCalcResult CalcMaxSeatSize()
         {
-            IList<RowPlanCalcResult> resets = new List<RowPlanCalcResult>();
+            IList<RowPlanCalcResult> results = new List<RowPlanCalcResult>();
             if (SeatSizes.Count() > 1)
             {
                 for (int i = 0; i < (SeatSizes.Count()); i++)
                 {
-                    resets.Add(CalcByIndex(i));
+                    results.Add(CalcByIndex(i));
                 }
             }
-            else { resets.Add(CalcByIndex(0)); }
-            List<RowPlanCalcResult> l = resets.OrderBy(o => o.SeatMaxLarge).ToList();
-            return l[l.Count() - 1];
+            else { results.Add(CalcByIndex(0)); }
+            List<RowPlanCalcResult> sorted = results.OrderBy(o => o.SeatMaxLarge).ToList();
+            return sorted[sorted.Count() - 1];
         }
 
         /// <summary>
@@ -126,14 +126,14 @@ namespace ELDALIA.PerformanceSeating.Seating
                 seatLists[prefIndex].AddSeats(SeatSizes[prefIndex], seatCount);
                 //////////////Ensure Next Smaller Seats Are Larger Than Small Margin ////////
                 int indexShift = prefIndex;
-                SeatList slgt = new SeatList();
+                SeatList narrowerSeats = new SeatList();
                 // This only applies when a narrower size exists. It tries moving every preferred
                 // seat down one size and adding one more seat, and keeps the change only if that
                 // set still fits the half length.
                 if (indexShift > 0)
                 {
-                    slgt = new SeatList(SeatSizes[indexShift - 1], seatLists[indexShift].Count + 1);
-                    if (Utility.Round(preferredLength - slgt.Length) > 0)
+                    narrowerSeats = new SeatList(SeatSizes[indexShift - 1], seatLists[indexShift].Count + 1);
+                    if (Utility.Round(preferredLength - narrowerSeats.Length) > 0)
                     {
                         indexShift--;
                         SeatList.Translate(seatLists[indexShift + 1], seatLists[indexShift], seatLists[indexShift + 1].Count);
