@@ -63,7 +63,6 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             }
 
             double excess = totalSeatWidth - rowLength;
-            _ = seats.Count;
             // Parity is measured in logical seats, not list entries: a group with SeatGroupCount 3
             // counts as three, and 0 or less counts as one. Two entries of counts 3 and 1 give 4,
             // which is Even.
@@ -164,20 +163,20 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // Dump final seat list with widths and gaps
             LogCommands.LogVerbose(LogPath,
                 $"Calculate: Row '{rowDesc}' - Final seat list ({finalSeats.Count} seats):");
-            double addedWidths = standardAddLength;
+            double usedWidth = standardAddLength;
             for (int i = 0; i < finalSeats.Count; i++)
             {
                 var fs = finalSeats[i];
-                addedWidths += fs.TotalWidth;
+                usedWidth += fs.TotalWidth;
                 LogCommands.LogVerbose(LogPath,
                     $"  Final[{i}]: {fs.FamilyName} : {fs.TypeName}, " +
                     $"Width={fs.Width * 12:F2}\", Gap={fs.AddedWidth * 12:F2}\", " +
                     $"Total={fs.TotalWidth * 12:F2}\"");
             }
             LogCommands.LogVerbose(LogPath,
-                $"  StandardAdd={standardAddLength * 12:F2}\" + Seats={addedWidths * 12:F2}\" " +
+                $"  StandardAdd={standardAddLength * 12:F2}\" + Seats={usedWidth * 12:F2}\" " +
                 $"vs RowLength={rowLength * 12:F2}\" " +
-                $"(Remaining={(rowLength - addedWidths) * 12:F2}\")");
+                $"(Remaining={(rowLength - usedWidth) * 12:F2}\")");
 
             // Step 6: Parity check
             if (_preserveRowParity)
@@ -389,13 +388,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             string rowDesc)
         {
             // Calculate current total width including standard add length
-            double addedWidths = standardAddLength;
+            double usedWidth = standardAddLength;
             foreach (var s in seatList)
             {
-                addedWidths += s.TotalWidth;
+                usedWidth += s.TotalWidth;
             }
             // Leftover room after the kept seats and the standard allowance.
-            double remaining = rowLength - addedWidths;
+            double remaining = rowLength - usedWidth;
 
             // Find the most common type to use as fill
             var fillType = GetMostCommonSeatType(originalSeats);
@@ -611,8 +610,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 return cached;
 
             // Use the same data source as the Types tab — filtered by SelectedTypes in settings
-            var allCategories = SeatFamily.GetSeatFamiliesFromDocument(_doc, true);
-            var family = allCategories?.FirstOrDefault(f => f.FamilyName == familyName);
+            var allFamilies = SeatFamily.GetSeatFamiliesFromDocument(_doc, true);
+            var family = allFamilies?.FirstOrDefault(f => f.FamilyName == familyName);
 
             if (family == null)
             {
