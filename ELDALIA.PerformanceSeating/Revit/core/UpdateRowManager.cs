@@ -54,17 +54,17 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
 			LogCommands.LogVerbose(LogPath, $"Phase 1: {selectedSeats.Count} seat(s) selected");
 
-			IList<ReplacementRowData> addedSeatRowsData = validator.BuildRowData(selectedSeats);
+			IList<ReplacementRowData> rowsData = validator.BuildRowData(selectedSeats);
 
 			// Seats were selected but no rows could be formed from them, which counts as a failure
 			// rather than a cancel.
-			if (addedSeatRowsData == null || addedSeatRowsData.Count == 0)
+			if (rowsData == null || rowsData.Count == 0)
 			{
 				LogCommands.LogVerbose(LogPath, "Phase 1: BuildRowData returned null/empty");
 				return false;
 			}
 
-			LogCommands.LogVerbose(LogPath, $"Phase 1: {addedSeatRowsData.Count} row(s) identified");
+			LogCommands.LogVerbose(LogPath, $"Phase 1: {rowsData.Count} row(s) identified");
 
 			// Phase 2: Classify rows - fit, shrink, or expand
 			List<ReplacementRowData> respaceRows = new List<ReplacementRowData>();
@@ -73,7 +73,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 			// negative means it is too short.
 			Dictionary<string, double> rowExcessDistances = new Dictionary<string, double>();
 
-			foreach (ReplacementRowData rowData in addedSeatRowsData)
+			foreach (ReplacementRowData rowData in rowsData)
 			{
 				string rowDesc = rowData.RowReference.RowIdentifier?.Description ?? "Unknown";
 
@@ -310,13 +310,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 				ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.HasEndStandardGuid)?.AsInteger() ?? 0);
 			bool isSharedStandard = System.Convert.ToBoolean(
 				ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.IsSharedStandardGuid)?.AsInteger() ?? 0);
-			double leftWidth = ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.StandardWidthGuid)?.AsDouble() ?? 0.0;
-			double rightWidth = ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.EndStandardWidthGuid)?.AsDouble() ?? 0.0;
+			double standardWidth = ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.StandardWidthGuid)?.AsDouble() ?? 0.0;
+			double endStandardWidth = ELDALIA.PBRevitUtils.Families.FamilyCommands.GetTypeParameter(symbol, RevitSystemSettings.EndStandardWidthGuid)?.AsDouble() ?? 0.0;
 
 			if (hasEndStandard)
-				return leftWidth + (rightWidth - leftWidth) * 2;
+				return standardWidth + (endStandardWidth - standardWidth) * 2;
 			if (isSharedStandard)
-				return leftWidth;
+				return standardWidth;
 			// A missing parameter reads as 0 or false, so a type without standards adds no length.
 			return 0.0;
 		}
