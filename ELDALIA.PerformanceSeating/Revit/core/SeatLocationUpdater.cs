@@ -81,7 +81,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             _processedRowReferences.Clear();
             try
             {
-                IList<SeatFamilyElement> seatsByRow = null;
+                IList<SeatFamilyElement> allSeats = null;
 
                 foreach (var elementId in modifiedIds)
                 {
@@ -150,10 +150,10 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
                     // All seats are read from the document once per Execute and reused for every
                     // row changed in this pass.
-                    if (seatsByRow == null)
-                        seatsByRow = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
+                    if (allSeats == null)
+                        allSeats = SeatFamilyElement.GetSeatFamilyElementsFromDocument(doc);
 
-                    UpdateSiblingSeats(seatsByRow, rowRef, elementId,
+                    UpdateSiblingSeats(allSeats, rowRef, elementId,
                         venueValue, planAreaValue, rowIdValue);
 
                     LogCommands.LogVerbose(LogPath, $"Execute: Synced location data for row '{rowRef.RowIdentifier?.Description}' " +

@@ -126,8 +126,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
                 LogCommands.LogVerbose(LogPath,
                     $"Phase 3: Row result - Success={result.Success}, " +
-                    $"" +
-                    $"" + (!result.Success ? $"Error=" + result.ErrorMessage : $"Replaced={result.SeatsReplaced}, Consumed={result.AdditionalSeatsConsumed}, FinalSeats={result.TotalSeatsInRow}"));
+                    (!result.Success ? "Error=" + result.ErrorMessage : $"Replaced={result.SeatsReplaced}, Consumed={result.AdditionalSeatsConsumed}, FinalSeats={result.TotalSeatsInRow}"));
             }
 
             // Check for any successful calculations

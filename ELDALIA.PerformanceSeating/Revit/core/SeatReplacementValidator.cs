@@ -308,9 +308,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private bool OrderSeatsByPosition(
             IList<ExistingSeatData> seats, RowReference rowReference)
         {
-            var focusPoint = rowReference.HLEndPoint;
+            var hlEndPoint = rowReference.HLEndPoint;
 
-            if (focusPoint == null)
+            if (hlEndPoint == null)
             {
                 LogCommands.LogError(
                     $"{LogPath}.OrderSeatsByPosition: Row " +
@@ -326,9 +326,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 if (locationPoint != null)
                 {
                     var seatPoint = locationPoint.Point;
-                    // Straight-line distance from the focus point is used as the order; on
+                    // Straight-line distance from the HL end point is used as the order; on
                     // strongly curved rows this can differ from the true distance along the curve.
-                    seat.PositionAlongCurve = focusPoint.DistanceTo(seatPoint);
+                    seat.PositionAlongCurve = hlEndPoint.DistanceTo(seatPoint);
                 }
             }
 
