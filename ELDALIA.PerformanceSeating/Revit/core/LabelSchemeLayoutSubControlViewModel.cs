@@ -552,9 +552,9 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
         SeatNumberSchemeData hlScheme;
         SeatNumberSchemeData hrScheme;
 
-        int initialHighlift;
+        int initialHouseLeft;
         int initialCenter;
-        int initialHighRaise;
+        int initialHouseRight;
         // Alternate takes its centre, left and right numbering from the sequential, odd and even
         // scheme data, not from the centre, HL and HR data.
         if (schemeType == SeatNumberSchemeType.Manual) {
@@ -562,21 +562,21 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
             hlScheme = current.OddScheme;
             hrScheme = current.EvenScheme;
             initialCenter = centerScheme.StartNumber;
-            initialHighlift = hlScheme.StartNumber;
-            initialHighRaise = hrScheme.StartNumber;
+            initialHouseLeft = hlScheme.StartNumber;
+            initialHouseRight = hrScheme.StartNumber;
         }
         else {
             centerScheme = current.CenterScheme;
             hlScheme = current.HLScheme;
             hrScheme = current.HRScheme;
             initialCenter = centerScheme.StartNumber;
-            initialHighlift = hlScheme.StartNumber;
-            initialHighRaise = hrScheme.StartNumber;
+            initialHouseLeft = hlScheme.StartNumber;
+            initialHouseRight = hrScheme.StartNumber;
         }
 
         // In both orientations, row 2 starts at the group's start number at the end where counting
         // begins.
-        int seatNumber = initialHighlift;
+        int seatNumber = initialHouseLeft;
         if (hlScheme.Orientation == RowOrientation.HouseLeft) {
             for (int i = 0; i < HlSeatsRow1.Length; i++) {
                 HlSeatsRow1[i] = seatNumber.ToString();
@@ -612,7 +612,7 @@ public class LabelSchemeLayoutSubControlViewModel : BaseViewModel
             }
         }
 
-        seatNumber = initialHighRaise;
+        seatNumber = initialHouseRight;
         if (hrScheme.Orientation == RowOrientation.HouseLeft) {
             for (int i = 0; i < HrSeatsRow1.Length; i++) {
                 HrSeatsRow1[i] = seatNumber.ToString();

@@ -80,7 +80,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         public string? VenueNameExample
         {
-            get => GetVenueExampleExample();
+            get => GetVenueNameExample();
         }
 
         public string? PlanAreaDefaultName
@@ -106,7 +106,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         public string? PlanAreaNameExample
         {
-            get => GetPlanAreaExampleExample();
+            get => GetPlanAreaNameExample();
         }
 
         public string? FocusPointDefaultName
@@ -132,7 +132,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         public string? FocusPointNameExample
         {
-            get => GetFocusPointExampleExample();
+            get => GetFocusPointNameExample();
         }
 
         public string? View3DName
@@ -224,7 +224,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// "Venue" and separator "-" this gives "Venue-1". A null name gives "-1", because
         /// interpolation renders null as empty.
         /// </summary>
-        private string GetVenueExampleExample()
+        private string GetVenueNameExample()
         {
             if (SelectedVenueSeparator != null)
             {
@@ -233,7 +233,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             return string.Empty;
         }
 
-        private string GetPlanAreaExampleExample()
+        private string GetPlanAreaNameExample()
         {
             if (SelectedPlanAreaSeparator != null)
             {
@@ -242,7 +242,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             return string.Empty;
         }
 
-        private string GetFocusPointExampleExample()
+        private string GetFocusPointNameExample()
         {
             if (SelectedFocusPointSeparator != null)
             {
@@ -295,16 +295,16 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
         private string Validate3DName(string newValue, string originalValue)
         {
-            var argumentsValid = newValue;
+            var acceptedName = newValue;
             // The check is skipped only while the constructor is loading values. Refresh runs
             // after that, so a stored name that does not start with a letter shows the error and
             // keeps the value already held.
             if (_initialized && !TextValidation.ValidateStartingCharIsLetter(newValue))
             {
                 global::ELDALIA.MVVMToolkit.Dialogs.DialogOk.Show("View Name Must Begin With a Letter", "Error", global::ELDALIA.MVVMToolkit.Dialogs.DialogImage.Error);
-                argumentsValid = originalValue;
+                acceptedName = originalValue;
             }
-            return argumentsValid;
+            return acceptedName;
         }
         #endregion
 
