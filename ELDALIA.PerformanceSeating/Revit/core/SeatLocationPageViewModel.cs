@@ -293,14 +293,14 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             if (SelectedVenue != null)
                 tempSelectedVenueId = SelectedVenue.Id;
             VenueItems = RevitVenue.Populate(RevitDocument.CurrentDocument);
-            var isInNewItems = VenueItems.FirstOrDefault(x => x.Id == tempSelectedVenueId);
+            var previousSelection = VenueItems.FirstOrDefault(x => x.Id == tempSelectedVenueId);
 
             // A missing previous selection falls back to the first venue. First throws if the
             // document has no venues.
-            if (VenueItems != null && isInNewItems == null)
+            if (VenueItems != null && previousSelection == null)
                 SelectedVenue = VenueItems.First();
             else
-                SelectedVenue = isInNewItems;
+                SelectedVenue = previousSelection;
 
         }
         /// <summary>
@@ -340,26 +340,26 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             PlanAreaItems = GetPlanAreasByVenue();
             // An empty item list would make Last throw below. GetPlanAreasByVenue always returns
             // at least one entry, which avoids that.
-            var isInNewItems = PlanAreaItems.FirstOrDefault(x => x.Id == tempSelectedPlanAreaId);
-            if (PlanAreaItems != null && isInNewItems == null)
+            var previousSelection = PlanAreaItems.FirstOrDefault(x => x.Id == tempSelectedPlanAreaId);
+            if (PlanAreaItems != null && previousSelection == null)
             {
                 // When the previous selection is gone, prefer the last real area (Id not 0) and
                 // fall back to the final entry, which may be the temporary or invalid placeholder.
-                var temp = PlanAreaItems.LastOrDefault(x => x.Id != 0);
-                SelectedPlanArea = temp ?? PlanAreaItems.Last();
+                var lastRealArea = PlanAreaItems.LastOrDefault(x => x.Id != 0);
+                SelectedPlanArea = lastRealArea ?? PlanAreaItems.Last();
             }
             else
-                SelectedPlanArea = isInNewItems;
+                SelectedPlanArea = previousSelection;
         }
         private ObservableCollection<PlanArea> GetPlanAreasByVenue()
         {
-            var tempPlanAreas = RevitPlanArea.GetPlanAreasFromDocument(RevitDocument.CurrentDocument);
+            var documentPlanAreas = RevitPlanArea.GetPlanAreasFromDocument(RevitDocument.CurrentDocument);
             if (SelectedVenue != null && SelectedVenue.IsValidVenue())
             {
                 List<PlanArea> planAreas = new List<PlanArea>();
-                if (tempPlanAreas != null)
+                if (documentPlanAreas != null)
                     planAreas =
-                        tempPlanAreas.Where(o => o.Venue.Id == SelectedVenue.Id).OrderBy(x => x.Description).ToList();
+                        documentPlanAreas.Where(o => o.Venue.Id == SelectedVenue.Id).OrderBy(x => x.Description).ToList();
                 // A valid venue always gets a temporary plan area appended after its sorted areas,
                 // so the list is never empty.
                 planAreas.Add(PlanArea.CreateTemporaryPlanArea());
