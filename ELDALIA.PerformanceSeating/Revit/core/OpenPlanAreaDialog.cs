@@ -49,21 +49,21 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     // the venue survives editing and can be read back on OK.
                     if (planAreaItem.IsValidPlanArea())
                     {
-                        ListItem tmpListItem = new ListItem(planAreaItem.Description, planAreaItem.Id, isUsed);
-                        ListItem tmpSectionItemValue = new ListItem(planAreaItem.Venue.Description, planAreaItem.Venue.Id, false);
+                        ListItem planAreaListItem = new ListItem(planAreaItem.Description, planAreaItem.Id, isUsed);
+                        ListItem venueListItem = new ListItem(planAreaItem.Venue.Description, planAreaItem.Venue.Id, false);
 
-                        tmpListItem.Parent = tmpSectionItemValue;
+                        planAreaListItem.Parent = venueListItem;
 
-                        listItems.Add(tmpListItem);
+                        listItems.Add(planAreaListItem);
                     }
                 }
 
-                ListInputViewModel _listInput = new ListInputViewModel(listItems, title, message, 0);   //In R2024 specifying an initial selectedIndex would mean an item couldn't be selected
-                _listInput.OkClicked += PlanAreaDialogOptionOk;
-                _listInput.CancelClicked += PlanAreaDialogOptionCancel;
-                _listInput.ComboEnabled = true;
+                ListInputViewModel listInput = new ListInputViewModel(listItems, title, message, 0);   //In R2024 specifying an initial selectedIndex would mean an item couldn't be selected
+                listInput.OkClicked += PlanAreaDialogOptionOk;
+                listInput.CancelClicked += PlanAreaDialogOptionCancel;
+                listInput.ComboEnabled = true;
                 
-                _listInput.ComboMessage = "Venue";
+                listInput.ComboMessage = "Venue";
 
                 ObservableCollection<ListItem> comboBoxitems = new ObservableCollection<ListItem>();
                 
@@ -73,17 +73,17 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     comboBoxitems.Add(new ListItem(venueItem.Description, venueItem.Id, false));
                 }
 
-                _listInput.ComboboxItems = comboBoxitems;
+                listInput.ComboboxItems = comboBoxitems;
                 Venue selectedVenue = SeatLocationPageViewModel.CurrentViewModel.SelectedVenue;
                 // The default venue is matched by description. If no combo item has the selected
                 // venue's description, nothing is preselected.
-                _listInput.SelectedComboboxItem = comboBoxitems.FirstOrDefault(x => x.Description == selectedVenue.Description);
+                listInput.SelectedComboboxItem = comboBoxitems.FirstOrDefault(x => x.Description == selectedVenue.Description);
 
-                _listInput.HelpEnabled = true;
-                _listInput.HelpFilePath = global::PerformanceSeating.Seating.Revit.SupportFileSettings.GetHelpFilePath(RevitControlledApplication.GetCurrentApplication().ControlledApplication);
-                _listInput.HelpTopic = "Welcome.htm";
+                listInput.HelpEnabled = true;
+                listInput.HelpFilePath = global::PerformanceSeating.Seating.Revit.SupportFileSettings.GetHelpFilePath(RevitControlledApplication.GetCurrentApplication().ControlledApplication);
+                listInput.HelpTopic = "Welcome.htm";
 
-                _listInput.Show();
+                listInput.Show();
             }
             catch (Exception e)
             {
@@ -122,11 +122,10 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     if (!_planAreaItems.Any(x => x.Id == listItem.Id))
                     {
                         // Parent holds the venue chosen for the item. Its Id picks the venue from
-                        // the current venue list. If no venue has that Id, LVenue is null.
-                        int listId = listItem.Parent.Id;
-                        Venue LVenue = SeatLocationPageViewModel.CurrentViewModel.VenueItems.FirstOrDefault(x => x.Id == listItem.Parent.Id);
-                        RevitPlanArea.CreateNewPlanArea(listItem.Description, listItem.Id,LVenue, RevitDocument.CurrentDocument);
-                        _planAreaItems.Add(new PlanArea(listItem.Id, listItem.Description, LVenue));
+                        // the current venue list. If no venue has that Id, parentVenue is null.
+                        Venue parentVenue = SeatLocationPageViewModel.CurrentViewModel.VenueItems.FirstOrDefault(x => x.Id == listItem.Parent.Id);
+                        RevitPlanArea.CreateNewPlanArea(listItem.Description, listItem.Id,parentVenue, RevitDocument.CurrentDocument);
+                        _planAreaItems.Add(new PlanArea(listItem.Id, listItem.Description, parentVenue));
                         PBLogger.LogCommands.LogSubCommand(typeof(OpenPlanAreaDialog).FullName + ".PlanAreaDialogOptionOk", "Plan Area " + listItem.Description + " Created");
                     }
                     else // modify the planArea

@@ -18,9 +18,9 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 try
                 {
                     trans.Start("Seating Section Dialog Updates");
-                    OpenPlanAreaDialog PlanAreaDialog = new OpenPlanAreaDialog();
+                    OpenPlanAreaDialog planAreaDialog = new OpenPlanAreaDialog();
 
-                    PlanAreaDialog.Execute();
+                    planAreaDialog.Execute();
                     trans.Commit();
                 }
                 catch (Exception exception)
