@@ -136,11 +136,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                          $"{ProjectSettings.Instance.FocusPointNameSeparator}" +
                          $"{fpIteration.ToString()}";
 
-            var p = FamilyCommands.GetInstanceParameter(fp.Family, RevitSystemSettings.FocusPointNameGuid);
+            var nameParam = FamilyCommands.GetInstanceParameter(fp.Family, RevitSystemSettings.FocusPointNameGuid);
 
             // Returns false when the name parameter is missing or cannot be set; the out name is
             // then null.
-            if (p != null && p.Set(fpName))
+            if (nameParam != null && nameParam.Set(fpName))
             {
                 name = fpName;
                 return true;

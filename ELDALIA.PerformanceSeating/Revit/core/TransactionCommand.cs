@@ -21,8 +21,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
                     // Reading CurrentViewModel throws if the seat properties page has not been
                     // created, which rolls back and rethrows.
-                    var rdl = SeatPropertiesPageViewModel.CurrentViewModel.AddGapLength;
-                    string message = "Real Gap Length: " + rdl;
+                    var gapLength = SeatPropertiesPageViewModel.CurrentViewModel.AddGapLength;
+                    string message = "Real Gap Length: " + gapLength;
 
                     DialogOk.Show(message, "Transaction Command", DialogImage.Information);
 
