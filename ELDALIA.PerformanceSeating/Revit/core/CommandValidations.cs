@@ -92,7 +92,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         {
             try
             {
-                bool isUiReady = true, isProjectReady = true; ;
+                bool isUiReady = true, isProjectReady = true;
 
                 // Both checks run before either flag is set, so the project checks still run in a
                 // family document and both flags reflect the same pass.

@@ -121,8 +121,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             var gangSeatCountParam = Families.FamilyCommands.GetTypeParameter(familySymbol, RevitSystemSettings.GangSeatCountGuid);
             // A missing GangSeatCount gives 0, not 1, so callers counting seats must treat 0 as
             // its own case.
-            var gangSeatCount = gangSeatCountParam?.AsInteger() ?? 0;
-            SeatGroupCount = gangSeatCount;
+            SeatGroupCount = gangSeatCountParam?.AsInteger() ?? 0;
 
             // Detect user lock (SL_SeatLock instance parameter)
             var userLockParam = Families.FamilyCommands.GetInstanceParameter(FamilyInstance, RevitSystemSettings.SeatLockGuid);
