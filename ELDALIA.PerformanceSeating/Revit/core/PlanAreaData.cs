@@ -32,14 +32,14 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         {
             // 0 is used as "no previous selection"; an area with Id 0 would match and be
             // reselected.
-            var tempSelectedPlanAreaId = 0;
-            if (SelectedPlanArea != null) tempSelectedPlanAreaId = SelectedPlanArea.Id;
+            var previousPlanAreaId = 0;
+            if (SelectedPlanArea != null) previousPlanAreaId = SelectedPlanArea.Id;
 
             // Replacing the list is done first; the previous selection Id is captured above
             // because the selection may no longer match an item in the new list.
             PlanAreaItems = GetPlanAreasByVenue();
 
-            var result = PlanAreaItems.FirstOrDefault(x => x.Id == tempSelectedPlanAreaId);
+            var result = PlanAreaItems.FirstOrDefault(x => x.Id == previousPlanAreaId);
             // If the earlier area is gone, the last item is chosen, which is the temporary or
             // invalid placeholder added by GetPlanAreasByVenue.
             if (PlanAreaItems != null && result == null) SelectedPlanArea = PlanAreaItems.Last();

@@ -289,11 +289,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         }
         private void PopulateVenues()
         {
-            int tempSelectedVenueId = 0;
+            int previousVenueId = 0;
             if (SelectedVenue != null)
-                tempSelectedVenueId = SelectedVenue.Id;
+                previousVenueId = SelectedVenue.Id;
             VenueItems = RevitVenue.Populate(RevitDocument.CurrentDocument);
-            var previousSelection = VenueItems.FirstOrDefault(x => x.Id == tempSelectedVenueId);
+            var previousSelection = VenueItems.FirstOrDefault(x => x.Id == previousVenueId);
 
             // A missing previous selection falls back to the first venue. First throws if the
             // document has no venues.
@@ -334,13 +334,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         }
         internal void PopulatePlanAreas()
         {
-            int tempSelectedPlanAreaId = 0;
+            int previousPlanAreaId = 0;
             if (SelectedPlanArea != null)
-                tempSelectedPlanAreaId = SelectedPlanArea.Id;
+                previousPlanAreaId = SelectedPlanArea.Id;
             PlanAreaItems = GetPlanAreasByVenue();
             // An empty item list would make Last throw below. GetPlanAreasByVenue always returns
             // at least one entry, which avoids that.
-            var previousSelection = PlanAreaItems.FirstOrDefault(x => x.Id == tempSelectedPlanAreaId);
+            var previousSelection = PlanAreaItems.FirstOrDefault(x => x.Id == previousPlanAreaId);
             if (PlanAreaItems != null && previousSelection == null)
             {
                 // When the previous selection is gone, prefer the last real area (Id not 0) and
