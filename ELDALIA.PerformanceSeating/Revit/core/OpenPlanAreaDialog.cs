@@ -65,19 +65,19 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 
                 listInput.ComboMessage = "Venue";
 
-                ObservableCollection<ListItem> comboBoxitems = new ObservableCollection<ListItem>();
+                ObservableCollection<ListItem> comboBoxItems = new ObservableCollection<ListItem>();
                 
                 foreach (Venue venueItem in venueItems)
                 {
                     
-                    comboBoxitems.Add(new ListItem(venueItem.Description, venueItem.Id, false));
+                    comboBoxItems.Add(new ListItem(venueItem.Description, venueItem.Id, false));
                 }
 
-                listInput.ComboboxItems = comboBoxitems;
+                listInput.ComboboxItems = comboBoxItems;
                 Venue selectedVenue = SeatLocationPageViewModel.CurrentViewModel.SelectedVenue;
                 // The default venue is matched by description. If no combo item has the selected
                 // venue's description, nothing is preselected.
-                listInput.SelectedComboboxItem = comboBoxitems.FirstOrDefault(x => x.Description == selectedVenue.Description);
+                listInput.SelectedComboboxItem = comboBoxItems.FirstOrDefault(x => x.Description == selectedVenue.Description);
 
                 listInput.HelpEnabled = true;
                 listInput.HelpFilePath = global::PerformanceSeating.Seating.Revit.SupportFileSettings.GetHelpFilePath(RevitControlledApplication.GetCurrentApplication().ControlledApplication);

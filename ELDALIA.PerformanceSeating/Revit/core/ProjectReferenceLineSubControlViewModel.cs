@@ -28,7 +28,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         private string _centerLineColor;
         private string _endLineColor;
 
-        private ObservableCollection<LineWeightData> _LineWeight;
+        private ObservableCollection<LineWeightData> _lineWeight;
 
         private LineWeightData _selectedCenterLineWeight;
         private LineWeightData _selectedEndLineWeight;
@@ -133,11 +133,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         { 
             get 
             { 
-                return _LineWeight; 
+                return _lineWeight; 
             } 
             set 
             { 
-                _LineWeight = value;
+                _lineWeight = value;
                 OnPropertyChanged(nameof(LineWeight));
             }
         }

@@ -39,8 +39,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 row.AddPlanArea(rowCalcParameters.PlanArea);
                 // Each row gets a fresh identifier, so the order of rowReferences decides which
                 // row receives which number.
-                var rid = RevitRowIdentifier.CreateNewRowIdentifier(doc);
-                row.AddRowIdentifier(rid);
+                var rowIdentifier = RevitRowIdentifier.CreateNewRowIdentifier(doc);
+                row.AddRowIdentifier(rowIdentifier);
             }
         }
 
