@@ -134,7 +134,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
             var fpName = $"{ProjectSettings.Instance.FocusPointName}" +
                          $"{ProjectSettings.Instance.FocusPointNameSeparator}" +
-                         $"{fpIteration.ToString()}";
+                         $"{fpIteration}";
 
             var nameParam = FamilyCommands.GetInstanceParameter(fp.Family, RevitSystemSettings.FocusPointNameGuid);
 
