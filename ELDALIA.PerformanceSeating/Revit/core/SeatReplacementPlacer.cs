@@ -60,16 +60,16 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 using SubTransaction placement = new SubTransaction(_doc);
                 placement.Start();
 
-                // Step 1: Clear the orientation cache
+                // Clear the orientation cache
                 SeatFamilyElement.ClearPlacementOrientationCache();
 
-                // Step 2: Delete existing seats
+                // Delete existing seats
                 LogCommands.LogVerbose(LogPath,
                     $"PlaceReplacementRow: Deleting {existingSeats.Count} existing seats");
                 // Deleting first means the replacement seats are placed into an empty row.
                 DeleteExistingSeats(existingSeats);
 
-                // Step 3: Create RevitSeat objects for replacement types
+                // Create RevitSeat objects for replacement types
                 LogCommands.LogVerbose(LogPath,
                     $"PlaceReplacementRow: Creating {result.FinalSeatList.Count} RevitSeat objects");
 
@@ -82,7 +82,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     return false;
                 }
 
-                // Step 4: Create RevitRow with pre-built seats
+                // Create RevitRow with pre-built seats
                 Row.SetDefaultCalc(UserSettings.Instance.DefaultPlanCalc);
                 Row.SetDefaultSort(UserSettings.Instance.DefaultSortOrder);
 
@@ -94,19 +94,19 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 var revitRow = new RevitRow(rowRef, newRevitSeats);
                 SetElevation(revitRow, rowCalcParameters);
 
-                // Step 5: Number the seats
+                // Number the seats
                 LogCommands.LogVerbose(LogPath,
                     $"PlaceReplacementRow: Numbering seats");
                 // Numbering happens before placement so the seats carry their numbers when they
                 // are placed.
                 revitRow.NumberSeats();
 
-                // Step 6: Place the seats
+                // Place the seats
                 LogCommands.LogVerbose(LogPath,
                     $"PlaceReplacementRow: Placing seats");
                 revitRow.PlaceSeats();
 
-                // Step 7: Restore user locks on seats that were explicitly locked by user.
+                // Restore user locks on seats that were explicitly locked by user.
                 // Filler seats are always locked by AddSeats; we restore only those
                 // where IsUserLocked == true from the pre-deletion capture.
                 RestoreUserLocks(revitRow.Seats, result.FinalSeatList);

@@ -85,7 +85,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// </summary>
         public IList<ReplacementRowData> BuildRowData(IList<FamilyInstance> selectedSeats)
         {
-            // Step 1: Read seat data from schema
+            // Read seat data from schema
             var seatDataList = SeatSchema.GetSeatElementData(selectedSeats);
 
             // Null or empty schema data stops the whole command here with an error dialog.
@@ -99,11 +99,11 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 return null;
             }
 
-            // Step 2: Build lookup of selected element IDs
+            // Build lookup of selected element IDs
             var selectedIds = new HashSet<ElementId>(
                 selectedSeats.Select(s => s.Id));
 
-            // Step 3: Group by row
+            // Group by row
             var grouped = seatDataList.GroupBy(s => s.RowReference.UniqueId).ToList();
 
             var result = new List<ReplacementRowData>();
@@ -113,7 +113,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 var rowRef = group.First().RowReference;
                 string rowDescription = rowRef.RowIdentifier?.Description ?? "Unknown";
 
-                // Step 4: Fetch ALL seats in this row from document
+                // Fetch ALL seats in this row from document
                 var allSeatsInRow = GetAllSeatsInRow(rowRef);
 
                 // A row with no seats found is dropped from the results without a dialog.
@@ -124,12 +124,12 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     continue;
                 }
 
-                // Step 5: Order all seats by position along row curve
+                // Order all seats by position along row curve
                 bool ordered = OrderSeatsByPosition(allSeatsInRow, rowRef);
                 if (!ordered)
                     continue; // Skipped due to missing focus point — already logged
 
-                // Step 6: Identify which indices correspond to selected seats and check for user locks
+                // Identify which indices correspond to selected seats and check for user locks
                 var selectedIndices = new List<int>();
                 int skippedLockedCount = 0;
 
@@ -163,7 +163,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                         $"removed from selection");
                 }
 
-                // Step 7: Only include rows that have at least one valid selected seat
+                // Only include rows that have at least one valid selected seat
                 if (selectedIndices.Count > 0)
                 {
                     result.Add(new ReplacementRowData(

@@ -89,7 +89,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // counts as fitting.
             double epsilon = Math.Pow(10, -Seating.SystemSettings.PlanRound);
 
-            // Step 1: Downsize seats if enabled and needed
+            // Downsize seats if enabled and needed
             if (_adjustWidths && excess > epsilon)
             {
                 // Downsizing rewrites TypeName and Width on the caller's ExistingSeatData objects
@@ -98,7 +98,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 excess = DownsizeSeats(seats, excess, rowDesc);
             }
 
-            // Step 2: Remove seats if seat count change allowed
+            // Remove seats if seat count change allowed
             int seatsRemoved = 0;
             // Removal runs only after downsizing, so seats are first narrowed and only dropped
             // when narrowing could not free enough width.
@@ -119,7 +119,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     "Enable more adjustment options to resolve.");
             }
 
-            // Step 3: If widths adjustable and under, upsize seats
+            // If widths adjustable and under, upsize seats
             if (_adjustWidths)
             {
                 // Recomputed here because downsizing and removal have changed widths and marked
@@ -133,7 +133,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 }
             }
 
-            // Step 4: Build final seat list
+            // Build final seat list
             var finalSeats = BuildFinalSeatList(seats, rowLength, standardAddLength);
             // A null list means the kept seats plus the standard allowance exceed the row length
             // by more than the tolerance.
@@ -147,7 +147,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     "Final seat list exceeds row length after adjustment.");
             }
 
-            // Step 5: If seat count change allowed, try adding fill seats
+            // If seat count change allowed, try adding fill seats
             int seatsAdded = 0;
             if (_allowSeatCountChange)
             {
@@ -178,7 +178,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 $"vs RowLength={rowLength * 12:F2}\" " +
                 $"(Remaining={(rowLength - usedWidth) * 12:F2}\")");
 
-            // Step 6: Parity check
+            // Parity check
             if (_preserveRowParity)
             {
                 int finalLogicalCount = finalSeats.Sum(s => EffectiveSeatCount(s.SeatGroupCount));
