@@ -82,7 +82,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         {
             if (!_docInitialized)
             {
-                UserSettings userSettings = UserSettings.Instance;
+                _ = UserSettings.Instance;
                 _docInitialized = true;
             }
         }
