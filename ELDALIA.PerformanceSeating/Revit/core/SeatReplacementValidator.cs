@@ -79,7 +79,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
         /// Builds ReplacementRowData instances grouped by row.
         /// Reads seat data from the schema entity on each selected seat.
         /// Fetches ALL seats in each row and identifies which were selected.
-        /// Seats are ordered by their X position along the row's curve.
+        /// Seats are ordered by their distance from the row's HL end point.
         /// 
         /// User-locked seats are removed from the selected set with a warning.
         /// </summary>
