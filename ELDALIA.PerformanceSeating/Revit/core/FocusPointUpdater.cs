@@ -134,13 +134,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
 
             var fpName = $"{ProjectSettings.Instance.FocusPointName}" +
                          $"{ProjectSettings.Instance.FocusPointNameSeparator}" +
-                         $"{fpIteration.ToString()}";
+                         $"{fpIteration}";
 
-            var p = FamilyCommands.GetInstanceParameter(fp.Family, RevitSystemSettings.FocusPointNameGuid);
+            var nameParam = FamilyCommands.GetInstanceParameter(fp.Family, RevitSystemSettings.FocusPointNameGuid);
 
             // Returns false when the name parameter is missing or cannot be set; the out name is
             // then null.
-            if (p != null && p.Set(fpName))
+            if (nameParam != null && nameParam.Set(fpName))
             {
                 name = fpName;
                 return true;

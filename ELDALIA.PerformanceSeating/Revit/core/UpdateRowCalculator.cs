@@ -63,7 +63,6 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             }
 
             double excess = totalSeatWidth - rowLength;
-            _ = seats.Count;
             // Parity is measured in logical seats, not list entries: a group with SeatGroupCount 3
             // counts as three, and 0 or less counts as one. Two entries of counts 3 and 1 give 4,
             // which is Even.
@@ -90,7 +89,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // counts as fitting.
             double epsilon = Math.Pow(10, -Seating.SystemSettings.PlanRound);
 
-            // Step 1: Downsize seats if enabled and needed
+            // Downsize seats if enabled and needed
             if (_adjustWidths && excess > epsilon)
             {
                 // Downsizing rewrites TypeName and Width on the caller's ExistingSeatData objects
@@ -99,7 +98,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 excess = DownsizeSeats(seats, excess, rowDesc);
             }
 
-            // Step 2: Remove seats if seat count change allowed
+            // Remove seats if seat count change allowed
             int seatsRemoved = 0;
             // Removal runs only after downsizing, so seats are first narrowed and only dropped
             // when narrowing could not free enough width.
@@ -120,7 +119,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     "Enable more adjustment options to resolve.");
             }
 
-            // Step 3: If widths adjustable and under, upsize seats
+            // If widths adjustable and under, upsize seats
             if (_adjustWidths)
             {
                 // Recomputed here because downsizing and removal have changed widths and marked
@@ -134,7 +133,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 }
             }
 
-            // Step 4: Build final seat list
+            // Build final seat list
             var finalSeats = BuildFinalSeatList(seats, rowLength, standardAddLength);
             // A null list means the kept seats plus the standard allowance exceed the row length
             // by more than the tolerance.
@@ -148,7 +147,7 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                     "Final seat list exceeds row length after adjustment.");
             }
 
-            // Step 5: If seat count change allowed, try adding fill seats
+            // If seat count change allowed, try adding fill seats
             int seatsAdded = 0;
             if (_allowSeatCountChange)
             {
@@ -164,22 +163,22 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             // Dump final seat list with widths and gaps
             LogCommands.LogVerbose(LogPath,
                 $"Calculate: Row '{rowDesc}' - Final seat list ({finalSeats.Count} seats):");
-            double addedWidths = standardAddLength;
+            double usedWidth = standardAddLength;
             for (int i = 0; i < finalSeats.Count; i++)
             {
                 var fs = finalSeats[i];
-                addedWidths += fs.TotalWidth;
+                usedWidth += fs.TotalWidth;
                 LogCommands.LogVerbose(LogPath,
                     $"  Final[{i}]: {fs.FamilyName} : {fs.TypeName}, " +
                     $"Width={fs.Width * 12:F2}\", Gap={fs.AddedWidth * 12:F2}\", " +
                     $"Total={fs.TotalWidth * 12:F2}\"");
             }
             LogCommands.LogVerbose(LogPath,
-                $"  StandardAdd={standardAddLength * 12:F2}\" + Seats={addedWidths * 12:F2}\" " +
+                $"  StandardAdd={standardAddLength * 12:F2}\" + Seats={usedWidth * 12:F2}\" " +
                 $"vs RowLength={rowLength * 12:F2}\" " +
-                $"(Remaining={(rowLength - addedWidths) * 12:F2}\")");
+                $"(Remaining={(rowLength - usedWidth) * 12:F2}\")");
 
-            // Step 6: Parity check
+            // Parity check
             if (_preserveRowParity)
             {
                 int finalLogicalCount = finalSeats.Sum(s => EffectiveSeatCount(s.SeatGroupCount));
@@ -389,13 +388,13 @@ namespace ELDALIA.PerformanceSeating.Revit.core
             string rowDesc)
         {
             // Calculate current total width including standard add length
-            double addedWidths = standardAddLength;
+            double usedWidth = standardAddLength;
             foreach (var s in seatList)
             {
-                addedWidths += s.TotalWidth;
+                usedWidth += s.TotalWidth;
             }
             // Leftover room after the kept seats and the standard allowance.
-            double remaining = rowLength - addedWidths;
+            double remaining = rowLength - usedWidth;
 
             // Find the most common type to use as fill
             var fillType = GetMostCommonSeatType(originalSeats);
@@ -611,8 +610,8 @@ namespace ELDALIA.PerformanceSeating.Revit.core
                 return cached;
 
             // Use the same data source as the Types tab — filtered by SelectedTypes in settings
-            var allCategories = SeatFamily.GetSeatFamiliesFromDocument(_doc, true);
-            var family = allCategories?.FirstOrDefault(f => f.FamilyName == familyName);
+            var allFamilies = SeatFamily.GetSeatFamiliesFromDocument(_doc, true);
+            var family = allFamilies?.FirstOrDefault(f => f.FamilyName == familyName);
 
             if (family == null)
             {
