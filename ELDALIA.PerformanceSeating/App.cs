@@ -41,9 +41,9 @@ namespace ELDALIA.PerformanceSeating
                 RevitControlledApplication.SetCurrentApplication(uiApp);
 
                 // Set addon version number
-                var addinVersion = Assembly.GetExecutingAssembly();
+                var addinAssembly = Assembly.GetExecutingAssembly();
                 // Must run before GetAddinVersion below, which reads the value set here.
-                RevitControlledApplication.SetAddinVersion(addinVersion);
+                RevitControlledApplication.SetAddinVersion(addinAssembly);
 
                 // Log startup info
                 var build    = RevitControlledApplication.GetRevitBuildVersion();
@@ -109,12 +109,12 @@ namespace ELDALIA.PerformanceSeating
         }
 
         // Shutdown activities
-        public Result OnShutdown(UIControlledApplication a)
+        public Result OnShutdown(UIControlledApplication uiApp)
         {
             LogCommands.LogInfo("Application Shutdown");
 
             // Unregisters the handlers added by EventFactory.Startup.
-            EventFactory.ShutDown(a);
+            EventFactory.ShutDown(uiApp);
             AssemblyResolver.Cleanup();
 
             return Result.Succeeded;

@@ -132,12 +132,12 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 }
                 
                 Schema schema = GetSchema();
-                var prootSettings = ExtensibleStorageCommands.GetDataStorage(doc);
-                if (prootSettings == null)
+                var dataStorage = ExtensibleStorageCommands.GetDataStorage(doc);
+                if (dataStorage == null)
                 {
                     // Creates the storage element when the document has none yet, so the first
                     // venue saved also sets up the storage.
-                    prootSettings = Autodesk.Revit.DB.ExtensibleStorage.DataStorage.Create(doc);
+                    dataStorage = Autodesk.Revit.DB.ExtensibleStorage.DataStorage.Create(doc);
                 }
 
                 Entity ent = new Entity(schema);
@@ -163,7 +163,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 // entity on the storage element.
                 ent.Set(venueField, venues);
 
-                prootSettings.SetEntity(ent);
+                dataStorage.SetEntity(ent);
                 PBLogger.LogCommands.LogVerbose($"Venue saved to VenueSchema");
                 return true;
             }
@@ -202,8 +202,8 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 }
 
                 Schema schema = GetSchema();
-                var prootSettings = ExtensibleStorageCommands.GetDataStorage(doc);
-                if (prootSettings == null)
+                var dataStorage = ExtensibleStorageCommands.GetDataStorage(doc);
+                if (dataStorage == null)
                 {
                     PBLogger.LogCommands.LogVerbose("VenueSchema.RemoveVenueFromDocumented: Datastorage does not exist");
                     return false;
@@ -242,7 +242,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 venues.Remove(venueToRemove?.Id ?? venue.Id);
                 ent.Set(venueField, venues);
 
-                prootSettings.SetEntity(ent);
+                dataStorage.SetEntity(ent);
                 PBLogger.LogCommands.LogVerbose($"VenueSchhema.RemoveVenueFromDocument: Success");
                 return true;
 
@@ -275,8 +275,8 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 }
 
                 Schema schema = GetSchema();
-                var prootSettings = ExtensibleStorageCommands.GetDataStorage(doc);
-                if (prootSettings == null)
+                var dataStorage = ExtensibleStorageCommands.GetDataStorage(doc);
+                if (dataStorage == null)
                 {
                     PBLogger.LogCommands.LogVerbose("VenueSchema.RemoveVenueFromDocumented: Datastorage does not exist");
                     return false;
@@ -315,7 +315,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 venues.Add(venue.Id, description);
                 ent.Set(venueField, venues);
 
-                prootSettings.SetEntity(ent);
+                dataStorage.SetEntity(ent);
                 PBLogger.LogCommands.LogVerbose($"VenueSchema.ModifyVenueInDocument: Success");
                 return true;
             }
@@ -424,14 +424,14 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     return null;
                 }
 
-                var prootSettings = ExtensibleStorageCommands.GetDataStorage(doc);
-                if (prootSettings == null)
+                var dataStorage = ExtensibleStorageCommands.GetDataStorage(doc);
+                if (dataStorage == null)
                 {
                     return null;
                 }
 
                 Schema s = Schema.Lookup(_schemaGuid);
-                Entity ent = prootSettings.GetEntity(s);
+                Entity ent = dataStorage.GetEntity(s);
                 if (ent == null)
                 {
                     return null;
