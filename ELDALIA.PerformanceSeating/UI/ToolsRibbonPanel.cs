@@ -32,10 +32,9 @@ internal class ToolsRibbonPanel
 
     private void AddControls(RibbonPanel panel, RevitContextualHelpData contextualHelp) 
     {
-        // Split Button 1 - Focus Point 
         // BUTTON - FOCUS POINT - Focus Point
 
-        var splitButton1 = new RevitPushButtonData
+        var focusPointSplitButton = new RevitPushButtonData
         {
             Label = "Focus Point",
             Panel = panel,
@@ -44,10 +43,10 @@ internal class ToolsRibbonPanel
 
         // The parent data has only a label, panel and help topic. The commands behind the split
         // button come from the member list built below.
-        RevitSplitButton.Create(splitButton1, FocusPointSplitButtons(panel, contextualHelp));
+        RevitSplitButton.Create(focusPointSplitButton, FocusPointSplitButtons(panel, contextualHelp));
 
         // BUTTON - Offset Edge to Reference - Offset Edge
-        var offsetEdge1 = new RevitPushButtonData
+        var offsetEdge = new RevitPushButtonData
         {
             Label = "Offset\nEdge",
             Panel = panel,
@@ -61,10 +60,9 @@ internal class ToolsRibbonPanel
             ContextualHelpData = new RevitContextualHelpData(contextualHelp, "placing-seats/placing-reference-lines/")
         };
 
-        // Split Button 3 - Place Reference Daughter Buttons - Place Reference 
         // BUTTON - PLACE REFERENCE - Place Reference
 
-        var splitButton3 = new RevitPushButtonData
+        var rowReferenceSplitButton = new RevitPushButtonData
         {
             Label = "Row Reference",
             Panel = panel,
@@ -72,10 +70,10 @@ internal class ToolsRibbonPanel
         };
         // Same pattern as the focus-point split button: the parent carries the label and help
         // topic, and the members carry the commands.
-        RevitSplitButton.Create(splitButton3, PlaceReferenceSplitButtons(panel, contextualHelp));
+        RevitSplitButton.Create(rowReferenceSplitButton, PlaceReferenceSplitButtons(panel, contextualHelp));
 
         // BUTTON - CREATE SIGHTLINE - Create Sightline
-        var sightLine1 = new RevitPushButtonData
+        var sightLine = new RevitPushButtonData
         {
             Label = "Create\nSightline",
             Panel = panel,

@@ -88,10 +88,10 @@ public class FocusPoint
     {
         // Names are compared with exact, case-sensitive equality, so "Stage" and "stage" count as
         // distinct points.
-        var x = GetFocusPointsFromDocument(doc).Where(f => f.Name == fpName).ToList();
+        var matches = GetFocusPointsFromDocument(doc).Where(f => f.Name == fpName).ToList();
         string title = "Focus Point Error";
 
-        if (!x.Any())
+        if (!matches.Any())
         {
             DialogOk.Show("No Valid Focus Point Found.", title, DialogImage.Information);
             throw new FocusPointNotFoundException();
@@ -99,7 +99,7 @@ public class FocusPoint
 
         // A duplicate name would make the choice ambiguous, so it is refused rather than taking
         // the first match.
-        if (x.Count() > 1)
+        if (matches.Count() > 1)
         {
             DialogOk.Show(
                 "There are multiple focus points with the same name.  Each focus point must have a distinct name associated with it.",
@@ -109,7 +109,7 @@ public class FocusPoint
         }
 
         // IsEnabled is not copied here; it keeps whatever value this object already had.
-        var focusPoint = x.First();
+        var focusPoint = matches.First();
         Name = focusPoint.Name;
         Family = focusPoint.Family;
         FamilyType = focusPoint.FamilyType;

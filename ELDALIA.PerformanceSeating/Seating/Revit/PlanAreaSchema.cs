@@ -42,8 +42,8 @@ public static class PlanAreaSchema
             schemaBuilder.SetVendorId(_vendorId);
             schemaBuilder.SetSchemaName(_schemaName);
 
-            var DrawingTypeField = schemaBuilder.AddSimpleField(_planAreaIdField, typeof(int));
-            DrawingTypeField.SetDocumentation("The PlanArea id.");
+            var planAreaIdField = schemaBuilder.AddSimpleField(_planAreaIdField, typeof(int));
+            planAreaIdField.SetDocumentation("The PlanArea id.");
 
             schemaBuilder.AddSimpleField(_planAreaNameField, typeof(string)).SetDocumentation("The PlanArea Name");
             schemaBuilder.AddSimpleField(_venueIdField, typeof(int)).SetDocumentation("The Venue Id");

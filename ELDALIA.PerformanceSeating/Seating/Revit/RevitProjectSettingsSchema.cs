@@ -292,7 +292,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 return null;
             }
 
-            var _newSchema = CreateSchema(settings);
+            var newSchema = CreateSchema(settings);
 
             // Writing must come before RemoveSchema, because erasing the old schema also deletes
             // oldStorage's data.
@@ -306,7 +306,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 transaction.Dispose();
             }
 
-            return _newSchema.Schema;
+            return newSchema.Schema;
         }
         private static RevitDataStorage ValidateDataStorage(Document doc, Schema schema)
         {

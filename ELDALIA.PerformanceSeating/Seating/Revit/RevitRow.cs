@@ -120,9 +120,9 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         private IList<RevitSeat> SetSeatGeometry(IList<Seat> seats)
         {
             var rvtSeats = seats.Cast<RevitSeat>().ToList();
-            IList<RevitSeat> temp = SetSeatPlanGeometry(rvtSeats);
-            temp = SetSeatSectionGeometry(temp);
-            return temp;
+            IList<RevitSeat> seatsWithGeometry = SetSeatPlanGeometry(rvtSeats);
+            seatsWithGeometry = SetSeatSectionGeometry(seatsWithGeometry);
+            return seatsWithGeometry;
         }
 
         /// <summary>
@@ -315,18 +315,18 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             XYZ first = Seats.First().SeatGeometry.InsertionPoint;
             XYZ last = Seats.Last().SeatGeometry.InsertionPoint;
             bool isReversed = false;
-            List<RevitSeat> temp = Seats.ToList();
+            List<RevitSeat> numberingOrder = Seats.ToList();
             // if the distance of the first insertion point is greater than the distance
             // of the last insertion point from the starting point of the row, reverse the
             // Enumerable used for numbering so that the last group of seats will be numbered
             // first.
             if (first.DistanceTo(start) > last.DistanceTo(start))
             {
-                temp.Reverse();
+                numberingOrder.Reverse();
                 isReversed = true;
             }
 
-            foreach (RevitSeat seat in temp)
+            foreach (RevitSeat seat in numberingOrder)
             {
                 // A seat with a group count of one or more carries up to three numbers, filled by
                 // NumberGangedSeats.

@@ -205,10 +205,10 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     return null;
                 }
 
-                int idField = retrievedEntity.Get<int>(_rowIdField);
-                string descriptionField = retrievedEntity.Get<string>(_rowDescriptionField);
+                int rowId = retrievedEntity.Get<int>(_rowIdField);
+                string rowDescription = retrievedEntity.Get<string>(_rowDescriptionField);
 
-                return new RowIdentifier(idField, descriptionField);
+                return new RowIdentifier(rowId, rowDescription);
             }
             catch (Exception ex)
             {

@@ -48,10 +48,10 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     sb.SetSchemaName(_schemaName);
 
                     //Add Focus Point Id Field
-                    FieldBuilder fbName = sb.AddSimpleField(_focusPointIdField, typeof(string));
+                    FieldBuilder fbFocusPointId = sb.AddSimpleField(_focusPointIdField, typeof(string));
 
                     //Specify Documentation
-                    fbName.SetDocumentation("The Focus Point Unique Id");
+                    fbFocusPointId.SetDocumentation("The Focus Point Unique Id");
 
                     FieldBuilder fbPlanArea = sb.AddSimpleField(_planAreaDataField, typeof(Entity));
 
@@ -210,14 +210,14 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 bool hadExisting = existingEntity != null && existingEntity.Schema != null;
                 rowReferenceEntity = hadExisting ? existingEntity : new Entity(schema);
 
-                Field nameField = schema.GetField(_focusPointIdField);
+                Field focusPointIdField = schema.GetField(_focusPointIdField);
 
                 LogCommands.LogVerbose(
                     "RowReferenceSchema.AddFocusPointToRowReference",
                     $"Curve {ownerElement.UniqueId}: writing FocusPoint UniqueId='{rowReference.FocusPoint.UniqueId}' " +
                     $"(had existing entity: {hadExisting})");
 
-                rowReferenceEntity.Set<string>(nameField, rowReference.FocusPoint.UniqueId);
+                rowReferenceEntity.Set<string>(focusPointIdField, rowReference.FocusPoint.UniqueId);
 
                 ownerElement.SetEntity(rowReferenceEntity);
                 return true;
@@ -257,12 +257,12 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     $"Curve {ownerElement?.UniqueId}: writing RowIdentifier '{rowIdentifier?.Description}' " +
                     $"(had existing entity: {hadExisting}, FocusPoint field present: {fieldExisted})");
 
-                Field areaField = schema.GetField(_rowNumberDataField);
+                Field rowNumberField = schema.GetField(_rowNumberDataField);
                 // Can return null when RowIdentifierSchema is not registered. Normally it is
                 // registered, because building this schema registers it first.
-                Entity areaEntity = RowIdentifierSchema.AddRowNumberDataToEntity(rowIdentifier);
+                Entity rowNumberEntity = RowIdentifierSchema.AddRowNumberDataToEntity(rowIdentifier);
 
-                rowReferenceEntity.Set<Entity>(areaField, areaEntity);
+                rowReferenceEntity.Set<Entity>(rowNumberField, rowNumberEntity);
 
                 ownerElement.SetEntity(rowReferenceEntity);
                 return true;
@@ -305,9 +305,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     return null;
                 }
 
-                PlanArea planAreaDataField = PlanAreaSchema.GetPlanAreaDataFromEntity(retrievedEntity.Get<Entity>(_planAreaDataField), rowReference.Curve.Document);
-
-                return planAreaDataField;
+                return PlanAreaSchema.GetPlanAreaDataFromEntity(retrievedEntity.Get<Entity>(_planAreaDataField), rowReference.Curve.Document);
             }
             catch (Exception ex)
             {
@@ -403,9 +401,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                     return null;
                 }
 
-                RowIdentifier rowNumberDataField = RowIdentifierSchema.GetRowNumberDataFromEntity(retrievedEntity.Get<Entity>(_rowNumberDataField), rowReference.Curve.Document);
-
-                return rowNumberDataField;
+                return RowIdentifierSchema.GetRowNumberDataFromEntity(retrievedEntity.Get<Entity>(_rowNumberDataField), rowReference.Curve.Document);
             }
             catch (Exception ex)
             {

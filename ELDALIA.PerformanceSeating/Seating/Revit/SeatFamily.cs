@@ -47,9 +47,9 @@ public class SeatFamily
             if (doc != null)
             {
                 // collect the seat families in the document
-                IList<FamilySymbol>? seatFactories = SeatFamilyFilter(doc);
+                IList<FamilySymbol>? seatFamilySymbols = SeatFamilyFilter(doc);
                 ObservableCollection<SeatFamily> families = new ObservableCollection<SeatFamily>();
-                foreach (FamilySymbol fs in seatFactories)
+                foreach (FamilySymbol fs in seatFamilySymbols)
                 {
                     SeatFamily sf = new SeatFamily(fs);
                     // With currentOnly set, families below the minimum version are logged and
@@ -150,7 +150,7 @@ public class SeatFamily
         try
         {
             // Load Seat Families
-            bool flag = true;
+            bool allLoaded = true;
             familyNotFound = new List<string>();
             // Only the empty string is rejected here; a whitespace path reaches File.Exists and
             // fails there as "not found".
@@ -176,13 +176,13 @@ public class SeatFamily
                         {
                             if (!FamilyCommands.LoadFamily(doc, filePath, fam))
                             {
-                                flag = false;
+                                allLoaded = false;
                                 familyNotFound.Add(fam);
                             }
                         }
                         else
                         {
-                            flag = false;
+                            allLoaded = false;
                             familyNotFound.Add(fam);
                         }
                     }
@@ -191,7 +191,7 @@ public class SeatFamily
 
                 LogCommands.LogVerbose(typeof(SeatFamily).FullName +
                                        ".ReloadSeatFamilies: Load Family Complete");
-                return flag;
+                return allLoaded;
             }
             else
             {

@@ -220,25 +220,25 @@ public class SeatFamilyElement
     public static IList<SeatFamilyElement>? GetSeatFamilyElementsFromDocument(Document doc)
     {
         // Null only when doc is null; an empty document yields an empty list.
-        IList<FamilyInstance> t = SeatFamilyElementDocumentFilter(doc);
-        if (t == null) return null;
+        IList<FamilyInstance> instances = SeatFamilyElementDocumentFilter(doc);
+        if (instances == null) return null;
         
-        return t.Count == 0 ? [] : SeatSchema.GetSeatElementData(t);
+        return instances.Count == 0 ? [] : SeatSchema.GetSeatElementData(instances);
     }
 
     public static IList<SeatFamilyElement>? GetSeatFamilyElementsFromDocument(Document doc, PlanArea planArea)
     {
-        IList<SeatFamilyElement>? family = GetSeatFamilyElementsFromDocument(doc);
+        IList<SeatFamilyElement>? seats = GetSeatFamilyElementsFromDocument(doc);
 
-        if (family != null)
-            if (family.Count != 0)
+        if (seats != null)
+            if (seats.Count != 0)
             {
                 // Applied only to non-empty results; a null result is returned as null rather than
                 // filtered.
-                family = family.Where(x => x.PlanArea?.Id == planArea.Id).ToList();
+                seats = seats.Where(x => x.PlanArea?.Id == planArea.Id).ToList();
             }
 
-        return family;
+        return seats;
     }
 
     public static SeatFamilyElement? GetSeatFamilyElementDataFromSchema(FamilyInstance fi)
