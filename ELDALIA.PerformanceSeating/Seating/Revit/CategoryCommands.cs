@@ -23,8 +23,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             // own.
             if (category == null)
                 return false;
-            var hidden = view.GetCategoryHidden(category.Id);
-            return !hidden;
+            return !view.GetCategoryHidden(category.Id);
         }
 
         /// <summary>

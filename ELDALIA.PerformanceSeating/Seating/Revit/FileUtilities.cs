@@ -39,8 +39,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
 
         public static void SaveLogFile(string path)
         {
-            string logPath = path;
-            var fileName = Path.GetFileName(logPath);
+            var fileName = Path.GetFileName(path);
             // Path.GetFileName returns null only when the path itself is null.
             if (fileName != null)
             {
@@ -57,7 +56,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 if (result == DialogResult.OK && dlg.FileName != "")
                 {
                     // Any existing file at the chosen destination is replaced.
-                    FileSystem.CopyFile(logPath, dlg.FileName, overwrite: true);
+                    FileSystem.CopyFile(path, dlg.FileName, overwrite: true);
                 }
                 else
                 {

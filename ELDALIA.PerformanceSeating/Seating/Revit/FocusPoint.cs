@@ -133,11 +133,8 @@ public class FocusPoint
     }
     public static FocusPoint GetFocusPoint(Document doc, string uniqueId)
     {
-        var fp = GetFocusPointsFromDocument(doc)
+        return GetFocusPointsFromDocument(doc)
             .FirstOrDefault(x => x.UniqueId == uniqueId);
-        fp ??= null;
-
-        return fp;
     }
     /// <summary>
     /// True when no two focus points share a name; an empty document counts as distinct.
@@ -147,9 +144,7 @@ public class FocusPoint
         var names = GetFocusPointsFromDocument(doc)
             .Select(x => x.Name)
             .ToList();
-        bool distinct = names.Count() == names.Distinct().Count();
-
-        return distinct;
+        return names.Count() == names.Distinct().Count();
     }
     /// <summary>
     /// Same check as above, using the document that owns the given point's instance.
@@ -159,9 +154,7 @@ public class FocusPoint
         var names = GetFocusPointsFromDocument(fp.Family.Document)
             .Select(x => x.Name)
             .ToList();
-        bool distinct = names.Count() == names.Distinct().Count();
-
-        return distinct;
+        return names.Count() == names.Distinct().Count();
     }
     /// <summary>
     /// Placeholder shown when no valid markers exist; its Family is null, so UniqueId and Venue

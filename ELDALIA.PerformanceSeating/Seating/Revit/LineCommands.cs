@@ -24,12 +24,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         {
             // Gives false when a subcategory of that name already exists, and leaves that
             // subcategory unchanged.
-            bool catCreated = CreateLineSubcategory(subCategoryName, color, lineWeight, lsType, doc);
-            if (!catCreated)
-            {
-                return false;
-            }
-            return true;
+            return CreateLineSubcategory(subCategoryName, color, lineWeight, lsType, doc);
         }
 
         /// <summary>

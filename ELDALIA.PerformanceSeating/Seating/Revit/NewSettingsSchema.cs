@@ -192,9 +192,7 @@ public static class NewSettingsSchema
             return null;
 
         }
-        var dataStorage = ValidateDataStorage(doc, schema);
-
-        return dataStorage;
+        return ValidateDataStorage(doc, schema);
     }
     /// <summary>
     /// Order matters here: the new schema must exist before values are copied, and the old schema
@@ -241,8 +239,7 @@ public static class NewSettingsSchema
     private static Autodesk.Revit.DB.ExtensibleStorage.Schema? ValidatePreviousSchema()
     {
         RevitSchema? oldSchema = RevitSchema.GetRevitSchema(_schemaName);
-        Autodesk.Revit.DB.ExtensibleStorage.Schema schema = oldSchema?.Schema;
-        return schema;
+        return oldSchema?.Schema;
     }
     /// <summary>
     /// A read failure from the old storage is logged and skipped, but a write failure is logged and

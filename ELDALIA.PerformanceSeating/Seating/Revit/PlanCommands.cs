@@ -90,8 +90,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         public static XYZ GetFamilyLocation(FamilyInstance fi)
         {
             // Returns null for a null instance or for one that is not placed by a point.
-            var locPoint = (fi?.Location as LocationPoint)?.Point;
-            return locPoint;
+            return (fi?.Location as LocationPoint)?.Point;
         }
     }
 }

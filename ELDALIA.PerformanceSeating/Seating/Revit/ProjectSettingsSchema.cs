@@ -423,8 +423,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         {
             try
             {
-                var fieldValue = storage.GetField<FieldType>(fieldName);
-                return fieldValue;
+                return storage.GetField<FieldType>(fieldName);
             }
             catch { throw; }
         }

@@ -109,9 +109,7 @@ public class RevitPlanArea : PlanArea
     }
     public static PlanArea GetPlanAreaFromPlanAreaId(Document doc, int id)
     {
-        var pa = PlanAreaDictionarySchema.GetPlanAreaFromDocument(doc, id);
-        pa ??= null;
-        return pa;
+        return PlanAreaDictionarySchema.GetPlanAreaFromDocument(doc, id);
     }
     /// <summary>
     /// Compares by Id, so a different PlanArea object with the same Id counts as used; a seat with

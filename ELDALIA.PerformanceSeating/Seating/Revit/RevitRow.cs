@@ -94,7 +94,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             this.SectionGeometry = new RowSectionGeometry(this.RowReference);
             if (seatSizes != null)
             {
-                this.UseEndStandard = Convert.ToBoolean(((RevitSeat)seatSizes[0]).HasEndStandard);
+                this.UseEndStandard = ((RevitSeat)seatSizes[0]).HasEndStandard;
             }
             this._doc = referenceElement.Curve.Document;
         }
@@ -110,7 +110,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             this.SectionGeometry = new RowSectionGeometry(this.RowReference);
             if (preBuiltSeats.Count > 0)
             {
-                this.UseEndStandard = Convert.ToBoolean(preBuiltSeats[0].HasEndStandard);
+                this.UseEndStandard = preBuiltSeats[0].HasEndStandard;
             }
             this._doc = referenceElement.Curve.Document;
         }

@@ -168,8 +168,7 @@ public class RevitVenue : Venue
     /// <returns>Returns the venue with the passed id in the document. Returns null if no venue has the id.</returns>
     public static Venue? GetVenueFromVenueId(Document doc, int id)
     {
-        var venue = VenueSchema.GetVenueFromDocument(doc, id);
-        return venue;
+        return VenueSchema.GetVenueFromDocument(doc, id);
     }
 
     /// <summary>

@@ -495,9 +495,7 @@ public class RowReference
     {
         try
         {
-            var p = RowReferenceSchema.GetPlanAreaFromRowReference(this);
-
-            return p;
+            return RowReferenceSchema.GetPlanAreaFromRowReference(this);
         }
         catch
         {

@@ -160,7 +160,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             {
                 if (!IsRegistered()) CreateSchema();
                 Schema schema = GetSchema();
-                var ownerElement = (Autodesk.Revit.DB.Element)rowReference.Curve;
+                Element ownerElement = rowReference.Curve;
                 var existingEntity = ownerElement.GetEntity(schema);
                 // An entity with a null Schema counts as absent. Starting from a new entity would
                 // drop the other fields when SetEntity replaces the stored one.
@@ -205,7 +205,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 Schema schema = GetSchema();
 
                 Entity rowReferenceEntity;
-                var ownerElement = (Autodesk.Revit.DB.Element)rowReference.Curve;
+                Element ownerElement = rowReference.Curve;
                 var existingEntity = ownerElement.GetEntity(schema);
                 bool hadExisting = existingEntity != null && existingEntity.Schema != null;
                 rowReferenceEntity = hadExisting ? existingEntity : new Entity(schema);
@@ -246,7 +246,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 Schema schema = GetSchema();
 
                 Entity rowReferenceEntity;
-                var ownerElement = (Autodesk.Revit.DB.Element)rowReference.Curve;
+                Element ownerElement = rowReference.Curve;
                 var existingEntity = ownerElement.GetEntity(schema);
                 bool hadExisting = existingEntity != null && existingEntity.Schema != null;
                 rowReferenceEntity = hadExisting ? existingEntity : new Entity(schema);

@@ -84,7 +84,7 @@ public class SeatFamilyElement
         {
             XYZ insertionPoint = seat.SeatGeometry.InsertionPoint;
             double cwRotation = seat.SeatGeometry.Rotation;
-            Plane sketchPlane = ((CurveElement)seat.SeatGeometry.RowReference.Curve)
+            Plane sketchPlane = seat.SeatGeometry.RowReference.Curve
                 .SketchPlane.GetPlane();
            
             // The row's rotation is measured from global X, so the angle between global X and the
@@ -123,7 +123,7 @@ public class SeatFamilyElement
             RotateElement(familyElement, seat.SeatGeometry);
         }
         
-        CurveElement ce = (CurveElement)seat.SeatGeometry.RowReference.Curve;
+        CurveElement ce = seat.SeatGeometry.RowReference.Curve;
         // A sketch plane facing downwards would place the seat upside down, so its work plane is
         // flipped.
         if (ce.SketchPlane.GetPlane().Normal.Z < 0)
@@ -150,7 +150,7 @@ public class SeatFamilyElement
         
         XYZ insertionPoint = geometry.InsertionPoint;
         double desiredRotation = geometry.Rotation;
-        Plane sketchPlane = ((CurveElement)geometry.RowReference.Curve).SketchPlane.GetPlane();
+        Plane sketchPlane = geometry.RowReference.Curve.SketchPlane.GetPlane();
         XYZ planeNormal = sketchPlane.Normal;
         
         // Cache key based on family type + plane normal + plane X-vector
@@ -243,9 +243,7 @@ public class SeatFamilyElement
 
     public static SeatFamilyElement? GetSeatFamilyElementDataFromSchema(FamilyInstance fi)
     {
-        SeatFamilyElement sf = SeatSchema.GetSeatElementData(fi);
-        if (sf == null) sf = null;
-        return sf;
+        return SeatSchema.GetSeatElementData(fi);
     }
     /// <summary>
     /// Returns without change when doc is null; only seats whose venue id matches are rewritten.
@@ -309,7 +307,6 @@ public class SeatFamilyElement
     /// </summary>
     private void AddLocationDataToFamily()
     {
-        FamilyInstance fi = this.FamilyInstance;
         try
         {
             AddVenueToFamily();

@@ -52,13 +52,7 @@ namespace PerformanceSeating.Seating.Revit
         public static PlanArea GetPlanAreaFromPlanAreaId(Document doc, int id)
         {
             // Returns null when no seating area with this number exists in the document.
-            PlanArea target = PlanAreaDictionarySchema.GetPlanAreaFromDocument(doc, id);
-            if (target == null)
-            {
-                target = null;
-            }
-
-            return target;
+            return PlanAreaDictionarySchema.GetPlanAreaFromDocument(doc, id);
         }
 
         private static ObservableCollection<RowIdentifier>? GetRowIdentifiersFromRowReferences(IList<RowReference> rowReferences)
