@@ -217,7 +217,7 @@ public class RevitVenue : Venue
     {
         // The suffix is IncrementId minus 1000, e.g. an IncrementId of 1003 with name "Venue" and
         // separator '-' gives "Venue-3".
-        return $"{name}{separator}{IncrementId - 1000}";
+        return $"{name}{separator}{IncrementId - StartId}";
     }
 
     private static Venue CreateInvalidVenue()
