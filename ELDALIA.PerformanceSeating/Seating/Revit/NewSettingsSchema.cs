@@ -81,7 +81,7 @@ public static class NewSettingsSchema
     public static void AddRevitProjectSettingsToDocument(Autodesk.Revit.DB.Document doc, RevitProjectSettings settings, RevitDataStorage? oldStorage = null)
     {
         var schema = GetSchema();
-        // The third argument true asks Initialize to create the data storage if none exists; with
+        // The last argument, true, asks Open to create the data storage if none exists; with
         // false the caller handles a null result.
         var dataStorage = RevitDataStorage.Open(doc, RevitSystemSettings.StorageOwner, schema, true);
 

@@ -260,7 +260,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                 // All rows are read once and matched in memory, which avoids a document lookup per
                 // seat.
                 IList<RowReference> rowReferences = RowReference.GetRowReferences(doc);
-                IList<SeatFamilyElement> sfrs = new List<SeatFamilyElement>();
+                IList<SeatFamilyElement> seatElements = new List<SeatFamilyElement>();
                 foreach (Autodesk.Revit.DB.FamilyInstance fi in instances)
                 {
                     Schema schema = GetSchema();
@@ -288,10 +288,10 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
                         {
                             SeatNumber = retrievedSeatNumber,
                         };
-                        sfrs.Add(newReference);
+                        seatElements.Add(newReference);
                     }
                 }
-                return sfrs;
+                return seatElements;
             }
             catch (Exception ex)
             {
