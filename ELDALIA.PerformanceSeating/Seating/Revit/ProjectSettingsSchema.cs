@@ -301,15 +301,14 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
         private static Schema ConvertSchemaSettings(ProjectSettings settings, Document doc, Schema oldSchema)
         {
             // Is there an open transaction?
-            bool transExisted = false;
+            bool transactionManaged = false;
             Autodesk.Revit.DB.Transaction transaction = null;
             if (!doc.IsModifiable)
             {
-                // Despite its name, transExisted is true when this method opened the transaction
-                // itself, and only then does it commit or roll back.
+                // Only a transaction this method opened is committed or rolled back here.
                 transaction = new Transaction(doc, "ConvertSchema");
                 transaction.Start();
-                transExisted = true;
+                transactionManaged = true;
             }
 
 
@@ -320,7 +319,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             {
                 // Undoes nothing written yet but closes the transaction this method opened; a
                 // caller's own transaction is left open.
-                if (transExisted)
+                if (transactionManaged)
                 {
                     transaction.RollBack();
                     transaction.Dispose();
@@ -338,7 +337,7 @@ namespace ELDALIA.PerformanceSeating.Seating.Revit
             // Delete the old schema
             ExtensibleStorageCommands.RemoveSchema(doc, oldSchema);
 
-            if (transExisted)
+            if (transactionManaged)
             {
                 transaction.Commit();
                 transaction.Dispose();
