@@ -162,13 +162,11 @@ public class FocusPoint
     /// </summary>
     public static FocusPoint GetInvalidFocusPoint()
     {
-        var fp = new FocusPoint()
+        return new FocusPoint()
         {
             IsEnabled = false, 
             Name = "[No Valid Focus Points]"
         };
-
-        return fp;
     }
     #endregion
 }

@@ -71,8 +71,7 @@ public class FocusPointFamily
             var fs = FocusPointFamilyDocumentFilter(doc).FirstOrDefault();
             if (fs is not null)
             {
-                var fId = fs.Family.Id;
-                doc.Delete(fId);
+                doc.Delete(fs.Family.Id);
                 return true;
             }
 

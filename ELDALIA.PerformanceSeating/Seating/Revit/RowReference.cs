@@ -14,7 +14,6 @@ using System.Linq;
 using global::PerformanceSeating.Seating.Revit;
 
 using RevitProjectSettings = global::PerformanceSeating.Seating.Revit.RevitProjectSettings;
-using LineCommands = PerformanceSeating.Seating.Revit.LineCommands;
 
 /// <summary>
 /// Wraps one seating-row reference line together with its focus point, plan area and row
