@@ -76,11 +76,11 @@ namespace ELDALIA.PerformanceSeating
                 }
 
                 // Initialize ribbon panel
-                RibbonInterface ribbonPanel = RibbonInterface.Instance;
-                ribbonPanel.Initialize(uiApp, tabName, url);
+                RibbonInterface ribbon = RibbonInterface.Instance;
+                ribbon.Initialize(uiApp, tabName, url);
                 // Stored only after Initialize returns, so Ribbon stays null if building the
                 // ribbon throws.
-                Ribbon = ribbonPanel;
+                Ribbon = ribbon;
                 LogCommands.LogInfo("Initialize Ribbon Panel Complete");
 
                 // Log successful completion
