@@ -88,10 +88,10 @@ public class FocusPoint
     {
         // Names are compared with exact, case-sensitive equality, so "Stage" and "stage" count as
         // distinct points.
-        var x = GetFocusPointsFromDocument(doc).Where(f => f.Name == fpName).ToList();
+        var matches = GetFocusPointsFromDocument(doc).Where(f => f.Name == fpName).ToList();
         string title = "Focus Point Error";
 
-        if (!x.Any())
+        if (!matches.Any())
         {
             DialogOk.Show("No Valid Focus Point Found.", title, DialogImage.Information);
             throw new FocusPointNotFoundException();
@@ -99,7 +99,7 @@ public class FocusPoint
 
         // A duplicate name would make the choice ambiguous, so it is refused rather than taking
         // the first match.
-        if (x.Count() > 1)
+        if (matches.Count() > 1)
         {
             DialogOk.Show(
                 "There are multiple focus points with the same name.  Each focus point must have a distinct name associated with it.",
@@ -109,7 +109,7 @@ public class FocusPoint
         }
 
         // IsEnabled is not copied here; it keeps whatever value this object already had.
-        var focusPoint = x.First();
+        var focusPoint = matches.First();
         Name = focusPoint.Name;
         Family = focusPoint.Family;
         FamilyType = focusPoint.FamilyType;
@@ -133,11 +133,8 @@ public class FocusPoint
     }
     public static FocusPoint GetFocusPoint(Document doc, string uniqueId)
     {
-        var fp = GetFocusPointsFromDocument(doc)
+        return GetFocusPointsFromDocument(doc)
             .FirstOrDefault(x => x.UniqueId == uniqueId);
-        fp ??= null;
-
-        return fp;
     }
     /// <summary>
     /// True when no two focus points share a name; an empty document counts as distinct.
@@ -147,9 +144,7 @@ public class FocusPoint
         var names = GetFocusPointsFromDocument(doc)
             .Select(x => x.Name)
             .ToList();
-        bool distinct = names.Count() == names.Distinct().Count();
-
-        return distinct;
+        return names.Count() == names.Distinct().Count();
     }
     /// <summary>
     /// Same check as above, using the document that owns the given point's instance.
@@ -159,9 +154,7 @@ public class FocusPoint
         var names = GetFocusPointsFromDocument(fp.Family.Document)
             .Select(x => x.Name)
             .ToList();
-        bool distinct = names.Count() == names.Distinct().Count();
-
-        return distinct;
+        return names.Count() == names.Distinct().Count();
     }
     /// <summary>
     /// Placeholder shown when no valid markers exist; its Family is null, so UniqueId and Venue
@@ -169,13 +162,11 @@ public class FocusPoint
     /// </summary>
     public static FocusPoint GetInvalidFocusPoint()
     {
-        var fp = new FocusPoint()
+        return new FocusPoint()
         {
             IsEnabled = false, 
             Name = "[No Valid Focus Points]"
         };
-
-        return fp;
     }
     #endregion
 }

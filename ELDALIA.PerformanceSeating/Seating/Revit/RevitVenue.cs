@@ -168,8 +168,7 @@ public class RevitVenue : Venue
     /// <returns>Returns the venue with the passed id in the document. Returns null if no venue has the id.</returns>
     public static Venue? GetVenueFromVenueId(Document doc, int id)
     {
-        var venue = VenueSchema.GetVenueFromDocument(doc, id);
-        return venue;
+        return VenueSchema.GetVenueFromDocument(doc, id);
     }
 
     /// <summary>
@@ -218,7 +217,7 @@ public class RevitVenue : Venue
     {
         // The suffix is IncrementId minus 1000, e.g. an IncrementId of 1003 with name "Venue" and
         // separator '-' gives "Venue-3".
-        return $"{name}{separator}{IncrementId - 1000}";
+        return $"{name}{separator}{IncrementId - StartId}";
     }
 
     private static Venue CreateInvalidVenue()

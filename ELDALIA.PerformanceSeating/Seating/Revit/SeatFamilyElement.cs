@@ -84,7 +84,7 @@ public class SeatFamilyElement
         {
             XYZ insertionPoint = seat.SeatGeometry.InsertionPoint;
             double cwRotation = seat.SeatGeometry.Rotation;
-            Plane sketchPlane = ((CurveElement)seat.SeatGeometry.RowReference.Curve)
+            Plane sketchPlane = seat.SeatGeometry.RowReference.Curve
                 .SketchPlane.GetPlane();
            
             // The row's rotation is measured from global X, so the angle between global X and the
@@ -123,7 +123,7 @@ public class SeatFamilyElement
             RotateElement(familyElement, seat.SeatGeometry);
         }
         
-        CurveElement ce = (CurveElement)seat.SeatGeometry.RowReference.Curve;
+        CurveElement ce = seat.SeatGeometry.RowReference.Curve;
         // A sketch plane facing downwards would place the seat upside down, so its work plane is
         // flipped.
         if (ce.SketchPlane.GetPlane().Normal.Z < 0)
@@ -150,7 +150,7 @@ public class SeatFamilyElement
         
         XYZ insertionPoint = geometry.InsertionPoint;
         double desiredRotation = geometry.Rotation;
-        Plane sketchPlane = ((CurveElement)geometry.RowReference.Curve).SketchPlane.GetPlane();
+        Plane sketchPlane = geometry.RowReference.Curve.SketchPlane.GetPlane();
         XYZ planeNormal = sketchPlane.Normal;
         
         // Cache key based on family type + plane normal + plane X-vector
@@ -220,32 +220,30 @@ public class SeatFamilyElement
     public static IList<SeatFamilyElement>? GetSeatFamilyElementsFromDocument(Document doc)
     {
         // Null only when doc is null; an empty document yields an empty list.
-        IList<FamilyInstance> t = SeatFamilyElementDocumentFilter(doc);
-        if (t == null) return null;
+        IList<FamilyInstance> instances = SeatFamilyElementDocumentFilter(doc);
+        if (instances == null) return null;
         
-        return t.Count == 0 ? [] : SeatSchema.GetSeatElementData(t);
+        return instances.Count == 0 ? [] : SeatSchema.GetSeatElementData(instances);
     }
 
     public static IList<SeatFamilyElement>? GetSeatFamilyElementsFromDocument(Document doc, PlanArea planArea)
     {
-        IList<SeatFamilyElement>? family = GetSeatFamilyElementsFromDocument(doc);
+        IList<SeatFamilyElement>? seats = GetSeatFamilyElementsFromDocument(doc);
 
-        if (family != null)
-            if (family.Count != 0)
+        if (seats != null)
+            if (seats.Count != 0)
             {
                 // Applied only to non-empty results; a null result is returned as null rather than
                 // filtered.
-                family = family.Where(x => x.PlanArea?.Id == planArea.Id).ToList();
+                seats = seats.Where(x => x.PlanArea?.Id == planArea.Id).ToList();
             }
 
-        return family;
+        return seats;
     }
 
     public static SeatFamilyElement? GetSeatFamilyElementDataFromSchema(FamilyInstance fi)
     {
-        SeatFamilyElement sf = SeatSchema.GetSeatElementData(fi);
-        if (sf == null) sf = null;
-        return sf;
+        return SeatSchema.GetSeatElementData(fi);
     }
     /// <summary>
     /// Returns without change when doc is null; only seats whose venue id matches are rewritten.
@@ -309,7 +307,6 @@ public class SeatFamilyElement
     /// </summary>
     private void AddLocationDataToFamily()
     {
-        FamilyInstance fi = this.FamilyInstance;
         try
         {
             AddVenueToFamily();
